@@ -1,0 +1,5 @@
+public enum EDialogueActionType { None, SetFact, CallOnPlayer, CallOnSpeaker, EndDialogue }
+public enum EDialogueTransitionType { Input, Time, Branch }
+
+public enum EIfFactIsNull { Hides, Reveals }
+public enum EFactValueCondition { Equal, More, Less }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LockStats : MonoBehaviour
+{
+    public bool isLocked;
+    public SkillDifficulty skillDifficulty;
+}

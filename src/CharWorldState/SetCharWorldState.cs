@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SetCharWorldState : MonoBehaviour
+{
+    
+    public void Activate()
+    {
+      
+    }
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MapMarkerTest : MonoBehaviour
+{
+    public string mapMarker;
+
+    public void PlayerUse()
+    {
+    }
+}

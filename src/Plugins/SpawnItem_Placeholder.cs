@@ -1,0 +1,7 @@
+using UnityEngine;
+using XNode;
+
+public class SpawnItem : MonoBehaviour
+{
+
+}

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class MissilePool : MonoBehaviour
+{
+    public MagicMissile[] missilePool;
+    public Transform defaultPosition;
+
+    private int currentMissile = 0;
+
+    void Start()
+    {
+        SetAllMissilesActive(false);
+    }
+
+    public void SetAllMissilesActive(bool isActive)
+    {
+        foreach (MagicMissile obj in missilePool)
+        {
+            obj.gameObject.SetActive(isActive);
+        }
+    }
+
+    public void SelectNextMissile(int missileDamage, int explosionDamage, int m_burnTimer, int m_poisonTimer)
+    {
+        Debug.Log("Missile pool length: " + missilePool.Length + " currentMissile: " + currentMissile);
+        
+        ShootMissile(missilePool[currentMissile], missileDamage, explosionDamage, m_burnTimer, m_poisonTimer);
+
+        currentMissile++;
+
+        if(currentMissile > missilePool.Length - 1)
+        {
+            currentMissile = 0;
+        }
+    }
+
+    private void ShootMissile(MagicMissile missile, int missileDamage, int explosionDamage, int m_burnTimer, int m_poisonTimer)
+    {
+        missile.gameObject.SetActive(true);
+        missile.StartRespawn();
+
+        missile.gameObject.transform.position = defaultPosition.position;
+        missile.gameObject.transform.rotation = defaultPosition.rotation;
+
+        missile.ShootMissile(missileDamage, explosionDamage, m_burnTimer, m_poisonTimer, null);
+    }
+}
