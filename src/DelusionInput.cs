@@ -325,7 +325,7 @@ public class DelusionInput : MonoSingleton<DelusionInput> {
     //--GAMEPAD STUFF--\\
 
     void CheckGamepadInput () {
-        if (DelusionGUI.Instance.menuState == DelusionGUI.ActiveMenuState.None && DelusionGUI.Instance.gamePanelState == DelusionGUI.GamePanelState.None) return;
+        if (DelusionGUI.Instance.menuState == DelusionGUI.MenuState.inactive && DelusionGUI.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) return;
         if (CheckGamepadActive() == false) return;
 
         Gamepad gamepad = Gamepad.current;
@@ -358,7 +358,7 @@ public class DelusionInput : MonoSingleton<DelusionInput> {
     public event Action DirectionMovedDown;
 
     void DirectionMovedForUI () {
-        if (DelusionGUI.Instance.menuState == DelusionGUI.ActiveMenuState.None && DelusionGUI.Instance.gamePanelState == DelusionGUI.GamePanelState.None) return;
+        if (DelusionGUI.Instance.menuState == DelusionGUI.MenuState.inactive && DelusionGUI.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) return;
         if (Gamepad.current == null) return;
 
         Gamepad gamepad = Gamepad.current;

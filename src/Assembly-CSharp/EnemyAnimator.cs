@@ -255,7 +255,7 @@ public class EnemyAnimator : MonoBehaviour
             combatLayerWeight = 1;
             passiveLayerWeight = 0;
         }
-        else if (controller.ReturnInCombat() == EnemyController.CharacterInCombat.InCombat)
+        else if (controller.ReturnInCombat() == EnemyController.CombatModes.InCombat)
         {
             combatLayerWeight += Time.deltaTime;
             passiveLayerWeight -= Time.deltaTime;
@@ -320,7 +320,7 @@ public class EnemyAnimator : MonoBehaviour
 
     internal void WeaponOut()
     {
-        if (controller.combatMode == EnemyController.CombatType.PASSIVE)
+        if (controller.hostileType == EnemyController.HostileType.Passive)
         {
             WeaponAway();
             return;

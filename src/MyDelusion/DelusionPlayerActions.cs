@@ -686,7 +686,7 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
             return;
         }
 
-        if (MonoSingleton<DelusionPlayerSpell>.Instance.currentSpellState == DelusionPlayerSpell.SpellState.Waiting) { 
+        if (MonoSingleton<DelusionPlayerSpell>.Instance.currentSpellState == DelusionPlayerSpell.SpellState.None) { 
             if (MonoSingleton<DelusionStats>.Instance.characterStats.currentMana >= newItemInstance.ReturnStatValue())
             {
 

@@ -127,7 +127,7 @@ public class InfoContextual : MonoBehaviour
     private string BuildItemStats(ItemInstance itemInst)
     {
         sb.Length = 0;
-        if (itemInst.item.itemCategory == ItemCategory.Equipment)
+        if (itemInst.item.itemCategory == ItemCategory.EQUIPMENT)
         {
             switch (itemInst.rarity)
             {

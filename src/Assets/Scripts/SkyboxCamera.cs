@@ -9,7 +9,7 @@ public class SkyboxCamera : MonoBehaviour
     private void Start()
     {
         if (playerCamera == null) {
-            playerCamera = MonoSingleton<DelusionManager>.Instance.GetPlayer().transform;
+            playerCamera = MonoSingleton<DelusionManager>.Instance.GetPlayer(true).transform;
         }
     }
 

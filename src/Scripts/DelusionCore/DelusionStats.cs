@@ -539,7 +539,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         characterStats.timesDied++;
     }
 
-    public bool ChangeHealth(int amount, bool canDie)
+    public bool ChangeHealth(int amount, bool canDie = true)
     {
         if (amount > 0 && characterStats.currentHealth >= characterStats.maxHealth.GetValue())
         {
@@ -652,7 +652,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         Debug.Log("StaminaThreshold: " + characterStats.staminaThreshold + " & maxStam: " + characterStats.maxStamina.GetValue());
     }
 
-    public bool ChangeStamina(int amount, bool canFail)
+    public bool ChangeStamina(int amount, bool canFail = false)
     {
         if (amount > 0 && characterStats.currentStamina >= characterStats.staminaThreshold)
         {
@@ -977,7 +977,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         return value;
     }
 
-    public void IncreaseGlimmers(int newGlimmers, bool popupStacks, bool hasAudio)
+    public void IncreaseGlimmers(int newGlimmers, bool popupStacks = false, bool hasAudio = true)
     {
         int glimmersNeeded = CaluclateGlimmersNeeded();
         

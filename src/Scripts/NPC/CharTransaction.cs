@@ -161,7 +161,7 @@ public class CharTransaction : MonoBehaviour
         // if the bed script is null, there is no innbed in this building. 
         if (restableBedScript == null) { return false; }
         // The reset type is none, so the bed is always restable
-        if (restableBedScript.bedResetType == RestableBed.BedResetType.none) { return true; }
+        if (restableBedScript.bedResetType == RestableBed.BedResetType.freeToUse) { return true; }
         // The reset type doesn't matter. ALREADY RESTABLE?
         return restableBedScript.saveData.IsActive();
     }

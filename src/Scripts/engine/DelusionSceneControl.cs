@@ -6,7 +6,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Events;
+using static Events;
 using UnityEngine.Audio;
 using UnityEngine.Rendering.PostProcessing;
 using Random = UnityEngine.Random;

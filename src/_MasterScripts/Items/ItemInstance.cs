@@ -343,7 +343,7 @@ public class ItemInstance : IComparable<ItemInstance> {
         }
 
         if (ReturnStatValue() > 0) {
-            if (item.itemCategory == ItemCategory.EQUIPPABLE) {
+            if (item.itemCategory == ItemCategory.EQUIPMENT) {
                 if (item.subItemCategory != SubItemCategory.Weapon) {
                     int armourValue = ReturnStatValue();
                     StatModifier statModifier = new StatModifier(armourValue, StatModifier.StatModType.Equipment, this);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Delusion.Settings;
 using XNode;
 
 public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>

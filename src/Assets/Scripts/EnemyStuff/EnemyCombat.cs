@@ -55,7 +55,7 @@ public class EnemyCombat : MonoBehaviour
         if(weaponAttack2Clip != null)
             wpnScriptAttack2 = weaponAttack2Clip.GetComponent<EnemyWpnCollider>();
 
-        if (controller.rangedAttacks == EnemyController.RangedAttacks.No_Range)
+        if (controller.rangedAttacks == EnemyController.RangedAttacks.Ranged_None)
         {
             hasStrongAttack = true;
         }
@@ -251,7 +251,7 @@ public class EnemyCombat : MonoBehaviour
 
     void ShootArrow()
     {
-        ItemRarity myRarity = ItemRarity.Junk;
+        ItemRarity myRarity = ItemRarity.Poor;
         switch(controller.myLevel)
         {
             case EnemyController.CombatantLevel.Level_2:

@@ -37,7 +37,7 @@ public class DisablePropControl : MonoBehaviour
 
     void MasterRegionChange()
     {
-        if (thisSubRegion != DreadSubRegions.NONE)
+        if (thisSubRegion != DreadSubRegions.None)
             return;
 
         if (MonoSingleton<DelusionRegions>.Instance.currentMasterRegion == thisMasterRegion)
@@ -53,7 +53,7 @@ public class DisablePropControl : MonoBehaviour
 
     void SubRegionChange()
     {
-        if (thisSubRegion == DreadSubRegions.NONE)
+        if (thisSubRegion == DreadSubRegions.None)
             return;
 
         if (MonoSingleton<DelusionRegions>.Instance.currentSubRegion == thisSubRegion)
@@ -68,7 +68,7 @@ public class DisablePropControl : MonoBehaviour
 
     void DisableSubRegionFailsafe()
     {
-        if (MonoSingleton<DelusionRegions>.Instance.playerInSubRegion == false && thisSubRegion != DreadSubRegions.NONE)
+        if (MonoSingleton<DelusionRegions>.Instance.playerInSubRegion == false && thisSubRegion != DreadSubRegions.None)
         {
             ActivateDistant();
         }

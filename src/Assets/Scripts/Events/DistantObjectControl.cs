@@ -31,7 +31,7 @@ public class DistantObjControl : MonoBehaviour
 
     void MasterRegionChange()
     {
-        if (thisSubRegion != DreadSubRegions.NONE)
+        if (thisSubRegion != DreadSubRegions.None)
             return;
 
         if (MonoSingleton<DelusionRegions>.Instance.currentMasterRegion == thisMasterRegion)
@@ -47,7 +47,7 @@ public class DistantObjControl : MonoBehaviour
 
     void SubRegionChange()
     {
-        if (thisSubRegion == DreadSubRegions.NONE)
+        if (thisSubRegion == DreadSubRegions.None)
             return;
 
         if (MonoSingleton<DelusionRegions>.Instance.currentSubRegion == thisSubRegion)

@@ -1,11 +1,9 @@
 using System.Runtime.Serialization.Formatters.Binary;
-using SaveSave;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using XNode.Examples.GettingStarted;
 
 [System.Serializable]
 internal class PlayerData

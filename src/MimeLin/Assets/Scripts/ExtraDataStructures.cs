@@ -36,7 +36,7 @@ public enum SubItemCategory       { None, Weapon, Head, Body, Useable, Spell, Ac
 // ------------------------------------------------------------
 
 [System.Serializable]
-public enum Factions              { None, Player, Union, Outlaw, Wikkan, DarkStar, EndlessRoyal, EndlessCadaver, ClockworkLoyal, ClockworkRebel, Emberian, DeathGod, Goblin, Undead, Machine }
+public enum Factions              { None, Player, Union, Outlaw, Wikkan, DarkStar, EndlessRoyal, EndlessCadaver, ClockworkLoyal, ClockworkRebel, Emberian, DeathGod, Goblin, Undead, Machine, Minion }
 [System.Serializable]
 public enum FactionReputations    { Neutral, Hated, Enemy, Disliked, Accepted, Friendly, Loved }
 [System.Serializable]

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Events;
+using static Events;
 using UnityEngine.SceneManagement;
 
 public class DelusionManager : MonoSingleton<DelusionManager>
@@ -392,7 +392,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
         return MonoSingleton<DelusionStats>.Instance.characterStats.charWorldState;
     }
 
-    public GameObject GetPlayer(bool getCamera)
+    public GameObject GetPlayer(bool getCamera = false)
     {
         if (GameObject.Find("PlayerCamera") != null)
         {
@@ -507,7 +507,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
         SetPlayerFOV(MonoSingleton<DelusionSettings>.Instance.settings.defaultFieldOfView);
     }
 
-    public void PlayerCameraZoom(float multiplier, bool returnToDefault, bool overTime)
+    public void PlayerCameraZoom(float multiplier, bool returnToDefault, bool overTime = false)
     {
         if (playerCameraObj == null)
         {

@@ -118,7 +118,7 @@ public class DelusionNote : MonoSingleton<DelusionNote>
 		return;
 	}
 
-	public void StartSimpleNote(string spriteLookupRef, string textLookupRef, bool isStackable)
+	public void StartSimpleNote(string spriteLookupRef, string textLookupRef, bool isStackable = false)
 	{
 		Sprite spriteToUse = null;
 		if (spriteLookupRef != null)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DelusionCore.Utilities;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

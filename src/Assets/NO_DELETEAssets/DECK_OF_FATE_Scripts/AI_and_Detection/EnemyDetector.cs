@@ -71,7 +71,7 @@ public class EnemyDetector : MonoBehaviour
 
     void UpdateSphereRadius()
     {
-        if (myController.combatMode == EnemyController.CombatMode.Offensive)
+        if (myController.combatMode == EnemyController.CombatModes.InCombat)
         {
             sphereCollider.radius = sphereDefaultRadius * 1.2f;
         }
@@ -234,7 +234,7 @@ public class EnemyDetector : MonoBehaviour
         if (CheckCombatantIsInList(playerObj, enemyCombatantsDetected)) { foundPlayer = true; }
         if (CheckCombatantIsInList(playerObj, friendlyCombatants)) { foundPlayer = true; }
 
-        if (myController.combatMode == EnemyController.CombatMode.Offensive)
+        if (myController.combatMode == EnemyController.CombatModes.InCombat)
         {
             MonoSingleton<DelusionPlayerActions>.Instance.EnemyAlerted();
         }

@@ -153,7 +153,7 @@ public class PlayerAnimations : MonoBehaviour
             return;
         }
 
-        if (MonoSingleton<DelusionInput>.Instance.isPressingAttack && MonoSingleton<DelusionPlayerWeapons>.Instance.currentAttack != AttackHand.none)
+        if (MonoSingleton<DelusionInput>.Instance.isPressingAttack && MonoSingleton<DelusionPlayerWeapons>.Instance.currentAttack != DelusionPlayerWeapons.AttackType.None)
         {
             currentActiveAnimator.SetBool("attackCharge", true);
         }
@@ -184,7 +184,7 @@ public class PlayerAnimations : MonoBehaviour
             currentActiveAnimator.SetBool("inactive", false);
         }
 
-        if (MonoSingleton<DelusionPlayerActions>.Instance.moveState == DelusionPlayerActions.MoveState.idle ||
+        if (MonoSingleton<DelusionPlayerActions>.Instance.moveState == DelusionPlayerActions.MoveState.still ||
             MonoSingleton<DelusionPlayerActions>.Instance.moveState == DelusionPlayerActions.MoveState.movingBackwards)
         {
             currentActiveAnimator.SetBool("running", false);

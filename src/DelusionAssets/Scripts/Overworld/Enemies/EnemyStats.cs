@@ -397,7 +397,7 @@ public class EnemyStats : MonoBehaviour
         Instantiate(particleBlood, transform.position, Quaternion.identity);
 
         //Enemy takes extra damage if player is attacking unaware
-        if(controller.ReturnInCombat() == EnemyController.CombatModes.OutOfCombat)
+        if(controller.ReturnInCombat() != EnemyController.CombatModes.InCombat)
         {
 
             if (MonoSingleton<DelusionPlayerWeapons>.Instance.CheckDaggerEquipped() && isPlayer)

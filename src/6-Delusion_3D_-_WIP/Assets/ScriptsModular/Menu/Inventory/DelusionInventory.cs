@@ -258,7 +258,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         }
     }
 
-    public bool StoreItem(ItemInstance itemInstance, ItemPopupMode itemPopupMode, int itemAmountOverride)
+    public bool StoreItem(ItemInstance itemInstance, ItemPopupMode itemPopupMode = ItemPopupMode.PopupIfNew, int itemAmountOverride = 0)
     {
         itemInstance.CalculateItemInstance();
         int intendedAmount;
@@ -461,7 +461,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         Debug.Log("Adding to inventory " + itemInstance);
     }
 
-    public bool RemoveItem(ItemInstance itemInstance, int amountToRemove, bool hasNote)
+    public bool RemoveItem(ItemInstance itemInstance, int amountToRemove = 1, bool hasNote = true)
     {
         bool wasItemRemoved = false;
         for (int i = inventoryData.inventoryDataList.Count - 1; i >= 0; i--)

@@ -192,7 +192,7 @@ public class DelusionDayNight : MonoSingleton<DelusionDayNight>
     }
 
 
-    public bool RootPassTime(bool isRestingInBed)
+    public bool RootPassTime(bool isRestingInBed = false)
     {
         if (!isRestingInBed && playerCannotRest)
             return false;

@@ -1,0 +1,3 @@
+// Index into AtmosphereAudio.atmosphereDatabase.
+[System.Serializable]
+public enum AtmosphereType        { Default }

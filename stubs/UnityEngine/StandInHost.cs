@@ -1,0 +1,99 @@
+// HOST-SIDE API of the engine stand-in (not Unity's API; Unity can't be had here): what the example program and the
+// tests use to drive frames, build scenes, reset the engine between tests and plug in logs and resources.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class StandInHost
+    {
+        /// <summary>Seconds of unscaled time one Frame() advances.</summary>
+        public const float FrameTime = 1f / 60f;
+
+        /// <summary>Where Debug.Log and friends go (and logged exceptions, prefixed "Exception: ").</summary>
+        public static Action<string> Log = Console.WriteLine;
+
+        /// <summary>Builds a scene's objects by name (called inside a scene build, when the scene is loaded).</summary>
+        public static Action<string> SceneBuilder;
+
+        /// <summary>Scene names in build order: their index is Scene.buildIndex.</summary>
+        public static readonly List<string> BuildScenes = new List<string>();
+
+        /// <summary>Loads non-TextAsset resources: (path, requested type) -> object or null.</summary>
+        public static Func<string, Type, Object> ResourceLoader;
+
+        /// <summary>The folder Resources.Load reads text assets from (default: "Resources" beside the program).</summary>
+        public static string ResourcesRoot = DefaultResourcesRoot;
+        static string DefaultResourcesRoot => System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        /// <summary>CharacterController.isGrounded when its bottom is at or below this height (it can't sink lower).</summary>
+        public static float GroundHeight;
+
+        /// <summary>Set by Application.Quit.</summary>
+        public static bool QuitRequested;
+
+        /// <summary>Runs one frame of 1/60 s unscaled time: fixed steps (+ physics), Start, Update, coroutines, Invokes,
+        /// LateUpdate, then pending Destroys and due scene loads.</summary>
+        public static void Frame() => Engine.Frame(FrameTime);
+
+        /// <summary>Runs frames for that many seconds of unscaled time.</summary>
+        public static void RunSeconds(float seconds)
+        {
+            int n = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4));
+            for (int i = 0; i < n; i++) Frame();
+        }
+
+        /// <summary>Until EndSceneBuild, new and activated behaviours are not yet awoken; EndSceneBuild then calls every
+        /// Awake, then every OnEnable (Start follows in the next frame).</summary>
+        public static void BeginSceneBuild() => Engine.suspended++;
+        public static void EndSceneBuild() { if (Engine.suspended > 0 && --Engine.suspended == 0) Engine.Sweep(); }
+
+        /// <summary>A GameObject outside the scene, as a prefab asset: no life cycle, not found by Find; Instantiate it.</summary>
+        public static GameObject NewPrefab(string name)
+        {
+            var go = new GameObject(name);
+            Engine.MakeAsset(go);
+            return go;
+        }
+
+        /// <summary>Calls OnStateEnter/OnStateExit of the StateMachineBehaviours the host attached to an Animator.</summary>
+        public static void AnimatorStateEnter(Animator animator, string state, int layer = 0) => animator.StateEvent(state, layer, true);
+        public static void AnimatorStateExit(Animator animator, string state, int layer = 0) => animator.StateEvent(state, layer, false);
+
+        /// <summary>Called after every Animator parameter the game sets (animator, parameter name): lets the host move states.</summary>
+        public static Action<Animator, string> AnimatorParameterSet;
+
+        /// <summary>A parameter's value (bool, float or int; a set trigger reads true), or null.</summary>
+        public static object AnimatorParameter(Animator animator, string name) => animator.parameters.TryGetValue(name, out var v) ? v : null;
+
+        /// <summary>True if the trigger was set; it is then reset, as a transition consumes it.</summary>
+        public static bool ConsumeTrigger(Animator animator, string name) => animator.parameters.Remove(name, out var v) && v is bool b && b;
+
+        /// <summary>Adds a StateMachineBehaviour to an Animator's controller (AnimatorStateEnter/Exit call it).</summary>
+        public static void AddStateBehaviour(Animator animator, StateMachineBehaviour behaviour) => animator.stateBehaviours.Add(behaviour);
+
+        /// <summary>Every AudioSource.Play/PlayDelayed/PlayOneShot (source, clip).</summary>
+        public static Action<AudioSource, AudioClip> AudioPlayed;
+
+        /// <summary>Application.persistentDataPath (PlayerPrefs are re-read from the new folder).</summary>
+        public static string PersistentDataPath { get => Application.persistentDataPath; set => Application.SetDataPath(value); }
+
+        /// <summary>Reseeds UnityEngine.Random.</summary>
+        public static void Seed(int seed) => Random.rng = new System.Random(seed);
+
+        /// <summary>Destroys every object (DontDestroyOnLoad ones too) and clears the stand-in's static state: time, scenes,
+        /// physics contacts, PlayerPrefs cache, screen/cursor/render settings, host hooks are kept.</summary>
+        public static void Reset()
+        {
+            Engine.Reset();
+            Physics.Reset();
+            SceneManager.Reset();
+            PlayerPrefs.Reset();
+            Time.Reset();
+            Application.Reset();
+            QuitRequested = false;
+            Random.rng = new System.Random();
+        }
+    }
+}
