@@ -31,10 +31,10 @@ public partial class DelusionInputAsset : IInputActionCollection2, IDisposable
         m_Player.AddAction("Menu", InputActionType.Button, "<Keyboard>/escape");
         m_Player.AddAction("Item", InputActionType.Button, "<Keyboard>/f");
         m_Player.AddAction("Block", InputActionType.Button, "<Keyboard>/q");
-        m_Player.AddAction("HolsterWeapon", InputActionType.Button, "<Keyboard>/h");
-        m_Player.AddAction("SwitchWeapon", InputActionType.Button, "<Keyboard>/1", "Hold,Tap");
-        m_Player.AddAction("SwitchSpell", InputActionType.Button, "<Keyboard>/2");
-        m_Player.AddAction("SwitchItem", InputActionType.Button, "<Keyboard>/3");
+        m_Player.AddAction("HolsterWeapon", InputActionType.Button, "<Keyboard>/x");
+        m_Player.AddAction("SwitchWeapon", InputActionType.Button, "<Keyboard>/r", "Hold,Tap");
+        m_Player.AddAction("SwitchSpell", InputActionType.Button, "<Keyboard>/t");
+        m_Player.AddAction("SwitchItem", InputActionType.Button, "<Keyboard>/g");
         m_Player.AddAction("KeyPressed", InputActionType.Button, "<Keyboard>/anyKey");
         m_Player_Move = m_Player.FindAction("Move", throwIfNotFound: true);
         m_Player_Look = m_Player.FindAction("Look", throwIfNotFound: true);

@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.Playables.PlayableDirector (Unity can't be had here): Play only records that it played.
+// Stand-in for UnityEngine.Playables.PlayableDirector (Unity can't be had here): there are no timelines; Play does nothing.
 namespace UnityEngine.Playables
 {
     public class PlayableDirector : Behaviour
     {
-        internal int playCount;
-        public void Play() => playCount++;
+        public void Play() { }
     }
 }

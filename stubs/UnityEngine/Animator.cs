@@ -38,7 +38,7 @@ namespace UnityEngine
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => Set(name, value);
         public void SetInteger(string name, int value) => Set(name, value);
-        /// <summary>A trigger stays set until the host reads it (StandInHost.ConsumeTrigger).</summary>
+        /// <summary>Kept as a set flag; the host sees it through StandInHost.AnimatorParameterSet.</summary>
         public void SetTrigger(string name) => Set(name, true);
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
 

@@ -267,7 +267,7 @@ namespace UnityEngine
         static void MarkDestroyed(GameObject go)
         {
             go.destroyed = true;
-            objects.Remove(go);
+            objects.RemoveAll(x => ReferenceEquals(x, go));
             foreach (var c in go.components) { c.destroyed = true; Forget(c); }
             foreach (var child in go.transform.children) MarkDestroyed(child.gameObject);
         }
@@ -277,13 +277,13 @@ namespace UnityEngine
             switch (c)
             {
                 case MonoBehaviour mb:
-                    behaviours.Remove(mb);
+                    behaviours.RemoveAll(x => ReferenceEquals(x, mb));
                     invokes.RemoveAll(i => i.owner == mb);
                     foreach (var co in coroutines) if (co.owner == mb) co.Stop();
                     break;
-                case Collider col: colliders.Remove(col); break;
-                case Rigidbody rb: rigidbodies.Remove(rb); break;
-                case AI.NavMeshAgent ag: agents.Remove(ag); break;
+                case Collider col: colliders.RemoveAll(x => ReferenceEquals(x, col)); break;
+                case Rigidbody rb: rigidbodies.RemoveAll(x => ReferenceEquals(x, rb)); break;
+                case AI.NavMeshAgent ag: agents.RemoveAll(x => ReferenceEquals(x, ag)); break;
             }
         }
 
@@ -301,7 +301,7 @@ namespace UnityEngine
         internal static void MakeAsset(GameObject go)
         {
             go.isAsset = true;
-            objects.Remove(go);
+            objects.RemoveAll(x => ReferenceEquals(x, go));
             foreach (var child in go.transform.children) MakeAsset(child.gameObject);
         }
 

@@ -104,25 +104,25 @@ namespace UnityEngine
         {
             get
             {
-                float m12 = 2 * (y * z - w * x);
-                float ex, ey, ez;
-                if (MathF.Abs(m12) < 0.99999f)
+                double qx = x, qy = y, qz = z, qw = w;
+                double m12 = 2 * (qy * qz - qw * qx), ex, ey, ez;
+                if (Math.Abs(m12) < 0.9999999)
                 {
-                    ex = MathF.Asin(-m12);
-                    ey = MathF.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y));
-                    ez = MathF.Atan2(2 * (x * y + w * z), 1 - 2 * (x * x + z * z));
+                    ex = Math.Asin(-m12);
+                    ey = Math.Atan2(2 * (qx * qz + qw * qy), 1 - 2 * (qx * qx + qy * qy));
+                    ez = Math.Atan2(2 * (qx * qy + qw * qz), 1 - 2 * (qx * qx + qz * qz));
                 }
                 else
                 {
-                    ex = m12 < 0 ? MathF.PI / 2 : -MathF.PI / 2;
-                    ey = MathF.Atan2(-2 * (x * z - w * y), 1 - 2 * (y * y + z * z));
+                    ex = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
+                    ey = Math.Atan2(-2 * (qx * qz - qw * qy), 1 - 2 * (qy * qy + qz * qz));
                     ez = 0;
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
             set { this = Euler(value); }
         }
-        static float Wrap(float a) { a %= 360f; if (a < 0) a += 360f; return a >= 359.9999f ? 0 : a; }
+        static float Wrap(double a) { a %= 360.0; if (a < 0) a += 360.0; return a >= 359.9999 ? 0 : (float)a; }
 
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         internal static Quaternion LookRotation(Vector3 forward, Vector3 up)

@@ -177,7 +177,7 @@ namespace UnityEngine
         const int DefaultRaycastLayers = ~(1 << 2);
         const float FarAway = 100000f;
         internal static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
-        static readonly Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
+        static readonly Dictionary<(int, int), (Collider a, Collider b, bool trigger)> contacts = new Dictionary<(int, int), (Collider, Collider, bool)>();
 
         internal static void Reset() => contacts.Clear();
 
@@ -279,7 +279,7 @@ namespace UnityEngine
             }
 
             var cols = Engine.colliders.Where(c => c.Active && (c.attachedRigidbody is var rb && (rb == null || rb.detectCollisions))).ToArray();
-            var now = new HashSet<(Collider, Collider)>();
+            var now = new HashSet<(int, int)>();
             var mins = new Vector3[cols.Length]; var maxs = new Vector3[cols.Length];
             for (int i = 0; i < cols.Length; i++) cols[i].Bounds(out mins[i], out maxs[i]);
             for (int i = 0; i < cols.Length; i++)
@@ -294,19 +294,19 @@ namespace UnityEngine
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && !(ra != null && !ra.isKinematic) && !(rbB != null && !rbB.isKinematic)) continue;
                     if (!Overlap(a, b)) continue;
-                    var key = a.id < b.id ? (a, b) : (b, a);
+                    var key = a.id < b.id ? (a.id, b.id) : (b.id, a.id);
                     now.Add(key);
                     bool known = contacts.ContainsKey(key);
-                    contacts[key] = trigger;
-                    if (trigger) Dispatch(key.Item1, key.Item2, known ? "OnTriggerStay" : "OnTriggerEnter", false);
-                    else if (!known) Dispatch(key.Item1, key.Item2, "OnCollisionEnter", true);
+                    contacts[key] = (a, b, trigger);
+                    if (trigger) Dispatch(a, b, known ? "OnTriggerStay" : "OnTriggerEnter", false);
+                    else if (!known) Dispatch(a, b, "OnCollisionEnter", true);
                 }
             foreach (var old in contacts.Keys.Where(k => !now.Contains(k)).ToList())
             {
-                bool wasTrigger = contacts[old];
+                var (a, b, wasTrigger) = contacts[old];
                 contacts.Remove(old);
                 // As in Unity, a collider that was disabled or destroyed raises no exit.
-                if (wasTrigger && old.Item1.Active && old.Item2.Active) Dispatch(old.Item1, old.Item2, "OnTriggerExit", false);
+                if (wasTrigger && a.Active && b.Active) Dispatch(a, b, "OnTriggerExit", false);
             }
         }
 

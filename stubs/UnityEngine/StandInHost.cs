@@ -33,8 +33,10 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested;
 
-        /// <summary>Runs one frame of 1/60 s unscaled time: fixed steps (+ physics), Start, Update, coroutines, Invokes,
-        /// LateUpdate, then pending Destroys and due scene loads.</summary>
+        /// <summary>Runs one frame of 1/60 s unscaled time: Destroys asked for between frames, Start of new behaviours, the
+        /// fixed steps now due (FixedUpdate, then Rigidbodies and trigger/collision messages), Start again, Update,
+        /// NavMeshAgents, due coroutines, due Invokes, LateUpdate, then this frame's Destroys and the scene loads asked
+        /// for before this frame.</summary>
         public static void Frame() => Engine.Frame(FrameTime);
 
         /// <summary>Runs frames for that many seconds of unscaled time.</summary>
@@ -57,18 +59,14 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>Calls OnStateEnter/OnStateExit of the StateMachineBehaviours the host attached to an Animator.</summary>
+        /// <summary>Enters (sets the Animator's current state on that layer) or exits a state: calls OnStateEnter/OnStateExit
+        /// of the StateMachineBehaviours added with AddStateBehaviour.</summary>
         public static void AnimatorStateEnter(Animator animator, string state, int layer = 0) => animator.StateEvent(state, layer, true);
         public static void AnimatorStateExit(Animator animator, string state, int layer = 0) => animator.StateEvent(state, layer, false);
 
-        /// <summary>Called after every Animator parameter the game sets (animator, parameter name): lets the host move states.</summary>
+        /// <summary>Called after every Animator parameter or trigger the game sets (animator, parameter name): lets the host
+        /// move states the way the controller's transitions would.</summary>
         public static Action<Animator, string> AnimatorParameterSet;
-
-        /// <summary>A parameter's value (bool, float or int; a set trigger reads true), or null.</summary>
-        public static object AnimatorParameter(Animator animator, string name) => animator.parameters.TryGetValue(name, out var v) ? v : null;
-
-        /// <summary>True if the trigger was set; it is then reset, as a transition consumes it.</summary>
-        public static bool ConsumeTrigger(Animator animator, string name) => animator.parameters.Remove(name, out var v) && v is bool b && b;
 
         /// <summary>Adds a StateMachineBehaviour to an Animator's controller (AnimatorStateEnter/Exit call it).</summary>
         public static void AddStateBehaviour(Animator animator, StateMachineBehaviour behaviour) => animator.stateBehaviours.Add(behaviour);
@@ -83,7 +81,8 @@ namespace UnityEngine
         public static void Seed(int seed) => Random.rng = new System.Random(seed);
 
         /// <summary>Destroys every object (DontDestroyOnLoad ones too) and clears the stand-in's static state: time, scenes,
-        /// physics contacts, PlayerPrefs cache, screen/cursor/render settings, host hooks are kept.</summary>
+        /// physics contacts, PlayerPrefs cache, screen/cursor/render settings, Random. The host's hooks and settings
+        /// (Log, SceneBuilder, BuildScenes, ResourceLoader, ResourcesRoot, GroundHeight, persistentDataPath) are kept.</summary>
         public static void Reset()
         {
             Engine.Reset();
