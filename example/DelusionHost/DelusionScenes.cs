@@ -15,6 +15,10 @@ public static class DelusionScenes
     /// <summary>Builds the world objects of the main and debug scenes after the player (later jobs add theirs).</summary>
     public static Action<GameObject> WorldBuilders;
 
+    static DelusionScenes()
+    {
+    }
+
     /// <summary>Starts the game as Unity does: registers the scenes and loads the boot scene.</summary>
     public static void Start()
     {
