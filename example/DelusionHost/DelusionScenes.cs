@@ -17,6 +17,14 @@ public static class DelusionScenes
 
     static DelusionScenes()
     {
+        WorldBuilders += WorldPlayer.Build;
+        WorldBuilders += WorldPickups.Build;
+        WorldBuilders += WorldCore.Build;
+        WorldBuilders += WorldCharacter.Build;
+        WorldBuilders += WorldTimeAndPlace.Build;
+        WorldBuilders += WorldDialogue.Build;
+        WorldBuilders += WorldInventory.Build;
+        WorldBuilders += WorldObjects.Build;
     }
 
     /// <summary>Starts the game as Unity does: registers the scenes and loads the boot scene.</summary>
@@ -26,6 +34,7 @@ public static class DelusionScenes
         StandInHost.BuildScenes.AddRange(new[] { Boot, Audio, Menu, Main, Debug, AdditiveDebug });
         StandInHost.SceneBuilder = Build;
         StandInHost.ResourceLoader = LoadResource;
+        StandInHost.AnimatorParameterSet = Host.Transition;
         SceneManager.LoadScene(Boot);
     }
 
@@ -41,7 +50,7 @@ public static class DelusionScenes
     /// <summary>The game's singletons, in the order their Init calls need one another.</summary>
     static readonly Type[] Singletons =
     {
-        typeof(DelusionTextFiles), typeof(DelusionItemDatabase), typeof(DelusionSettings), typeof(DelusionInput),
+        typeof(DelusionSettings), typeof(DelusionTextFiles), typeof(DelusionItemDatabase), typeof(DelusionInput),
         typeof(DelusionSave), typeof(DelusionQuest), typeof(DelusionStats), typeof(DelusionBuffs), typeof(DelusionInventory),
         typeof(DelusionEquipment), typeof(DelusionTasks), typeof(DelusionRegions), typeof(DelusionDayNight),
         typeof(DelusionAudio), typeof(DelusionMusic), typeof(DelusionNote), typeof(DelusionMenu), typeof(DelusionCharPanels),
@@ -72,25 +81,19 @@ public static class DelusionScenes
         items.textItemDescriptions_English = Text("Items/ItemDescriptions_English");
         items.alchemyComboData = Text("Items/AlchemyCombos");
 
+        WorldCharacter.BuildJournal(root);
+        WorldInventory.BuildJournal(root);
+        WorldCore.BuildMenu(root);
+        WorldDialogue.BuildBoot(root);
+        var panels = root.GetComponentInChildren<DelusionCharPanels>();
+        (panels.restPanel = new GameObject("restPanel")).AddComponent<RestPanel>().transform.SetParent(panels.transform, false);
         Placeholders.Fill(root);
         StandInHost.AddStateBehaviour(root.GetComponentInChildren<DelusionCinematics>().startupLogosAnim, ScriptableObject.CreateInstance<CinematicComplete>());
     }
 
     static void BuildPlayScene()
     {
-        var player = new GameObject("DreadPlayer") { tag = "Player" };
-        player.AddComponent<CharacterController>();
-        player.AddComponent<PlayerMove>();
-        player.AddComponent<PlayerAnimations>();
-        var camera = new GameObject("PlayerCamera");
-        camera.transform.SetParent(player.transform, false);
-        camera.transform.localPosition = new Vector3(0, 1.6f, 0);
-        camera.AddComponent<Camera>();
-        camera.AddComponent<PlayerLook>();
-        camera.AddComponent<PlayerRaycast>();
-        var probe = new GameObject("RegionProbe") { tag = "RegionTrigger" };
-        probe.transform.SetParent(player.transform, false);
-        probe.AddComponent<SphereCollider>().isTrigger = true;
+        var player = ScenePlayer.Build();
 
         var hud = new GameObject("HUDCanvas");
         var toggle = new GameObject("HUD_Toggle");

@@ -1,7 +1,7 @@
 // The host's one generic helper for inspector references: Unity's scenes set them; here a null field of a
 // UnityEngine.Object type gets the owner's own engine component of that type, else a blank object of that type
-// (art, UI parts, clips), a game component that the
-// scene already holds, or a new one on a blank child. The values a scene or asset sets on a game object come from
+// (art, UI parts, clips), a game component on the owner's object, under it or on its parents (as within one prefab),
+// else one the scene already holds, or a new one on a blank child. The values a scene or asset sets on a game object come from
 // Resources/Data/<Type>.json where one exists. A blank GameObject is a UI element with the parts the game
 // looks up on such references, and a label child; an empty array of blank parts gets ArtCount of them. ScriptableObjects are created and, where
 // Resources/Data/<Type>.json exists, filled from it.
@@ -90,7 +90,7 @@ public static class Placeholders
         if (typeof(ScriptableObject).IsAssignableFrom(type)) return Asset(Concrete(type));
         if (typeof(Component).IsAssignableFrom(type))
         {
-            if (type.Assembly != Engine && Object.FindObjectOfType(type) is Object existing) return existing;
+            if (type.Assembly != Engine && (Near(parent, type) ?? Object.FindObjectOfType(type)) is Object existing) return existing;
             if (type.Assembly == Engine && parent.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) is Component own) return own;
             var go = Child(name, parent);
             return go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) ?? go.AddComponent(Concrete(type));
@@ -98,6 +98,14 @@ public static class Placeholders
         var blank = (Object)Activator.CreateInstance(Concrete(type), true);
         blank.name = name;
         return blank;
+    }
+
+    /// <summary>A game component of that type on the owner's object or under it, else on its parents (as one prefab holds them).</summary>
+    static Component Near(Transform owner, Type type)
+    {
+        var found = owner.GetComponentsInChildren<Component>().FirstOrDefault(type.IsInstanceOfType);
+        for (var t = owner.parent; found == null && t != null; t = t.parent) found = t.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
+        return found;
     }
 
     static GameObject Child(string name, Transform parent)

@@ -246,6 +246,10 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
                 MonoSingleton<DelusionStats>.Instance.characterStats.lore.AddBuff(buffToAdd);
                 addedSuccessfully = true;
                 break;
+            case SkillType.Defence:
+                MonoSingleton<DelusionStats>.Instance.characterStats.defence.AddBuff(buffToAdd);
+                addedSuccessfully = true;
+                break;
         }
 
         if (addedSuccessfully == true)
@@ -356,6 +360,10 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
                 break;
             case SkillType.Lore:
                 MonoSingleton<DelusionStats>.Instance.characterStats.lore.RemoveBuff(singleBuff);
+                removedSuccessfully = true;
+                break;
+            case SkillType.Defence:
+                MonoSingleton<DelusionStats>.Instance.characterStats.defence.RemoveBuff(singleBuff);
                 removedSuccessfully = true;
                 break;
         }

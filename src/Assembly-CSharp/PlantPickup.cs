@@ -137,7 +137,7 @@ public class PlantPickup : UsableBase, ISaveable
         {
             isAdding = true;
 
-            bool result = MonoSingleton<DelusionInventory>.Instance.StoreItem(itemInstance, ItemPopupMode.PopupIfNew, 0);
+            bool result = MonoSingleton<DelusionInventory>.Instance.StoreItem(itemInstance.CloneItem(), ItemPopupMode.PopupIfNew, 0);
             if (result)
             {
                 NullifyItem();

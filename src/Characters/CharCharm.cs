@@ -29,7 +29,7 @@ public class CharCharm : MonoBehaviour
         {
             bool factFound = false;
             MonoSingleton<DelusionSave>.Instance.Facts.GetFact(charmFactID, out factFound);
-            return factFound;
+            return !factFound;
         }
     }
 

@@ -137,7 +137,7 @@ public class TriggerByFactOrTask : MonoBehaviour
             case TypeOfFact.Int:
             int thisInt;
             if (MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factCnd.factToCheck, out thisInt))
-            { if (thisInt == factCnd.activeIfGreaterInt) Activate(); else Deactivate(); }
+            { if (thisInt >= factCnd.activeIfGreaterInt) Activate(); else Deactivate(); }
             else Deactivate();
             break;
         }

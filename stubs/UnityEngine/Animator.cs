@@ -30,12 +30,14 @@ namespace UnityEngine
         internal readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         internal readonly Dictionary<int, string> states = new Dictionary<int, string>();
         internal readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
-        /// <summary>StateMachineBehaviours of this animator's controller (the host adds them).</summary>
-        internal readonly List<StateMachineBehaviour> stateBehaviours = new List<StateMachineBehaviour>();
+        /// <summary>StateMachineBehaviours of this animator's controller (the host adds them), with the state each sits on
+        /// (null: the state machine, so every state).</summary>
+        internal readonly List<(string state, StateMachineBehaviour behaviour)> stateBehaviours = new List<(string, StateMachineBehaviour)>();
 
         void Set(string name, object value) { parameters[name] = value; StandInHost.AnimatorParameterSet?.Invoke(this, name); }
         public void SetBool(string name, bool value) => Set(name, value);
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
         public void SetFloat(string name, float value, float dampTime, float deltaTime) => Set(name, value);
         public void SetInteger(string name, int value) => Set(name, value);
         /// <summary>Kept as a set flag; the host sees it through StandInHost.AnimatorParameterSet.</summary>
@@ -56,8 +58,9 @@ namespace UnityEngine
         {
             if (enter) states[layer] = state;
             var info = new AnimatorStateInfo { stateName = state };
-            foreach (var b in stateBehaviours.ToArray())
+            foreach (var (on, b) in stateBehaviours.ToArray())
             {
+                if (on != null && on != state) continue;
                 try { if (enter) b.OnStateEnter(this, info, layer); else b.OnStateExit(this, info, layer); }
                 catch (System.Exception e) { Engine.LogException(e); }
             }

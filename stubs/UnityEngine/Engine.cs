@@ -14,6 +14,10 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        // the behaviours not started yet, and those with each frame message, so a frame visits only them
+        static readonly List<MonoBehaviour> unstarted = new List<MonoBehaviour>();
+        static readonly Dictionary<string, List<MonoBehaviour>> receivers = new[] { "FixedUpdate", "Update", "LateUpdate" }
+            .ToDictionary(m => m, m => new List<MonoBehaviour>());
         internal static readonly List<Collider> colliders = new List<Collider>();
         internal static readonly List<Rigidbody> rigidbodies = new List<Rigidbody>();
         internal static readonly List<AI.NavMeshAgent> agents = new List<AI.NavMeshAgent>();
@@ -51,10 +55,23 @@ namespace UnityEngine
             }
         }
 
+        static readonly Dictionary<(Type, string), MethodInfo> noArgCache = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>The message method of that name with no parameters, or null.</summary>
+        static MethodInfo NoArg(Type type, string name)
+        {
+            lock (noArgCache)
+            {
+                if (!noArgCache.TryGetValue((type, name), out var m))
+                    noArgCache[(type, name)] = m = Methods(type, name).FirstOrDefault(x => x.GetParameters().Length == 0);
+                return m;
+            }
+        }
+
         /// <summary>Calls a message method with no parameters; exceptions are logged, as Unity does.</summary>
         internal static object Send(object target, string method)
         {
-            var m = Methods(target.GetType(), method).FirstOrDefault(x => x.GetParameters().Length == 0);
+            var m = NoArg(target.GetType(), method);
             return m == null ? null : Call(m, target, null);
         }
 
@@ -84,6 +101,8 @@ namespace UnityEngine
                 case AI.NavMeshAgent ag: agents.Add(ag); break;
                 case MonoBehaviour mb:
                     behaviours.Add(mb);
+                    unstarted.Add(mb);
+                    foreach (var r in receivers) if (NoArg(mb.GetType(), r.Key) != null) r.Value.Add(mb);
                     if (suspended == 0 && mb.gameObject.activeInHierarchy) { Awaken(mb); if (mb.enabledField) Enable(mb); }
                     break;
             }
@@ -160,17 +179,18 @@ namespace UnityEngine
 
         static void RunStarts()
         {
-            foreach (var mb in behaviours.ToArray())
+            foreach (var mb in unstarted.ToArray())
             {
-                if (mb.started || !Live(mb)) continue;
+                if (!Live(mb)) continue;
                 mb.started = true;
+                unstarted.Remove(mb);
                 if (Send(mb, "Start") is IEnumerator routine) mb.StartCoroutine(routine);
             }
         }
 
         static void Broadcast(string message)
         {
-            foreach (var mb in behaviours.ToArray()) if (mb.started && Live(mb)) Send(mb, message);
+            foreach (var mb in receivers[message].ToArray()) if (mb.started && Live(mb)) Send(mb, message);
         }
 
         // ---------- the frame ----------
@@ -278,6 +298,8 @@ namespace UnityEngine
             {
                 case MonoBehaviour mb:
                     behaviours.RemoveAll(x => ReferenceEquals(x, mb));
+                    unstarted.Remove(mb);
+                    foreach (var r in receivers.Values) r.Remove(mb);
                     invokes.RemoveAll(i => i.owner == mb);
                     foreach (var co in coroutines) if (co.owner == mb) co.Stop();
                     break;
@@ -323,7 +345,7 @@ namespace UnityEngine
                 DestroyScene(_ => true);
                 foreach (var go in objects.ToArray()) MarkDestroyed(go);
             }
-            objects.Clear(); behaviours.Clear(); colliders.Clear(); rigidbodies.Clear(); agents.Clear();
+            objects.Clear(); behaviours.Clear(); unstarted.Clear(); foreach (var r in receivers.Values) r.Clear(); colliders.Clear(); rigidbodies.Clear(); agents.Clear();
             coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear();
             suspended = 0; inFrame = false;
         }

@@ -76,17 +76,23 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            var result = new List<T>();
+            Collect(transform, result, includeInactive);
+            return result.FirstOrDefault();
+        }
         public T[] GetComponentsInChildren<T>()
         {
             var result = new List<T>();
             Collect(transform, result);
             return result.ToArray();
         }
-        static void Collect<T>(Transform t, List<T> result)
+        static void Collect<T>(Transform t, List<T> result, bool includeInactive = false)
         {
-            if (!t.gameObject.activeInHierarchy) return;
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
             result.AddRange(t.gameObject.GetComponents<T>());
-            foreach (var child in t.children) Collect(child, result);
+            foreach (var child in t.children) Collect(child, result, includeInactive);
         }
         internal T GetComponentInParent<T>()
         {

@@ -119,7 +119,7 @@ namespace UnityEngine
         internal override void Capsule(out Vector3 p0, out Vector3 p1, out float r) => CapsuleShape(center, height, radius, out p0, out p1, out r);
     }
 
-    /// <summary>A capsule that Move() carries; grounded at or below StandInHost.GroundHeight.</summary>
+    /// <summary>A capsule that Move() carries; grounded at or below StandInHost.GroundHeight or on a solid box below it.</summary>
     public class CharacterController : Collider
     {
         public Vector3 center { get; set; }
@@ -133,11 +133,26 @@ namespace UnityEngine
         {
             if (!Active) { Debug.LogError("CharacterController.Move called on inactive controller"); return CollisionFlags.None; }
             var pos = transform.position + motion;
-            float bottom = pos.y + center.y * transform.lossyScale.y - height * Math.Abs(transform.lossyScale.y) * 0.5f;
-            isGrounded = bottom <= StandInHost.GroundHeight + 1e-4f;
-            if (bottom < StandInHost.GroundHeight) pos.y += StandInHost.GroundHeight - bottom;
+            float foot = center.y * transform.lossyScale.y - height * Math.Abs(transform.lossyScale.y) * 0.5f, bottom = pos.y + foot;
+            float ground = Floor(transform.position.y + foot, pos);
+            isGrounded = bottom <= ground + 1e-4f;
+            if (bottom < ground) pos.y += ground - bottom;
             transform.position = pos;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+        }
+
+        /// <summary>What it stands on: the ground, or the top of a solid box under its centre that its bottom was on or
+        /// above (within a step, as when that box rose under it).</summary>
+        float Floor(float bottom, Vector3 pos)
+        {
+            float ground = StandInHost.GroundHeight;
+            foreach (var c in Engine.colliders)
+            {
+                if (c == this || !c.Active || c.isTrigger || !c.IsBox) continue;
+                c.Box(out var min, out var max);
+                if (pos.x >= min.x && pos.x <= max.x && pos.z >= min.z && pos.z <= max.z && max.y <= bottom + 0.1f && max.y > ground) ground = max.y;
+            }
+            return ground;
         }
     }
 
@@ -240,12 +255,17 @@ namespace UnityEngine
             foreach (var c in Engine.colliders.ToArray())
             {
                 if (!Passes(c, mask, q)) continue;
-                float F(float t) => c.Distance(origin + dir * t) - radius;
+                Vector3 bmin = default, bmax = default;
+                float t0 = 0, t1 = max;   // a box: once, and passed by when the ray misses it (the slab test)
+                if (c.IsBox) c.Box(out bmin, out bmax);
+                if (c.IsBox && !(Slab(origin.x, dir.x, bmin.x - radius, bmax.x + radius, ref t0, ref t1)
+                    && Slab(origin.y, dir.y, bmin.y - radius, bmax.y + radius, ref t0, ref t1) && Slab(origin.z, dir.z, bmin.z - radius, bmax.z + radius, ref t0, ref t1))) continue;
+                float F(float t) => (c.IsBox ? Geometry.PointBox(origin + dir * t, bmin, bmax) : c.Distance(origin + dir * t)) - radius;
                 if (F(0) <= 0) continue;
                 float lo = 0, hi = max;
                 for (int i = 0; i < 100; i++) { float m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3; if (F(m1) <= F(m2)) hi = m2; else lo = m1; }
                 float tMin = (lo + hi) / 2;
-                if (F(tMin) > 0) continue;
+                if (F(tMin) > 1e-4f) continue;   // the search ends on the edge of a flat minimum (touching)
                 lo = 0; hi = tMin;
                 for (int i = 0; i < 60; i++) { float m = (lo + hi) / 2; if (F(m) <= 0) hi = m; else lo = m; }
                 var centre = origin + dir * hi;
@@ -254,6 +274,14 @@ namespace UnityEngine
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits;
+        }
+
+        static bool Slab(float o, float d, float lo, float hi, ref float t0, ref float t1)
+        {
+            if (Math.Abs(d) < 1e-9f) return o >= lo && o <= hi;
+            float a = (lo - o) / d, b = (hi - o) / d;
+            t0 = Math.Max(t0, Math.Min(a, b)); t1 = Math.Min(t1, Math.Max(a, b));
+            return t0 <= t1;
         }
 
         static bool Overlap(Collider a, Collider b)

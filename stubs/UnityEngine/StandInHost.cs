@@ -68,8 +68,9 @@ namespace UnityEngine
         /// move states the way the controller's transitions would.</summary>
         public static Action<Animator, string> AnimatorParameterSet;
 
-        /// <summary>Adds a StateMachineBehaviour to an Animator's controller (AnimatorStateEnter/Exit call it).</summary>
-        public static void AddStateBehaviour(Animator animator, StateMachineBehaviour behaviour) => animator.stateBehaviours.Add(behaviour);
+        /// <summary>Adds a StateMachineBehaviour to an Animator's controller, on one state or (null) on all of them
+        /// (AnimatorStateEnter/Exit call it).</summary>
+        public static void AddStateBehaviour(Animator animator, StateMachineBehaviour behaviour, string state = null) => animator.stateBehaviours.Add((state, behaviour));
 
         /// <summary>Every AudioSource.Play/PlayDelayed/PlayOneShot (source, clip).</summary>
         public static Action<AudioSource, AudioClip> AudioPlayed;

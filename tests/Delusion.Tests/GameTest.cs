@@ -8,10 +8,17 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "DelusionTests", Guid.NewGuid().ToString("N"));
 
-    protected GameTest()
+    protected GameTest() => Boot();
+
+    /// <summary>Starts the program; again for a restart (saves and PlayerPrefs stay in the data folder).</summary>
+    protected void Boot()
     {
         StandInHost.Reset();
         InputStandIn.Reset();
+        // as in a fresh program: no singleton left marked destroyed by the last test's objects
+        foreach (var type in typeof(DelusionStats).Assembly.GetTypes())
+            if (type.BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(MonoSingleton<>))
+                b.GetField("IsBeingDestroyed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, false);
         StandInHost.Log = _ => { };
         StandInHost.PersistentDataPath = dataPath;
         DelusionScenes.Start();

@@ -415,6 +415,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     public void OnPointerEnter(PointerEventData eventData)
     {
+        ShowTooltip();
     }
 
     public void OnPointerExit(PointerEventData eventData)

@@ -114,6 +114,7 @@ public class InfoContextual : MonoBehaviour
         {
             if (itemInstance.item.usableEquip)
             {
+                MonoSingleton<DelusionGUI>.Instance.DeactivateGUI();
                 used = MonoSingleton<DelusionPlayerActions>.Instance.UseItemFromInv(itemInstance);
             }
         }

@@ -51,7 +51,7 @@ public class ItemPickup : MonoBehaviour, ISaveable {
 
         isAdding = true;
 
-        if (MonoSingleton<DelusionInventory>.Instance.StoreItem(itemInstance)) {
+        if (MonoSingleton<DelusionInventory>.Instance.StoreItem(itemInstance.CloneItem())) {
 
             NullifyItem();
         }
@@ -70,7 +70,7 @@ public class ItemPickup : MonoBehaviour, ISaveable {
     }
 
     public void CheckRespawn() {
-        if (!respawn.IsActive() && canRespawn && respawn.respawnTimer <= 0) {
+        if (!respawn.IsActive() && canRespawn && respawn.daysUntilRespawn <= 0) {
             RespawnItem();
         }
     }

@@ -25,7 +25,7 @@ public class BuffsDatabase
 
     public void ApplyPoison(int damage, float timer, bool isInfinite)
     {
-        new Buff("Poison", "debuffPoison", damage, timer, isInfinite, Buff.AbilityBuff.None, Buff.BuffQuality.Standard, SkillType.None, !isInfinite, false);
+        new Buff("Poison", "debuffPoison", damage, timer, isInfinite, Buff.AbilityBuff.Poison, Buff.BuffQuality.Standard, SkillType.None, !isInfinite, false);
     }
 
     public void RemovePoison()

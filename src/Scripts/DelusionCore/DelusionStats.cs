@@ -359,6 +359,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
             {
                 OnCharWorldStateChanged();
             }
+            MonoSingleton<DelusionManager>.Instance.OnWorldStateChange?.Invoke();
             Debug.Log("CharWorldState - switch successful.");
         }
     }
@@ -371,7 +372,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
 
     public int CalculateFullWeaponDamage(int weaponDamage)
     {
-        float damageModifier = characterStats.damage.GetValue() / 100;
+        float damageModifier = characterStats.damage.GetValue() / 100f;
         damageModifier += 1;
 
         return Mathf.CeilToInt((weaponDamage * damageModifier)) + 5;
@@ -414,7 +415,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     {
         Debug.Log("Reducing damage amt: " + damage);
 
-        float totalDefencePlusArmour = CalculateDefencePlusArmour() / 100; //max of 100% (0.1)
+        float totalDefencePlusArmour = CalculateDefencePlusArmour() / 100f; //max of 100% (0.1)
 
         float amtToReduce = damage / 2; //max of 100% reduction
         amtToReduce = amtToReduce * totalDefencePlusArmour;

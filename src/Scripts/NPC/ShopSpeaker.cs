@@ -47,6 +47,7 @@ public class ShopSpeaker : MonoBehaviour, ISaveable
     void RestockShop()
     {
         // go thru list of items and compare to itemdata.. add and or subtrack amount if neccesary 
+        foreach (ItemInstance item in shopInventory) { item.CalculateItemInstance(); }
         for (int i = 0; i < shopRestock.Count; i++)
         {
             shopRestock[i].CalculateItemInstance();

@@ -155,7 +155,7 @@ public class DelusionSceneControl : MonoSingleton<DelusionSceneControl>
                 SceneManager.GetSceneAt(
                     SceneManager.sceneCount - 1));
 
-            if (currentSceneName == bootScene)
+            if (currentSceneName == menuScene)
             {
                 DelusionManager.Instance.UpdateState(DelusionManager.GameState.PREGAME);
                 SetDummyCameraActive(true);

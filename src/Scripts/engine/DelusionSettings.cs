@@ -115,7 +115,6 @@ public class DelusionSettings : MonoSingleton<DelusionSettings>
 
     public void RefreshSettings()
     {
-        settings.currentLanguage = DelusionLanguage.English;
         Application.targetFrameRate = settings.targetFrameRate;
 
         ApplyFullscreen();

@@ -379,7 +379,7 @@ public class ItemInstance : IComparable<ItemInstance> {
                 break;
         }
 
-        modifierAmt = Mathf.FloorToInt(modifierAmt * i);
+        modifierAmt += Mathf.FloorToInt(modifierAmt * i);
 
         return modifierAmt;
     }

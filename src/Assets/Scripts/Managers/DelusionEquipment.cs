@@ -91,7 +91,7 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment> {
         if (equippedSlot == EquippedSlot.Weapon1 ||
             equippedSlot == EquippedSlot.Weapon2) {
             // Player is Holstering while attacking
-            if (DelusionPlayerWeapons.Instance.currentWeapon.equippedSlot ==
+            if (DelusionPlayerWeapons.Instance.currentWeapon != null && DelusionPlayerWeapons.Instance.currentWeapon.equippedSlot ==
                 equippedSlot) {
                 DelusionPlayerWeapons.Instance.InstantHolster();
             }

@@ -127,11 +127,11 @@ public class MovingFactory : MonoBehaviour
 
         if (nextMoveState == MoveState.RotatingAtA)
         {
-            StartCoroutine(RotateToPosition(moveObjectTransform, pointA.eulerAngles, moveTime));
+            StartCoroutine(RotateToPosition(moveObjectTransform, pointA.eulerAngles, rotateTime));
         }
         else
         {
-            StartCoroutine(RotateToPosition(moveObjectTransform, pointB.eulerAngles, moveTime));
+            StartCoroutine(RotateToPosition(moveObjectTransform, pointB.eulerAngles, rotateTime));
         }
     }
 

@@ -279,6 +279,8 @@ public class DelusionDialogueController : MonoBehaviour
             return;
         }
         DoNodeAction(m_curData.OnChoice[actualChoiceId]);
+        if (m_curData == null)
+            return;
 
         if (actualChoiceId >= m_curData.NextNodes.Count || actualChoiceId < 0)
         {

@@ -91,7 +91,7 @@ public class DelusionAlchemy : MonoSingleton<DelusionAlchemy>
             {
                 SetAlchemySlot(null, AlchemySlot.ItemB);
             }
-            if (itemA != null)
+            if (itemA != null && itemB != null)
             {
                 if (itemB.item.itemID == itemA.item.itemID && itemB.rarity == itemA.rarity && itemB.amount == 1)
                 {

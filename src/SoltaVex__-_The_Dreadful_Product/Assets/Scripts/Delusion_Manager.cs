@@ -223,13 +223,13 @@ public class DelusionManager : MonoSingleton<DelusionManager>
         {
             MonoSingleton<DelusionNote>.Instance.consoleCanvasGroup.alpha = 0;
             consoleMode = false;
-            MonoSingleton<DelusionNote>.Instance.ConsoleLine("Console mode enabled.");
+            MonoSingleton<DelusionNote>.Instance.ConsoleLine("Console mode disabled.");
         }
         else
         {
             MonoSingleton<DelusionNote>.Instance.consoleCanvasGroup.alpha = 1;
             consoleMode = true;
-            MonoSingleton<DelusionNote>.Instance.ConsoleLine("Console mode disabled.");
+            MonoSingleton<DelusionNote>.Instance.ConsoleLine("Console mode enabled.");
 
         }
         DebugTestKeysSFX();
@@ -376,7 +376,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     {
         Debug.Log("CHANGING WORLD STATE FROM: " + MonoSingleton<DelusionStats>.Instance.characterStats.charWorldState);
 
-        MonoSingleton<DelusionStats>.Instance.characterStats.charWorldState = newState;
+        MonoSingleton<DelusionStats>.Instance.ChangeCharWorldState(newState);
         Debug.Log("Char World State is now: " + MonoSingleton<DelusionStats>.Instance.characterStats.charWorldState);
 
         MonoSingleton<DelusionNote>.Instance.ConsoleLine("Char World State: " + MonoSingleton<DelusionStats>.Instance.characterStats.charWorldState);
@@ -681,6 +681,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     IEnumerator DemoCompleteTimer()
     {
         yield return new WaitForSecondsRealtime(8);
+        MonoSingleton<DelusionGUI>.Instance.ToggleCinematics(false, DelusionGUI.MenuState.title);
         ReturnToTitle();
     }
 

@@ -10,5 +10,5 @@ public class ItemUpgradeData
     public ItemUpgradeMats armourCommon = new ItemUpgradeMats("ore", ItemRarity.Common, 1);
     public ItemUpgradeMats armourFine = new ItemUpgradeMats("ore", ItemRarity.Fine, 1);
     public ItemUpgradeMats clothingCommon = new ItemUpgradeMats("thread", ItemRarity.Common, 1);
-    public ItemUpgradeMats hatsCommon = new ItemUpgradeMats("thread", ItemRarity.Poor, 1);
+    public ItemUpgradeMats hatsCommon = new ItemUpgradeMats("thread", ItemRarity.Common, 1);
 }

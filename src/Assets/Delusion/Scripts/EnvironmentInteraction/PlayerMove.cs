@@ -262,6 +262,7 @@ public class PlayerMove : MonoBehaviour
             MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.sprint);
             Debug.Log("dodgeVector = DirectionCalculation(dodgeForce) = " + dodgeVector);
         }  
+        else { dodgeVector = Vector3.zero; }
     }
     
     public float SpeedCalculation()

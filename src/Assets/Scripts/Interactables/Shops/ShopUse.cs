@@ -35,6 +35,7 @@ public class ShopUse : UsableBase, ISaveable
 
     private void RestockShop()
     {
+        foreach (ItemInstance item in shopInventory) { item.CalculateItemInstance(); }
         for (int i = 0; i < shopRestock.Count; i++)
         {
             shopRestock[i].CalculateItemInstance();

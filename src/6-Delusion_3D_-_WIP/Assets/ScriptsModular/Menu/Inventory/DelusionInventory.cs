@@ -317,7 +317,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         }
 
         AddItem(itemInstance, itemPopupMode);
-        ChangeItemFact(itemInstance, true, false);
+        ChangeItemFact(itemInstance, true, itemInstance.item.isStackable);
         MonoSingleton<DelusionEquipment>.Instance.RefreshEquipment();
         if (!MonoSingleton<DelusionManager>.Instance.debugMode)
         {
@@ -490,6 +490,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
                 }
                 else
                 {
+                    if (itemInstance.isEquipped) { itemInstance.OnUnequip(); }
                     inventoryData.inventoryDataList.Remove(inventoryData.inventoryDataList[i]);
                     ChangeItemFact(itemInstance, false, false);
                 }
@@ -1262,7 +1263,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             {
                 itemSlot = slotGrid[j];
                 itemSlot.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = blankSprite;
-                itemSlot.GetComponentInChildren<Text>().text = null;
+                itemSlot.GetComponentInChildren<Text>(true).text = null;
                 itemSlot.GetComponent<Button>().interactable = false;
                 itemSlot.SetActive(false);
             }
@@ -1559,7 +1560,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             {
                 itemSlot = slotGrid[j];
                 itemSlot.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = blankSprite;
-                itemSlot.GetComponentInChildren<Text>().text = null;
+                itemSlot.GetComponentInChildren<Text>(true).text = null;
                 itemSlot.GetComponent<Button>().interactable = false;
                 itemSlot.SetActive(false);
             }
