@@ -25,6 +25,7 @@ public static class DelusionScenes
         WorldBuilders += WorldDialogue.Build;
         WorldBuilders += WorldInventory.Build;
         WorldBuilders += WorldObjects.Build;
+        WorldBuilders += WorldEnemies.Build;
     }
 
     /// <summary>Starts the game as Unity does: registers the scenes and loads the boot scene.</summary>
@@ -113,6 +114,7 @@ public static class DelusionScenes
         WorldBuilders?.Invoke(world);
 
         foreach (var root in new[] { player, hud, landscape, world }) Placeholders.Fill(root);
+        WorldEnemies.ClearTargets();
     }
 
     static TextAsset Text(string path) => Resources.Load<TextAsset>(path);

@@ -50,8 +50,8 @@ public static class WorldInventory
     }
 
     /// <summary>The journal's slots and tooltip box (the prefabs' parts the code reaches by reference or child index).
-    /// The equipment screen's and the HUD's slots have no name, price or upgrade parts: their panels are built hidden (as
-    /// the game keeps them until it shows them), so the placeholders leave those parts out.</summary>
+    /// The slots have no name, price or upgrade-material parts (the tooltip and the confirm panel show those): the panels
+    /// are built hidden, as the game keeps them until it shows them, so the placeholders leave those parts out.</summary>
     public static void BuildJournal(GameObject root)
     {
         var inv = root.GetComponentInChildren<DelusionInventory>();
@@ -62,14 +62,13 @@ public static class WorldInventory
         var info = Place("ItemInfo", inv.gameObject).AddComponent<InfoContextual>();
         info.isAlwaysActive = true;
         Set(inv, "infoContextual", info);
-        var parts = Place("SlotParts", inv.gameObject);
-        foreach (var part in new[] { typeof(Image), typeof(Text), typeof(CanvasGroup) }) parts.AddComponent(part);
 
         panels.inventoryPanel = Place("inventoryPanel", panels.gameObject);
+        panels.inventoryPanel.SetActive(false);
         inv.inventoryGridOfTwelve = Place("InventoryGrid", panels.inventoryPanel);
         inv.inventoryGridOfThree = Place("InventoryGridSmall", panels.inventoryPanel);
-        for (int i = 0; i < 12; i++) inv.inventoryDisplaySlots[i] = Slot<SlotInventory>("InvSlot" + i, inv.inventoryGridOfTwelve, info, parts).gameObject;
-        for (int i = 0; i < 3; i++) inv.smallGridDisplaySlots[i] = Slot<SlotInventory>("SmallSlot" + i, inv.inventoryGridOfThree, info, null).gameObject;
+        for (int i = 0; i < 12; i++) inv.inventoryDisplaySlots[i] = Slot<SlotInventory>("InvSlot" + i, inv.inventoryGridOfTwelve, info).gameObject;
+        for (int i = 0; i < 3; i++) inv.smallGridDisplaySlots[i] = Slot<SlotInventory>("SmallSlot" + i, inv.inventoryGridOfThree, info).gameObject;
         inv.firstSelected = inv.inventoryDisplaySlots[0];
         inv.firstSelectedSmallGrid = inv.smallGridDisplaySlots[0];
 
@@ -79,7 +78,7 @@ public static class WorldInventory
         panels.equipmentTabs[1] = Place("UseablesTab", panels.equipmentPanel);
         GameObject Equip(EquippedSlot slot, GameObject tab)
         {
-            var s = Slot<SlotEquipment>("Equip" + slot, tab, info, null);
+            var s = Slot<SlotEquipment>("Equip" + slot, tab, info);
             s.equipSlot = slot;
             return s.gameObject;
         }
@@ -93,9 +92,9 @@ public static class WorldInventory
         {
             equipment.accessoriesBtns[i] = Equip(EquippedSlot.Accessory1 + i, panels.equipmentTabs[0]);
             equipment.ringsBtns[i] = Equip(EquippedSlot.Ring1 + i, panels.equipmentTabs[0]);
-            equipment.quickWeapons[i] = Slot<SlotEquipment>("QuickWeapon" + i, gui.hudToggle, info, null).gameObject;
-            equipment.quickItems[i] = Slot<SlotEquipment>("QuickItem" + i, gui.hudToggle, info, null).gameObject;
-            equipment.quickSpells[i] = Slot<SlotEquipment>("QuickSpell" + i, gui.hudToggle, info, null).gameObject;
+            equipment.quickWeapons[i] = Slot<SlotEquipment>("QuickWeapon" + i, gui.hudToggle, info).gameObject;
+            equipment.quickItems[i] = Slot<SlotEquipment>("QuickItem" + i, gui.hudToggle, info).gameObject;
+            equipment.quickSpells[i] = Slot<SlotEquipment>("QuickSpell" + i, gui.hudToggle, info).gameObject;
         }
         for (int i = 0; i < 4; i++)
         {
@@ -104,16 +103,16 @@ public static class WorldInventory
         }
 
         panels.alchemyPanel = Place("alchemyPanel", panels.gameObject);
-        alchemy.slotItemA = Slot<SlotAlchemy>("AlchemySlotA", panels.alchemyPanel, info, parts);
-        alchemy.slotItemB = Slot<SlotAlchemy>("AlchemySlotB", panels.alchemyPanel, info, parts);
-        alchemy.slotItemEnd = Slot<SlotAlchemy>("AlchemySlotEnd", panels.alchemyPanel, info, parts);
+        panels.alchemyPanel.SetActive(false);
+        alchemy.slotItemA = Slot<SlotAlchemy>("AlchemySlotA", panels.alchemyPanel, info);
+        alchemy.slotItemB = Slot<SlotAlchemy>("AlchemySlotB", panels.alchemyPanel, info);
+        alchemy.slotItemEnd = Slot<SlotAlchemy>("AlchemySlotEnd", panels.alchemyPanel, info);
         alchemy.slotItemB.alchemySlot = AlchemySlot.ItemB;
         alchemy.slotItemEnd.alchemySlot = AlchemySlot.EndItem;
     }
 
-    /// <summary>A slot prefab: a Button with its icon Image (child 0) and amount Text, the slot script wired to them and,
-    /// if given, its name/price/upgrade parts on one set of parts (else left to the placeholders).</summary>
-    static T Slot<T>(string name, GameObject parent, InfoContextual info, GameObject parts) where T : SlotBase
+    /// <summary>A slot prefab: a Button with its icon Image (child 0) and amount Text, the slot script wired to them.</summary>
+    static T Slot<T>(string name, GameObject parent, InfoContextual info) where T : SlotBase
     {
         var go = Place(name, parent);
         var button = go.AddComponent<Button>();
@@ -124,12 +123,6 @@ public static class WorldInventory
         Set(slot, "amountText", amount);
         Set(slot, "button", button);
         Set(slot, "infoContextual", info);
-        if (parts != null)
-            foreach (var part in new[] { "coinAmtParent", "itemCost", "itemNameParent", "itemName", "upgradeMatParent", "upgradeMatImage", "upgradeMatAmt", "questNameParent", "questName", "canvasGroup" })
-            {
-                var field = typeof(SlotBase).GetField(part, BindingFlags.Instance | BindingFlags.NonPublic);
-                field.SetValue(slot, field.FieldType == typeof(GameObject) ? parts : (object)System.Array.Find(parts.GetComponents<Component>(), field.FieldType.IsInstanceOfType));
-            }
         return slot;
     }
 

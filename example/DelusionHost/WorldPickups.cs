@@ -57,6 +57,7 @@ public static class WorldPickups
         enemy.AddComponent<Animator>();
         enemy.AddComponent<UnityEngine.AI.NavMeshAgent>().speed = 0;
         var controller = enemy.AddComponent<EnemyController>();
+        enemy.GetComponent<EnemyAnimator>().modelOfAnimator = enemy;
         controller.hostileType = EnemyController.HostileType.Passive;
         controller.meleeAttacks = EnemyController.MeleeAttacks.Melee_None;
         enemy.GetComponent<EnemyStats>().maxHealth = 10;
