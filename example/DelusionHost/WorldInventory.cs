@@ -1,9 +1,11 @@
 // The main scene's objects for the journal, shop, crafting and alchemy jobs (x 40..49), usable at z 6 (from z 3
 // facing +z): a class kit table (40) and a journal on a desk (41.5), what the player starts out with; a shop counter
 // (43) with the cot beside it (44.5) where a day passes, a crafting bench (46), an alchemy table (47.5); and the stock
-// of the NPC shop (the dialogue area's steward). BuildJournal adds the journal's slot objects to the boot scene as its prefabs hold them: the item grids
-// (12 and 3 SlotInventory slots), the equipment screen's and the HUD's SlotEquipment slots, the alchemy slots, each
-// a Button with its icon Image as child 0 and an amount Text, and the item panel's tooltip (InfoContextual).
+// of the NPC shop (the dialogue area's steward). BuildJournal adds the journal's slot objects to the boot scene as
+// its prefabs hold them: the item grids (12 and 3 SlotInventory slots), the equipment screen's and the HUD's
+// SlotEquipment slots, the alchemy slots, each a Button with its icon Image as child 0 and an amount Text, and the
+// item panel's tooltip (InfoContextual).
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,18 +29,18 @@ public static class WorldInventory
         journal.itemInstance = Item("journal", 1);
 
         var shop = Usable(world, "ShopCounter", 43).AddComponent<ShopUse>();
-        shop.shopInventory = new System.Collections.Generic.List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine), Item("ore", 3, rarity: ItemRarity.Common) };
-        shop.shopRestock = new System.Collections.Generic.List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine) };
+        shop.shopInventory = new List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine), Item("ore", 3, rarity: ItemRarity.Common) };
+        shop.shopRestock = new List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine) };
         shop.sellCategories = new[] { SellCategory.Combat, SellCategory.Potions, SellCategory.Drink };
 
         var steward = GameObject.Find("StewardNPC")?.GetComponent<ShopSpeaker>();   // the dialogue area's NPC shop
         if (steward != null)
         {
-            steward.shopInventory = new System.Collections.Generic.List<ItemInstance> { Item("potionStamina", 2), Item("lockpick", 5) };
-            steward.shopRestock = new System.Collections.Generic.List<ItemInstance> { Item("potionStamina", 2), Item("lockpick", 5) };
+            steward.shopInventory = new List<ItemInstance> { Item("potionStamina", 2), Item("lockpick", 5) };
+            steward.shopRestock = new List<ItemInstance> { Item("potionStamina", 2), Item("lockpick", 5) };
             steward.sellCategories = new[] { SellCategory.Loot, SellCategory.Crafting };
-            steward.expensiveGoods = new System.Collections.Generic.List<ItemInstance> { Item("potionStamina", 1) };
-            steward.cheapGoods = new System.Collections.Generic.List<ItemInstance> { Item("lockpick", 1) };
+            steward.expensiveGoods = new List<ItemInstance> { Item("potionStamina", 1) };
+            steward.cheapGoods = new List<ItemInstance> { Item("lockpick", 1) };
         }
 
         var cot = Usable(world, "ShopCot", 44.5f);

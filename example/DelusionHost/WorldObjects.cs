@@ -54,7 +54,7 @@ public static class WorldObjects
         Usable("CarriageLever", 98, 10.8f, "RayTrig", 1, lift.liftCarriage.transform).AddComponent<DelusionLiftLever>().delusionLift = lift;
         lift.leverBot = RecallLever(lift, "LiftLeverBottom", 5, 0, DelusionLiftLever.LiftLeverType.leverBot);
         lift.leverTop = RecallLever(lift, "LiftLeverTop", 16, 5, DelusionLiftLever.LiftLeverType.leverTop);
-        Place("LiftLanding", 98, 13.5f, lift.transform, 5).AddComponent<BoxCollider>().size = new Vector3(3, 0.01f, 4);
+        Place("LiftLanding", 98, 13.25f, lift.transform, 5).AddComponent<BoxCollider>().size = new Vector3(3, 0.01f, 4.5f);
 
         // H4: the moving factory shuttles and turns between A and B carrying the player; gears turn and tracks scroll
         var factory = Platform("MovingFactory", 96, 65, 4, root).AddComponent<MovingFactory>();

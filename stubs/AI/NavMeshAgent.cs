@@ -12,7 +12,7 @@ namespace UnityEngine.AI
         public bool pathPending => false;
         public bool isOnNavMesh => gameObject.activeInHierarchy && enabled;
         public Vector3 velocity { get; set; }
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, target) : 0f;
+        public float remainingDistance { get { float d = hasPath ? Vector3.Distance(transform.position, target) : 0f; return d - stoppingDistance < 1e-3f ? System.Math.Min(d, stoppingDistance) : d; } }
 
         public Vector3 destination { get => hasPath ? target : transform.position; set => SetDestination(value); }
         public bool SetDestination(Vector3 target) { this.target = target; hasPath = true; return true; }
@@ -23,7 +23,7 @@ namespace UnityEngine.AI
             if (!hasPath || isStopped || dt <= 0) { velocity = Vector3.zero; return; }
             var to = target - transform.position;
             float dist = to.magnitude;
-            if (dist <= stoppingDistance || dist < 1e-4f) { velocity = Vector3.zero; return; }
+            if (dist <= stoppingDistance + 1e-3f || dist < 1e-4f) { velocity = Vector3.zero; return; }
             float step = System.Math.Min(speed * dt, dist - stoppingDistance);
             var dir = to / dist;
             transform.position += dir * step;

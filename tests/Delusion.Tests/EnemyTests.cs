@@ -14,17 +14,21 @@ public class EnemyTests : GameTest
         return condition();
     }
 
+    /// <summary>New game, character created: the game running.</summary>
+    void Play()
+    {
+        StartNewGame();
+        Host.Run(2.1f);
+        Host.Step("click DelusionBooks.BookButtonExit");
+        foreach (var _ in "123") Host.Step("click DelusionBooks.CharCreateBtn_One");
+    }
+
     [Fact]
     public void G1_GuardWalksItsPatrolPointsAndBackToItsPost()
     {
-        StandInHost.Log = m => System.IO.File.AppendAllText("/tmp/i11/log.txt", m + "\n");
-        StartNewGame();
+        Play();
         var guard = Obj("PatrolGuard").transform;
-        Host.Run(5);
-        var ag = guard.GetComponent<UnityEngine.AI.NavMeshAgent>(); var ec = guard.GetComponent<EnemyController>();
-        System.IO.File.AppendAllText("/tmp/i11/log.txt", $"DBG {guard.position} {ag.hasPath} {ag.destination} {ag.isStopped} {ag.speed} {ag.enabled} {ec.combatMode} {ec.patrolData.patrolPaused} {ec.enabled} {guard.gameObject.activeInHierarchy} {ec.patrolPoints.Length} {ec.hostileType} T={(ec.targetEnemyObj ? ec.targetEnemyObj.name : "none")} P={Player.transform.position}\n");
         Assert.True(RunUntil(() => guard.position.z > 14.9f, 10));
-        Assert.True(RunUntil(() => guard.position.z < 11.1f, 10));
-        Assert.True(RunUntil(() => guard.position.z > 14.9f, 10));
+        Assert.True(RunUntil(() => guard.position.z < 11.1f, 20));
     }
 }

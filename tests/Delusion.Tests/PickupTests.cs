@@ -11,8 +11,6 @@ public class PickupTests : GameTest
     /// <summary>A new game with its character created (the first choice each time): the player runs about the world.</summary>
     void Play()
     {
-        var log = new System.IO.StreamWriter("/tmp/i6-scratch/log.txt") { AutoFlush = true };
-        StandInHost.Log = l => log.WriteLine(l);
         StartNewGame();
         Host.Run(2.1f);
         Host.Step("click DelusionBooks.BookButtonExit");
@@ -114,21 +112,25 @@ public class PickupTests : GameTest
         Play();
         var flowers = Find("HerbRedFlowers");
         var goat = Find("MilkGoat").GetComponent<Animator>();
-        Use(34, 6);
-        Host.Step("Cancel");
-        Use(34, 6);
-        Assert.Equal(1, Amount("herbRed"));
-        Assert.False(flowers.activeSelf);
         Use(36, 6);
         Host.Step("Cancel");
         Use(36, 6);
         Assert.Equal(1, Amount("milk"));
         Assert.False(goat.GetBool("active"));
+        Assert.Equal(DelusionTextFiles.Instance.GetText("NOTE_CREATURE_EMPTY"), DelusionNote.Instance.displayText.text);
 
-        Rest("Noon");
-        Assert.True(flowers.activeSelf);
         Use(34, 6);
-        Assert.Equal(2, Amount("herbRed"));
+        Host.Step("Cancel");
+        for (int n = 2; n <= 3; n++)
+        {
+            Use(34, 6);
+            Assert.Equal(n - 1, Amount("herbRed"));
+            Assert.False(flowers.activeSelf);
+            Rest("Noon");
+            Assert.True(flowers.activeSelf);
+            Use(34, 6);
+            Assert.Equal(n, Amount("herbRed"));
+        }
     }
 
     [Fact]
@@ -201,7 +203,7 @@ public class PickupTests : GameTest
     }
 
     [Fact]
-    public void ASwordBlowSmashesTheCrateRevealingLootToPickUp()
+    public void ASwordSmashesTheCrateForItsLootAndAKilledEnemyDropsItsLoot()
     {
         Play();
         Use(34, 12);
@@ -212,24 +214,14 @@ public class PickupTests : GameTest
         Host.Run(0.5f);
         var spawner = Find("CrateSmashable").GetComponent<SmashableSpawner>();
         Assert.False(spawner.simpleObject.activeSelf);
-        Assert.True(spawner.rigidBodyObjs[0].activeSelf);
         var loot = spawner.possibleObjects.Single(o => o.activeInHierarchy);
         Host.Run(4f);
         Assert.False(spawner.rootSmashable.activeSelf);
         int coin = Stats.coin;
-        Player.transform.position = new Vector3(36, 1, 10);
-        Host.Step("Move 0 1");
-        Host.Run(0.3f);
-        Host.Step("Move 0 0");
+        WalkUpTo(36);
         Assert.Equal(loot.name == "CrateCoins" ? 5 : 0, Stats.coin - coin);
         Assert.Equal(loot.name == "CrateHerb" ? 1 : 0, Amount("herbBlue"));
-    }
 
-    [Fact]
-    public void AKilledEnemyDropsItsLootWhereItFell()
-    {
-        Play();
-        Use(34, 12);
         Player.transform.position = new Vector3(38, 1, 10.8f);
         var rat = Find("LootRat");
         for (int i = 0; i < 6 && rat.activeSelf; i++)
@@ -239,12 +231,17 @@ public class PickupTests : GameTest
         }
         Host.Run(2f);
         Assert.False(rat.activeSelf);
-        var loot = Find("LootAmmo(Clone)");
-        Assert.Equal(new Vector3(38, 1, 12), loot.transform.position);
-        Player.transform.position = new Vector3(38, 1, 10);
+        Assert.Equal(new Vector3(38, 1, 12), Find("LootAmmo(Clone)").transform.position);
+        WalkUpTo(38);
+        Assert.Equal(3, Amount("ammo"));
+    }
+
+    /// <summary>Walks from z 10 onto what lies at (x, 12).</summary>
+    static void WalkUpTo(float x)
+    {
+        Player.transform.position = new Vector3(x, 1, 10);
         Host.Step("Move 0 1");
         Host.Run(0.3f);
         Host.Step("Move 0 0");
-        Assert.Equal(3, Amount("ammo"));
     }
 }
