@@ -1,6 +1,6 @@
 // The main scene's item objects (x 30..39): walk-in pickups (an item, coins, glimmers, picks, the free lockpick) at
 // z -4; usable objects in rows at z 6 and z 12 (give/take triggers, a plant, a milkable creature, a replicator; two
-// chests, a class kit, a smashable crate and an enemy's loot drop), each set up as its scene object is.
+// chests, a class kit), a smashable crate and a weak enemy with its loot drop, each set up as its scene object is.
 using UnityEngine;
 
 public static class WorldPickups
@@ -41,9 +41,10 @@ public static class WorldPickups
         spawner.rigidBodyObjs = new[] { Place(smash, "CratePlank", crate.transform.position) };
         spawner.rootSpawn = Place(world, "CrateLoot", crate.transform.position);
         spawner.possibleObjects = new[] { Pickup(Place(spawner.rootSpawn, "CrateCoins", crate.transform.position), Instant(ItemInstance.InstantUse.Coin, 5), false),
-            Pickup(Place(spawner.rootSpawn, "CrateHerb", crate.transform.position), Item("herbBlue", 1), false) };
+            Pickup(Place(spawner.rootSpawn, "CratePicks", crate.transform.position), Instant(ItemInstance.InstantUse.Pick, 1), false) };
 
         var loot = LootRat(world, new Vector3(38, 1, 12)).AddComponent<EnemyLootDrop>();
+        loot.rareDropScalesWithLevel = false;
         loot.lootDropItems_Common = new[] { Pickup(StandInHost.NewPrefab("LootAmmo"), Item("ammo", 3), false) };
         loot.lootDropItems_Rare = new[] { Pickup(StandInHost.NewPrefab("LootPotion"), Item("potionHealth", 1), false) };
         loot.GetComponent<EnemySpawner>().enemyLoot = loot;
@@ -114,7 +115,7 @@ public static class WorldPickups
         lockStats.isLocked = locked;
         lockStats.skillDifficulty = SkillDifficulty.veryEasy;
         var chest = go.AddComponent<ItemChest>();
-        chest.randomItemInstances = new[] { Item("potionHealth", 1), Item("ring" + "Bargain", 1) };
+        chest.randomItemInstances = new[] { Item("potionHealth", 1), Item("ringBargain", 1) };
         chest.chestAnim = go.AddComponent<Animator>();
         chest.lookTarget = go.transform;
         chest.chestEffects = new[] { Place(go, name + "Glow", go.transform.position) };

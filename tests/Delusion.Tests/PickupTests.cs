@@ -217,10 +217,10 @@ public class PickupTests : GameTest
         var loot = spawner.possibleObjects.Single(o => o.activeInHierarchy);
         Host.Run(4f);
         Assert.False(spawner.rootSmashable.activeSelf);
-        int coin = Stats.coin;
+        int coin = Stats.coin, picks = Stats.picks;
         WalkUpTo(36);
         Assert.Equal(loot.name == "CrateCoins" ? 5 : 0, Stats.coin - coin);
-        Assert.Equal(loot.name == "CrateHerb" ? 1 : 0, Amount("herbBlue"));
+        Assert.Equal(loot.name == "CratePicks" ? 1 : 0, Stats.picks - picks);
 
         Player.transform.position = new Vector3(38, 1, 10.8f);
         var rat = Find("LootRat");
