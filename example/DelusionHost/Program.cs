@@ -5,10 +5,12 @@ using UnityEngine;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         Host.ShowTexts();
         DelusionScenes.Start();
+        // A demo build: the scene's DelusionManager has demo mode ticked
+        if (Array.IndexOf(args, "--demo") >= 0) MonoSingleton<DelusionManager>.Instance.demoMode = true;
         Host.Frame();
         string line;
         while (!StandInHost.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
