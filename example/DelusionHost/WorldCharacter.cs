@@ -5,7 +5,7 @@
 // to charm (58; its body turns to the player). Under the root "CharacterArea", whose references are all set here:
 // walk-in triggers at z -5 that move the world state on to Tutorial (x 52) and Coll (55), each with an object 3 m
 // behind it that listens for it, and one that starts a pact with the goblins (58). BuildJournal adds the journal's
-// character tabs with their stat slots to the boot scene.
+// character tabs with their stat slots and the HUD's buff icons to the boot scene.
 using UnityEngine;
 
 public static class WorldCharacter
@@ -108,6 +108,14 @@ public static class WorldCharacter
                 slot.typeIfSkill = (CharStatSlot.CharSlotSkillType)i;
                 slot.typeIfStatus = (CharStatSlot.CharSlotStatusType)i;
             }
+        }
+        // the HUD's buff icons, each with its countdown slider and image as the prefab has them
+        var buffs = root.GetComponentInChildren<DelusionBuffs>();
+        for (int i = 0; i < buffs.cooldownPrefabs.Length; i++)
+        {
+            buffs.cooldownPrefabs[i] = Place("BuffIcon" + i, buffs.gameObject, Vector3.zero);
+            Place("Slider", buffs.cooldownPrefabs[i], Vector3.zero).AddComponent<UnityEngine.UI.Slider>();
+            Place("CooldownImage", buffs.cooldownPrefabs[i], Vector3.zero).AddComponent<UnityEngine.UI.Image>();
         }
     }
 

@@ -143,6 +143,7 @@ public class CharacterTests : GameTest
         Cast();
         Assert.True(DelusionBuffs.Instance.CheckIfBuffPresent("RegenHeal"));
         Assert.True(Stats.currentHealth > hurt);
+        Assert.Equal(Stats.allBuffs[0].buffMaxCountdown, DelusionBuffs.Instance.cooldownPrefabs[0].GetComponentInChildren<UnityEngine.UI.Slider>().maxValue);
 
         Host.Step("SwitchSpell");
         Cast();
