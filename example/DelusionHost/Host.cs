@@ -34,6 +34,13 @@ public static class Host
         ["lever_Pull"] = "0.5 >lever_Pulled", ["lever_Pulled"] = "0 LeverPullAnimComplete", ["lever_Reset"] = "0.5 >lever_Ready", ["lift_close"] = "1 LiftAnimClosed",
         // an enemy's death clips
         ["Death"] = "0.5 StartDeath", ["DeathLong"] = "0.8 StartDeath",
+        // an enemy's attacks, taunt, bow and spell (the shot leaves at BowIsReady + a delay, when the game plays the fire clip)
+        ["EnemyAttackOne"] = "0.3 AttackOneStarted 0.7 AttackOneEnded 0.8 >Locomotion", ["EnemyAttackTwo"] = "0.3 AttackTwoStarted 0.7 AttackTwoEnded 0.8 >Locomotion",
+        ["EnemyAttackStrong"] = "0.4 AttackStrongStarted 0.9 AttackStrongEnded 1 >Locomotion", ["EnemyTaunt"] = "0.1 TauntStarted 1 TauntEnded 1 >Locomotion",
+        ["EnemyBowDraw"] = "0.5 BowIsReady", ["RangedFire"] = "0.3 BowAttackEnded 0.4 >Locomotion",
+        ["EnemySpellCharge"] = "0.5 SpellIsReady", ["SpellFire1"] = "0.3 TriggerSpellCast 0.6 SpellAttackEnded 0.7 >Locomotion",
+        // the trap's spring and retraction; the crypt wyrm landing and taking off
+        ["trapSpring"] = "2 TrapRetracted 2 >trapSet", ["wyrmLanding"] = "1.5 WyrmLanded 1.5 >wyrmLanded", ["wyrmTakeOff"] = "1.5 WyrmFlying 1.5 >wyrmFlying",
     };
 
     /// <summary>The animator controllers' transitions: "state parameter" (state "*": any state; "!name": a bool set
@@ -49,6 +56,9 @@ public static class Host
         ["doorOpenBack !open"] = "doorClosing", ["barrierClosed unbar"] = "doorUnbar", ["bridgeUp open"] = "bridgeLowering",
         ["closed open"] = "vert_opening", ["open !open"] = "vert_closing", ["closed instant"] = "open",
         ["lever_Ready pulled"] = "lever_Pull", ["lever_Pulled !pulled"] = "lever_Reset", ["* burst"] = "burst",
+        ["* attack"] = "EnemyAttackOne", ["* attack2"] = "EnemyAttackTwo", ["* attackStrong"] = "EnemyAttackStrong", ["* taunt"] = "EnemyTaunt",
+        ["* rangedStart"] = "EnemyBowDraw", ["* spellStart"] = "EnemySpellCharge",
+        ["trapSet activate"] = "trapSpring", ["wyrmFlying !canFly"] = "wyrmLanding", ["wyrmLanded canFly"] = "wyrmTakeOff",
     };
 
     static readonly Dictionary<Animator, (string state, float since, float done, int serial)> playing = new Dictionary<Animator, (string, float, float, int)>();

@@ -19,6 +19,7 @@ public static class WorldDialogue
 
         var steward = Npc("Steward", 61, "StewardTalk", "NPC_STEWARD");
         steward.newWorldState = CharWorldState.Tutorial;
+        steward.enemyController = WorldEnemies.Follower(steward.transform.parent.gameObject, steward.gameObject);
         steward.gameObject.AddComponent<ShopSpeaker>();
         var bed = Place("InnBed", 69, 20).AddComponent<RestableBed>();
         Collider(bed.gameObject, "RayTrigBed", false);

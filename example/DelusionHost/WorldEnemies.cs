@@ -6,14 +6,20 @@ using UnityEngine.AI;
 
 public static class WorldEnemies
 {
+    static readonly int ignoreRaycast = LayerMask.NameToLayer("Ignore Raycast");
     static readonly System.Collections.Generic.List<EnemyController> built = new System.Collections.Generic.List<EnemyController>();
 
-    /// <summary>After the placeholders: the targets an enemy finds at run time are None in the scene, as Unity leaves them.</summary>
+    /// <summary>After the placeholders: the targets an enemy finds at run time are None in the scene, as Unity leaves them,
+    /// and so are the projectiles its prefab does not hold (else its ranged pool would take over the player's arrow and fireball).</summary>
     public static void ClearTargets()
     {
         foreach (var e in built)
         {
             e.player = e.targetEnemyObj = e.targetFriendObj = e.targetLowHealthFriendObj = null;
+            var pool = e.GetComponent<EnemyCombat>().rangedPool;
+            if (pool.arrow.GetComponentInParent<EnemyController>() != e) pool.arrow = null;
+            if (pool.missile.GetComponentInParent<EnemyController>() != e) pool.missile = null;
+            if (e.mySpawner.enemyLoot?.gameObject != e.gameObject) e.mySpawner.enemyLoot = null;   // nor another's loot
             var d = e.myDetector;
             d.playerObj = d.currentEnemyTarget = d.currentFriendlyTarget = d.currentLowHealthFriend = null;
         }
@@ -24,6 +30,8 @@ public static class WorldEnemies
     {
         // G1: a guard patrolling two points north of its post
         Enemy("PatrolGuard", world, new Vector3(85, 0, 10), Point(world, 85, 16), Point(world, 85, 10));
+        Crypt(world);
+        Combat(world);
     }
 
     static Transform Point(GameObject world, float x, float z)
@@ -42,7 +50,9 @@ public static class WorldEnemies
         go.AddComponent<NavMeshAgent>().stoppingDistance = 1;
         go.AddComponent<Animator>();
         go.AddComponent<CapsuleCollider>().center = Vector3.up;
+        go.layer = ignoreRaycast;   // body and weapon on "Ignore Raycast": its sight (a linecast from its feet) passes them
         var enemy = go.AddComponent<EnemyController>();
+        go.GetComponent<EnemyAnimator>().modelOfAnimator = go;
         built.Add(enemy);
         enemy.patrolPoints = points;
         enemy.patrolData = new PatrolData();
@@ -67,9 +77,144 @@ public static class WorldEnemies
         var weapon = Child("WeaponClip", go);
         weapon.transform.localPosition = new Vector3(0, 1, 1);
         weapon.AddComponent<BoxCollider>().isTrigger = true;
+        weapon.layer = ignoreRaycast;
         weapon.AddComponent<EnemyWpnCollider>().myController = enemy;
         weapon.SetActive(false);
         enemy.GetComponent<EnemyCombat>().weaponClip = weapon;
+        return enemy;
+    }
+
+    /// <summary>G6-G9 (x 80..89, z 35..80): the crypt region with its ghoul (the ghoul's spawner under the region's
+    /// trigger) and a pit; a trap on the path north of it; a creature wandering between two points; the crypt wyrm.
+    /// The region, pit, trap and creature are a root of their own ("CryptArea"): what their prefabs leave None stays None.</summary>
+    static void Crypt(GameObject world)
+    {
+        var area = new GameObject("CryptArea");
+        var region = Box("CryptEncounter", area, new Vector3(85, 1, 40), new Vector3(8, 4, 10)).AddComponent<EnemyCombatEncounter>();
+        var ghoul = Enemy("CryptGhoul", world, new Vector3(85, 0, 43));
+        ghoul.GetComponent<EnemyStats>().maxHealth = 60;
+        ghoul.myDetector.sphereCollider.radius = 5;
+        ghoul.mySpawner = Child("GhoulSpawner", region.gameObject).AddComponent<EnemySpawner>();
+        ghoul.mySpawner.enemyObject = ghoul.gameObject;
+        ghoul.mySpawner.maxDaysUntilRespawn = 1;
+        Box("CryptPit", area, new Vector3(87, 1, 40), new Vector3(1.5f, 2, 1.5f)).AddComponent<DeathFallScript>();
+
+        // the trap: the plate the player steps on, the blades that spring over it, the mechanism to pick (ahead)
+        var trap = Box("Trap", area, new Vector3(82, 1, 58), new Vector3(1, 4, 1), false).AddComponent<Trap>();
+        trap.tag = "RayTrigPick";
+        trap.gameObject.layer = LayerMask.NameToLayer("RaycastLayer");
+        trap.GetComponent<LockStats>().skillDifficulty = SkillDifficulty.veryEasy;
+        trap.trapAnim = trap.gameObject.AddComponent<Animator>();
+        trap.trapAnim.Play("trapSet");
+        trap.lookTarget = trap.transform;
+        trap.weaponCollider = Box("TrapBlades", trap.gameObject, new Vector3(82, 1, 56), new Vector3(2, 2, 2));
+        trap.weaponCollider.AddComponent<EnemyWpnCollider>();
+        trap.weaponCollider.SetActive(false);
+        Box("TrapPlate", area, new Vector3(82, 1, 56), new Vector3(2, 2, 1)).AddComponent<TrapTrigger>().trapScript = trap;
+
+        // G7: a creature that wanders between two points and follows the player it sees ahead of it
+        var creature = Child("CryptRat", area);
+        creature.transform.position = new Vector3(86, 0, 62);
+        creature.AddComponent<NavMeshAgent>().stoppingDistance = 1;
+        creature.AddComponent<Animator>();
+        creature.AddComponent<AudioSource>();
+        creature.AddComponent<SphereCollider>().isTrigger = true;
+        creature.GetComponent<SphereCollider>().radius = 6;
+        var rat = creature.AddComponent<PassiveController>();
+        rat.passiveType = PassiveController.PassiveType.FollowsPlayer;
+        rat.patrolPoints = new[] { Point(area, 86, 65), Point(area, 86, 62) };
+        rat.patrolPauseTime = 1;
+
+        // G9: the wyrm circling the crypt's gate lands (its animator's clips) while the player is near
+        var wyrm = Child("CryptWyrm", world);
+        wyrm.transform.position = new Vector3(87, 0, 76);
+        wyrm.AddComponent<SphereCollider>().isTrigger = true;
+        wyrm.GetComponent<SphereCollider>().radius = 4;
+        var crypt = wyrm.AddComponent<CryptWyrm>();
+        crypt.cryptWyrmAnim = wyrm.AddComponent<Animator>();
+        crypt.cryptWyrmAnim.Play("wyrmFlying");
+        crypt.wyrmDialogue = Child("WyrmDialogue", wyrm);
+        crypt.wyrmDialogue.SetActive(false);
+    }
+
+    /// <summary>G7 and E1: a talking NPC's body (talk: its child that is spoken to) as its prefab makes it, a combatant
+    /// of the town that cannot fight: it keeps its post, follows the player when told to and stops while spoken to.
+    /// The dialogue area is not filled by placeholders, so the parts it uses are all set here.</summary>
+    public static EnemyController Follower(GameObject body, GameObject talk)
+    {
+        body.AddComponent<NavMeshAgent>().stoppingDistance = 2;
+        body.AddComponent<Animator>();
+        var npc = body.AddComponent<EnemyController>();
+        (npc.myFaction, npc.hostileType, npc.canSpeakToPlayer, npc.npcDialogueObj) = (Factions.Union, EnemyController.HostileType.CannotFight, true, talk);
+        npc.myAudio = body.AddComponent<EnemyAudio>();
+        npc.mySpawner = body.GetComponent<EnemySpawner>();
+        npc.mySpawner.enemyObject = body;
+        var weapon = npc.GetComponent<EnemyCombat>().weaponClip = Child("WeaponClip", body);
+        weapon.AddComponent<EnemyWpnCollider>().myController = npc;
+        weapon.SetActive(false);
+        var detector = npc.myDetector = Child("Detector", body).AddComponent<EnemyDetector>();
+        detector.myController = npc;
+        detector.sphereCollider = detector.gameObject.AddComponent<SphereCollider>();
+        (detector.sphereCollider.isTrigger, detector.sphereCollider.radius) = (true, 10);
+        return npc;
+    }
+
+    static GameObject Box(string name, GameObject parent, Vector3 at, Vector3 size, bool trigger = true)
+    {
+        var go = Child(name, parent);
+        go.transform.position = at;
+        var box = go.AddComponent<BoxCollider>();
+        (box.size, box.isTrigger) = (size, trigger);
+        return go;
+    }
+
+    /// <summary>G2-G5 (x 80..89, z -60..-20), each out of the others' sight: a brute that attacks on sight, with a wall
+    /// to hide behind; an archer and a caster (their own arrow and missile); a goblin that fights only once hit (its
+    /// faction's reputation, loot and kill fact); a training dummy.</summary>
+    static void Combat(GameObject world)
+    {
+        Enemy("Brute", world, new Vector3(81, 0, -22));
+        Box("BruteWall", world, new Vector3(84, 1, -24), new Vector3(0.4f, 4, 6), false);
+        Quiver(Enemy("Archer", world, new Vector3(81, 0, -50))).rangedAttacks = EnemyController.RangedAttacks.Ranged_Bow;
+        Quiver(Enemy("Caster", world, new Vector3(88, 0, -50))).rangedAttacks = EnemyController.RangedAttacks.Ranged_Spell;
+        var goblin = Enemy("Goblin", world, new Vector3(85, 0, -35));
+        goblin.transform.rotation = Quaternion.Euler(0, 180, 0);
+        goblin.hostileType = EnemyController.HostileType.Passive;
+        goblin.myFaction = Factions.Goblin;
+        goblin.enemyFactions = new[] { Factions.Union };
+        goblin.deathGivesReputation = true;
+        goblin.GetComponent<EnemyStats>().maxHealth = 40;
+        goblin.mySpawner.optionalEnemyID = "GoblinChief";
+        var loot = goblin.mySpawner.enemyLoot = goblin.gameObject.AddComponent<EnemyLootDrop>();
+        loot.lootDropItems_Common = new[] { StandInHost.NewPrefab("GoblinLoot") };
+        var dummy = Enemy("TrainingDummy", world, new Vector3(88, 0, -58));
+        dummy.hostileType = EnemyController.HostileType.Passive;
+        dummy.meleeAttacks = EnemyController.MeleeAttacks.Melee_None;
+        dummy.GetComponent<NavMeshAgent>().speed = 0;
+        dummy.myDetector.combatantTrigger.gameObject.AddComponent<EnemyDummy>();
+    }
+
+    /// <summary>The enemy's own arrow and homing missile (with its explosion) in its ranged pool, loosed from its hands.</summary>
+    static EnemyController Quiver(EnemyController enemy)
+    {
+        var pool = enemy.GetComponent<EnemyCombat>().rangedPool;
+        pool.defaultPosition = Child("ShootPoint", pool.gameObject).transform;
+        pool.defaultPosition.localPosition = new Vector3(0, 1.5f, 0.8f);
+        var arrow = pool.arrow = Child("EnemyArrow", pool.gameObject).AddComponent<Arrow>();
+        arrow.thisRigidBody = arrow.gameObject.AddComponent<Rigidbody>();
+        Box("EnemyArrowTip", arrow.gameObject, arrow.transform.position, new Vector3(0.2f, 0.2f, 0.6f));
+        arrow.arrowCollider = arrow.gameObject.AddComponent<ArrowCollider>();
+        arrow.arrowCollider.arrow = arrow;
+        var missile = pool.missile = Child("EnemyMissile", pool.gameObject).AddComponent<MagicMissile>();
+        missile.thisRigidBody = missile.gameObject.AddComponent<Rigidbody>();
+        missile.thisRigidBody.useGravity = false;
+        missile.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        missile.missileCollider = missile.gameObject.AddComponent<ArrowCollider>();
+        missile.missileCollider.magicMissile = missile;
+        missile.explosionAnim = missile.gameObject.AddComponent<Animator>();
+        missile.explosionCollider = Box("EnemyMissileBlast", missile.gameObject, missile.transform.position, new Vector3(4, 4, 4)).AddComponent<WeaponCollider>();
+        missile.explosionCollider.weaponOwner = WeaponColliderBase.WeaponOwner.Explosion;
+        missile.explosionCollider.gameObject.SetActive(false);
         return enemy;
     }
 

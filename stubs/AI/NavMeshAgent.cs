@@ -24,7 +24,7 @@ namespace UnityEngine.AI
             var to = target - transform.position;
             float dist = to.magnitude;
             if (dist <= stoppingDistance + 1e-3f || dist < 1e-4f) { velocity = Vector3.zero; return; }
-            float step = System.Math.Min(speed * dt, dist - stoppingDistance);
+            float step = System.Math.Min(speed * dt, dist);   // as Unity's agent: at speed until within stoppingDistance
             var dir = to / dist;
             transform.position += dir * step;
             velocity = dir * (step / dt);

@@ -356,4 +356,30 @@ public class DialogueTests : GameTest
         Host.Step("Cancel");
         Assert.Equal(DelusionManager.GameState.RUNNING, State);
     }
+
+    [Fact]
+    public void TheStewardsFollowReplyMakesHimFollowThePlayerAndHeStopsWhileSpokenTo()
+    {
+        Enter();
+        var steward = GameObject.Find("Steward");
+        var agent = steward.GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Use(61);
+        Host.Step("click DialogueChoiceDn_Btn.onClick");
+        Reply(3);                                           // "Anything else?"
+        Host.Step("click DialogueChoiceDn_Btn.onClick");
+        Assert.Equal(new[] { "Take this trinket.", "Send me to the Hallow portal.", "Follow me." }, Choices);
+        Reply(3);
+        Assert.Equal(DelusionManager.GameState.RUNNING, State);
+        Walk(2, -4);
+        Host.Run(2f);
+        Assert.InRange(steward.transform.position.z, -2.2f, -1.8f);      // at his stopping distance from the player
+        Host.Step("Interact");
+        Host.Run(0.3f);
+        Assert.True(agent.isStopped);                       // spoken to, he stands
+        Leave();
+        Walk(0, 58);
+        Host.Run(2f);
+        Assert.False(agent.isStopped);
+        Assert.InRange(steward.transform.position.x, 58.5f, 60f);
+    }
 }

@@ -255,7 +255,7 @@ public class PlayerTests : GameTest
         Assert.False(GameObject.Find("Breakable").GetComponent<SmashableSpawner>().simpleObject.activeSelf);
     }
 
-    [Fact(Skip = "Fails since the enemy and world areas joined the main scene: to be mended")]
+    [Fact]
     public void TheBowFiresAnArrowUsingAmmoAndAClockworkGreatswordTransformsAndShoots()
     {
         PlayWithKit(77);
@@ -297,7 +297,7 @@ public class PlayerTests : GameTest
         Assert.True(Target.currentHealth < health);
     }
 
-    [Fact(Skip = "Fails since the enemy and world areas joined the main scene: to be mended")]
+    [Fact]
     public void EachSpellChargesAndDoesItsEffectAndLettingGoEarlyCancels()
     {
         PlayWithKit(77);

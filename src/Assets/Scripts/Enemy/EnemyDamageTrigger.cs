@@ -41,6 +41,7 @@ public class EnemyDamageTrigger : MonoBehaviour
         }
         if (myStats.EnemyTakesDamage(damage, displayUI, isPlayer, agressorController))
         {
+            if (TryGetComponent(out EnemyDummy dummy)) { dummy.ApplyDamage(damage); }
             return damage;
         }
         return 0;

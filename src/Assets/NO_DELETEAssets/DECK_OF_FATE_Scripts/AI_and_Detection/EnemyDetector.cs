@@ -59,6 +59,7 @@ public class EnemyDetector : MonoBehaviour
         enemyCombatantsDetected.Clear();
         friendlyCombatants.Clear();
         playerObj = null;
+        RecalculateTarget();
     }
 
     void DebugLogNote(string note)
@@ -347,7 +348,7 @@ public class EnemyDetector : MonoBehaviour
     {
         playerObj = player;
         bool playerFound = false;
-        if (myController.IsHostileToPlayer() == EnemyController.HostileType.CannotFight)
+        if (myController.IsHostileToPlayer() == EnemyController.HostileType.Aggressive)
         {
             if (RemoveCombatantFromList(player, friendlyCombatants))
             {
@@ -476,7 +477,9 @@ public class EnemyDetector : MonoBehaviour
 
             if (okayToMove)
             {
+                GameObject combatant = listToCheck[i];
                 AddCombatantToList(listToCheck[i], listToMoveTo, false);
+                RemoveCombatantFromList(combatant, listToCheck);
                 anyChanges = true;
             }
         }

@@ -76,7 +76,7 @@ public class EnemyWpnCollider : MonoBehaviour
     {
         objectsHit.Add(other.gameObject);
         Debug.Log(other.gameObject.name + " Has been hit by an enemy.");
-        if (myController.IsHostileToPlayer() != EnemyController.HostileType.Aggressive)
+        if (myController != null && myController.IsHostileToPlayer() != EnemyController.HostileType.Aggressive)
             return;
 
         if (!MonoSingleton<DelusionPlayerActions>.Instance.isDodging)
