@@ -114,7 +114,7 @@ public static class WorldEnemies
 
         // G7: a creature that wanders between two points and follows the player it sees ahead of it
         var creature = Child("CryptRat", area);
-        creature.transform.position = new Vector3(86, 0, 62);
+        creature.transform.position = new Vector3(82, 0, 64);
         creature.AddComponent<NavMeshAgent>().stoppingDistance = 1;
         creature.AddComponent<Animator>();
         creature.AddComponent<AudioSource>();
@@ -122,7 +122,7 @@ public static class WorldEnemies
         creature.GetComponent<SphereCollider>().radius = 6;
         var rat = creature.AddComponent<PassiveController>();
         rat.passiveType = PassiveController.PassiveType.FollowsPlayer;
-        rat.patrolPoints = new[] { Point(area, 86, 65), Point(area, 86, 62) };
+        rat.patrolPoints = new[] { Point(area, 82, 67), Point(area, 82, 64) };
         rat.patrolPauseTime = 1;
 
         // G9: the wyrm circling the crypt's gate lands (its animator's clips) while the player is near

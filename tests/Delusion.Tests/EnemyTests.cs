@@ -212,10 +212,10 @@ public class EnemyTests : GameTest
     {
         Play();
         var rat = Obj("CryptRat").transform;
-        Assert.True(RunUntil(() => rat.position.z > 63.9f, 6));
-        Assert.True(RunUntil(() => rat.position.z < 63.1f, 6));
-        At(89, 66);                                       // ahead of it, to its right
-        Assert.True(RunUntil(() => rat.position.x > 88, 6));
+        Assert.True(RunUntil(() => rat.position.z > 65.9f, 6));
+        Assert.True(RunUntil(() => rat.position.z < 65.1f, 6));
+        At(85, 68);                                       // ahead of it, to its right
+        Assert.True(RunUntil(() => rat.position.x > 84, 6));
     }
 
     [Fact]
