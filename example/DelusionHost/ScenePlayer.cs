@@ -110,15 +110,21 @@ public static class ScenePlayer
         pool.arrowPool = new Arrow[3];
         for (int i = 0; i < pool.arrowPool.Length; i++)
         {
-            var go = Child(name + "Arrow" + i, pool.gameObject, Vector3.zero);
-            var arrow = pool.arrowPool[i] = go.AddComponent<Arrow>();
-            arrow.thisRigidBody = go.AddComponent<Rigidbody>();
-            go.AddComponent<BoxCollider>().isTrigger = true;
-            go.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.6f);
-            arrow.arrowCollider = go.AddComponent<ArrowCollider>();
-            arrow.arrowCollider.arrow = arrow;
+            pool.arrowPool[i] = Arrow(Child(name + "Arrow" + i, pool.gameObject, Vector3.zero));
         }
         return pool;
+    }
+
+    /// <summary>An arrow as its prefab is: rigidbody, trigger box and the collider that hits with it.</summary>
+    public static Arrow Arrow(GameObject go)
+    {
+        var arrow = go.AddComponent<Arrow>();
+        arrow.thisRigidBody = go.AddComponent<Rigidbody>();
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        go.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.6f);
+        arrow.arrowCollider = go.AddComponent<ArrowCollider>();
+        arrow.arrowCollider.arrow = arrow;
+        return arrow;
     }
 
     static MissilePool Missiles(string name, GameObject player)
@@ -128,17 +134,23 @@ public static class ScenePlayer
         pool.missilePool = new MagicMissile[3];
         for (int i = 0; i < pool.missilePool.Length; i++)
         {
-            var go = Child(name + "Missile" + i, pool.gameObject, Vector3.zero);
-            var missile = pool.missilePool[i] = go.AddComponent<MagicMissile>();
-            missile.thisRigidBody = go.AddComponent<Rigidbody>();
-            missile.thisRigidBody.useGravity = false;
-            go.AddComponent<SphereCollider>().isTrigger = true;
-            missile.missileCollider = go.AddComponent<ArrowCollider>();
-            missile.missileCollider.magicMissile = missile;
-            missile.explosionAnim = go.AddComponent<Animator>();
-            missile.explosionCollider = ExplosionVolume(go);
+            pool.missilePool[i] = Missile(Child(name + "Missile" + i, pool.gameObject, Vector3.zero));
         }
         return pool;
+    }
+
+    /// <summary>A magic missile as its prefab is: weightless rigidbody, trigger sphere, its collider and its explosion.</summary>
+    public static MagicMissile Missile(GameObject go)
+    {
+        var missile = go.AddComponent<MagicMissile>();
+        missile.thisRigidBody = go.AddComponent<Rigidbody>();
+        missile.thisRigidBody.useGravity = false;
+        go.AddComponent<SphereCollider>().isTrigger = true;
+        missile.missileCollider = go.AddComponent<ArrowCollider>();
+        missile.missileCollider.magicMissile = missile;
+        missile.explosionAnim = go.AddComponent<Animator>();
+        missile.explosionCollider = ExplosionVolume(go);
+        return missile;
     }
 
     static Explosion SlowExplosion(GameObject pool)

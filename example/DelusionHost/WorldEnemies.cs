@@ -200,21 +200,8 @@ public static class WorldEnemies
         var pool = enemy.GetComponent<EnemyCombat>().rangedPool;
         pool.defaultPosition = Child("ShootPoint", pool.gameObject).transform;
         pool.defaultPosition.localPosition = new Vector3(0, 1.5f, 0.8f);
-        var arrow = pool.arrow = Child("EnemyArrow", pool.gameObject).AddComponent<Arrow>();
-        arrow.thisRigidBody = arrow.gameObject.AddComponent<Rigidbody>();
-        Box("EnemyArrowTip", arrow.gameObject, arrow.transform.position, new Vector3(0.2f, 0.2f, 0.6f));
-        arrow.arrowCollider = arrow.gameObject.AddComponent<ArrowCollider>();
-        arrow.arrowCollider.arrow = arrow;
-        var missile = pool.missile = Child("EnemyMissile", pool.gameObject).AddComponent<MagicMissile>();
-        missile.thisRigidBody = missile.gameObject.AddComponent<Rigidbody>();
-        missile.thisRigidBody.useGravity = false;
-        missile.gameObject.AddComponent<SphereCollider>().isTrigger = true;
-        missile.missileCollider = missile.gameObject.AddComponent<ArrowCollider>();
-        missile.missileCollider.magicMissile = missile;
-        missile.explosionAnim = missile.gameObject.AddComponent<Animator>();
-        missile.explosionCollider = Box("EnemyMissileBlast", missile.gameObject, missile.transform.position, new Vector3(4, 4, 4)).AddComponent<WeaponCollider>();
-        missile.explosionCollider.weaponOwner = WeaponColliderBase.WeaponOwner.Explosion;
-        missile.explosionCollider.gameObject.SetActive(false);
+        pool.arrow = ScenePlayer.Arrow(Child("EnemyArrow", pool.gameObject));
+        pool.missile = ScenePlayer.Missile(Child("EnemyMissile", pool.gameObject));
         return enemy;
     }
 
