@@ -88,6 +88,11 @@ public static class DelusionScenes
         WorldDialogue.BuildBoot(root);
         var panels = root.GetComponentInChildren<DelusionCharPanels>();
         (panels.restPanel = new GameObject("restPanel")).AddComponent<RestPanel>().transform.SetParent(panels.transform, false);
+        // the UI parts the singletons reference: the fade and flash canvases, the enemy's health bar, the save icon, ...
+        foreach (var (owner, part) in new[] { (typeof(DelusionGUI), typeof(FadeCanvas)), (typeof(DelusionGUI), typeof(HUDFlashScript)),
+            (typeof(DelusionGUI), typeof(EnemyHealthBar)), (typeof(DelusionSave), typeof(SaveIcon)), (typeof(DelusionSettings), typeof(ButtonResolution)),
+            (typeof(DelusionBooks), typeof(MapUserInterface)), (typeof(DelusionBooks), typeof(ButtonCharCreation)), (typeof(DelusionPlayerSpell), typeof(SpellEffectActivator)) })
+            Placeholders.Part(root.transform.Find(owner.Name), part);
         Placeholders.Fill(root);
         StandInHost.AddStateBehaviour(root.GetComponentInChildren<DelusionCinematics>().startupLogosAnim, ScriptableObject.CreateInstance<CinematicComplete>());
     }

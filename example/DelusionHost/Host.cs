@@ -27,7 +27,7 @@ public static class Host
         ["cwkAttack"] = "0.15 ClockworkAttackAnimStart 0.55 AttackClockworkEnd 0.6 >cwkReturn",
         ["cwkPower"] = "0.3 ClockworkPowerAnimStart 0.75 AttackClockworkPowerEnd 0.8 >cwkReturn",
         ["equipUse"] = "0.6 EquipmentOut 0.6 >equipOut", ["equipAway"] = "1 >equipment", ["drink"] = "2.2 ItemAnimationComplete 2.2 >potion",
-        ["cast"] = "0.4 >close", ["close"] = "0.3 SpellBookClosing 0.3 >closed", ["spell_explosions"] = "0.5 ExplosionAnimComplete",
+        ["cast"] = "0.4 >close", ["close"] = "0.3 SpellBookClosing 0.3 >closed", ["spell_explosions"] = "1 ExplosionAnimComplete",
         // doors, bridges, portcullises, levers and the lift (the world's objects)
         ["doorOpeningFront"] = "1 >doorOpenFront", ["doorOpeningBack"] = "1 >doorOpenBack", ["doorClosing"] = "1 >Closed", ["doorUnbar"] = "1 >Closed",
         ["bridgeLowering"] = "2 >bridgeDown", ["vert_opening"] = "1 >open", ["vert_closing"] = "1 >closed",

@@ -1,7 +1,7 @@
 // The host's one generic helper for inspector references: Unity's scenes set them; here a null field of a
 // UnityEngine.Object type gets the owner's own engine component of that type, else a blank object of that type
 // (art, UI parts, clips), a game component on the owner's object, under it or on its parents (as within one prefab),
-// else one the scene already holds, or a new one on a blank child. The values a scene or asset sets on a game object come from
+// else None, as the scene leaves it (the builders set those that come from another object). The values a scene or asset sets on a game object come from
 // Resources/Data/<Type>.json where one exists. A blank GameObject is a UI element with the parts the game
 // looks up on such references, and a label child; an empty array of blank parts gets ArtCount of them. ScriptableObjects are created and, where
 // Resources/Data/<Type>.json exists, filled from it.
@@ -90,7 +90,7 @@ public static class Placeholders
         if (typeof(ScriptableObject).IsAssignableFrom(type)) return Asset(Concrete(type));
         if (typeof(Component).IsAssignableFrom(type))
         {
-            if (type.Assembly != Engine && (Near(parent, type) ?? Object.FindObjectOfType(type)) is Object existing) return existing;
+            if (type.Assembly != Engine) return Near(parent, type);
             if (type.Assembly == Engine && parent.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) is Component own) return own;
             var go = Child(name, parent);
             return go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) ?? go.AddComponent(Concrete(type));
@@ -107,6 +107,9 @@ public static class Placeholders
         for (var t = owner.parent; found == null && t != null; t = t.parent) found = t.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType);
         return found;
     }
+
+    /// <summary>A part the scene holds for that owner (a blank UI element with that game component), where Fill finds it.</summary>
+    public static void Part(Transform owner, Type type) => Child(type.Name, owner).AddComponent(type);
 
     static GameObject Child(string name, Transform parent)
     {

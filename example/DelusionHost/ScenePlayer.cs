@@ -139,7 +139,7 @@ public static class ScenePlayer
         return pool;
     }
 
-    /// <summary>A magic missile as its prefab is: weightless rigidbody, trigger sphere, its collider and its explosion.</summary>
+    /// <summary>A magic missile as its prefab is: weightless rigidbody, trigger sphere, its collider (which ends its flight) and its explosion.</summary>
     public static MagicMissile Missile(GameObject go)
     {
         var missile = go.AddComponent<MagicMissile>();
@@ -148,6 +148,7 @@ public static class ScenePlayer
         go.AddComponent<SphereCollider>().isTrigger = true;
         missile.missileCollider = go.AddComponent<ArrowCollider>();
         missile.missileCollider.magicMissile = missile;
+        missile.missileCollider.disableTimer = missile.selfDestructTime;   // its collider switches the missile off: it flies for its self-destruct time
         missile.explosionAnim = go.AddComponent<Animator>();
         missile.explosionCollider = ExplosionVolume(go);
         return missile;

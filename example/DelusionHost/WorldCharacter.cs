@@ -153,16 +153,8 @@ public static class WorldCharacter
         pickup.itemInstance.amount = amount;
     }
 
-    static DoorsDelusion Door(GameObject world, string name, Vector3 position, DoorsDelusionStats.IsLocked locked)
-    {
-        var go = Usable(Place(name, world, position), "RayTrigPick");
-        var stats = go.AddComponent<DoorsDelusionStats>();
-        stats.isLocked = locked;
-        stats.skillDifficulty = SkillDifficulty.veryEasy;
-        var door = go.AddComponent<DoorsDelusion>();
-        door.doorStats = stats;
-        return door;
-    }
+    static DoorsDelusion Door(GameObject world, string name, Vector3 position, DoorsDelusionStats.IsLocked locked) =>
+        WorldObjects.Doorway(name, position.z, locked, position.x, world.transform).GetComponent<DoorsDelusion>();
 
     static LoreTrigger Seal(GameObject world, string name, Vector3 position, LoreMaster master)
     {

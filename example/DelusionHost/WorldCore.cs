@@ -1,5 +1,6 @@
 // The main scene's objects for saving and the demo (x 10..19): a save crystal with its save id and spawn point,
-// the demo manager, and a demo boundary the player walks into. BuildMenu: the boot scene's menu parts.
+// the demo manager, and a demo boundary the player walks into (on only in a demo); the new game's start at the
+// origin. BuildMenu: the boot scene's menu parts.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,12 +16,17 @@ public static class WorldCore
         save.crystalSaveID = "crystalCore";
         save.spawnPointTransform = Place("CrystalSpawn", world, new Vector3(14, 0, 1)).transform;
         JsonUtility.FromJsonOverwrite("{\"uniqueIdentifier\":\"crystalCore\"}", crystal.AddComponent<SaveableObject>());
-        world.GetComponent<SpawnPointManager>().crystalPoints.Add(save);
+        var spawns = world.GetComponent<SpawnPointManager>();
+        spawns.crystalPoints.Add(save);
+        // the new game's start, where a death in the cell or the tutorial also brings the player back
+        spawns.gameStartSpawn = Place("GameStartSpawn", world, Vector3.zero).transform;
+        (spawns.tutorialRespawn = spawns.gameStartSpawn.gameObject.AddComponent<DeathRespawnPoint>()).spawnPointTransform = spawns.gameStartSpawn;
 
-        Place("DemoManager", world, new Vector3(10, 0, 0)).AddComponent<DemoManager>();
+        var demo = Place("DemoManager", world, new Vector3(10, 0, 0)).AddComponent<DemoManager>();
         var boundary = Place("DemoBoundary", world, new Vector3(18, 1, 0));
         boundary.AddComponent<BoxCollider>().isTrigger = true;
         boundary.AddComponent<TriggerDemoEndMessage>();
+        demo.demoActiveObjects = new[] { boundary };
     }
 
     /// <summary>The options menu's resolution button prefab (a ButtonResolution with its label), the field-of-view

@@ -1,7 +1,7 @@
 // The main scene's objects for dialogue, tasks, triggers and books (x 60..69), as a root "DialogueArea" whose
 // references the scene sets here. Use targets stand at z 4 in their own lane (x), so the player uses one by standing
-// in its lane at z 2 and facing +z: the warden (60) and the steward (61; the inn bed he rents is at 69, z 20) to
-// talk to, the town crier picked by task stage who speaks when walked up to (62, z 12..15), a gate the player walks into
+// in its lane at z 2 and facing +z: the warden (60) and the steward (61; the inn bed he rents for a day is at 69, z 20,
+// behind its room door at z 16) to talk to, the town crier picked by task stage who speaks when walked up to (62, z 12..15), a gate the player walks into
 // (63, z 8), the shrine, the bell rope, the bell and the lever (64..67), a book (68) and a note (69); the objects that
 // the world state, facts and tasks switch stand at z 20 and 24, out of the lanes' way.
 using UnityEngine;
@@ -23,7 +23,8 @@ public static class WorldDialogue
         steward.gameObject.AddComponent<ShopSpeaker>();
         var bed = Place("InnBed", 69, 20).AddComponent<RestableBed>();
         Collider(bed.gameObject, "RayTrigBed", false);
-        bed.bedResetType = RestableBed.BedResetType.resetsAfterRest;
+        bed.bedResetType = RestableBed.BedResetType.resetsAfterDay;
+        bed.barredDoor = WorldObjects.Doorway("InnRoomDoor", 16, DoorsDelusionStats.IsLocked.Barred, 69, world.transform).GetComponent<DoorsDelusion>();
         var deal = steward.gameObject.AddComponent<CharTransaction>();
         deal.coinCost = 5;
         deal.restableBedScript = bed;

@@ -9,17 +9,12 @@ public static class WorldEnemies
     static readonly int ignoreRaycast = LayerMask.NameToLayer("Ignore Raycast");
     static readonly System.Collections.Generic.List<EnemyController> built = new System.Collections.Generic.List<EnemyController>();
 
-    /// <summary>After the placeholders: the targets an enemy finds at run time are None in the scene, as Unity leaves them,
-    /// and so are the projectiles its prefab does not hold (else its ranged pool would take over the player's arrow and fireball).</summary>
+    /// <summary>After the placeholders: the targets an enemy finds at run time are None in the scene, as Unity leaves them.</summary>
     public static void ClearTargets()
     {
         foreach (var e in built)
         {
             e.player = e.targetEnemyObj = e.targetFriendObj = e.targetLowHealthFriendObj = null;
-            var pool = e.GetComponent<EnemyCombat>().rangedPool;
-            if (pool.arrow.GetComponentInParent<EnemyController>() != e) pool.arrow = null;
-            if (pool.missile.GetComponentInParent<EnemyController>() != e) pool.missile = null;
-            if (e.mySpawner.enemyLoot?.gameObject != e.gameObject) e.mySpawner.enemyLoot = null;   // nor another's loot
             var d = e.myDetector;
             d.playerObj = d.currentEnemyTarget = d.currentFriendlyTarget = d.currentLowHealthFriend = null;
         }

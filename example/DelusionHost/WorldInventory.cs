@@ -29,7 +29,8 @@ public static class WorldInventory
         journal.itemInstance = Item("journal", 1);
 
         var shop = Usable(world, "ShopCounter", 43).AddComponent<ShopUse>();
-        shop.shopInventory = new List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine), Item("ore", 3, rarity: ItemRarity.Common) };
+        shop.shopInventory = new List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine), Item("ore", 3, rarity: ItemRarity.Common),
+            Item("potionPoison", 1), Item("potionLuck", 1), Item("potionTruth", 1) };
         shop.shopRestock = new List<ItemInstance> { Item("potionMana", 2), Item("wine", 1, rarity: ItemRarity.Fine) };
         shop.sellCategories = new[] { SellCategory.Combat, SellCategory.Potions, SellCategory.Drink };
 
@@ -64,6 +65,7 @@ public static class WorldInventory
         var info = Place("ItemInfo", inv.gameObject).AddComponent<InfoContextual>();
         info.isAlwaysActive = true;
         Set(inv, "infoContextual", info);
+        foreach (var stat in panels.characterPanel.GetComponentsInChildren<CharStatSlot>()) Set(stat, "infoContextual", info);   // the character tabs' tooltip
 
         panels.inventoryPanel = Place("inventoryPanel", panels.gameObject);
         panels.inventoryPanel.SetActive(false);

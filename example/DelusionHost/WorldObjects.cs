@@ -1,7 +1,7 @@
 // The main scene's world objects (x 90..99), set up as their scene objects are. Usable ones stand 3 m ahead (+z) of
 // the spot the player uses them from: doors at x 91 (their fronts face +z), the drawbridge, portcullis and gate bridge
 // with its keeper at x 95, the key, coin and lockpick before them at x 93, the lift at x 98, academy portals at x 97,
-// EasyPop zones at x 92, the moving factory at x 96 from z 65 to 75, then scenery that fades up, a flare, a web link
+// EasyPop zones at x 92, the moving factory at x 97 (clear of them) from z 65 to 75, then scenery that fades up, a flare, a web link
 // and the UI's deselect. Their animators' states, transitions and clip events are the assets' (Host.Transitions).
 using UnityEngine;
 using Door = DoorDelusionClosed.DoorAnimationType;
@@ -57,19 +57,19 @@ public static class WorldObjects
         Place("LiftLanding", 98, 13.25f, lift.transform, 5).AddComponent<BoxCollider>().size = new Vector3(3, 0.01f, 4.5f);
 
         // H4: the moving factory shuttles and turns between A and B carrying the player; gears turn and tracks scroll
-        var factory = Platform("MovingFactory", 96, 65, 4, root).AddComponent<MovingFactory>();
+        var factory = Platform("MovingFactory", 97, 65, 4, root).AddComponent<MovingFactory>();
         factory.moveObjectTransform = factory.transform;
-        factory.pointA = Place("FactoryPointA", 96, 65).transform;
-        factory.pointB = Place("FactoryPointB", 96, 75).transform;
+        factory.pointA = Place("FactoryPointA", 97, 65).transform;
+        factory.pointB = Place("FactoryPointB", 97, 75).transform;
         factory.pointB.rotation = Quaternion.Euler(0, 180, 0);
         factory.moveTime = 4;
         factory.rotateTime = 2;
         factory.pauseTime = 1;
-        factory.rotateA = Place("GearA", 95, 64, factory.transform, 1).AddComponent<RotationConstant>();
-        factory.rotateB = Place("GearB", 97, 64, factory.transform, 1).AddComponent<RotationConstant>();
-        factory.rotateC = Place("GearC", 96, 66, factory.transform, 1).AddComponent<RotationConstant>();
-        factory.scrollLeft = Track("TrackLeft", 94.5f, factory.transform);
-        factory.scrollRight = Track("TrackRight", 97.5f, factory.transform);
+        factory.rotateA = Place("GearA", 96, 64, factory.transform, 1).AddComponent<RotationConstant>();
+        factory.rotateB = Place("GearB", 98, 64, factory.transform, 1).AddComponent<RotationConstant>();
+        factory.rotateC = Place("GearC", 97, 66, factory.transform, 1).AddComponent<RotationConstant>();
+        factory.scrollLeft = Track("TrackLeft", 95.5f, factory.transform);
+        factory.scrollRight = Track("TrackRight", 98.5f, factory.transform);
 
         // H5: EasyPop zones: one pops the house inside and fades its wall, one slides a door, two share a barrier
         var pop = Zone("EPZoneHouse", 50).AddComponent<EPTransition_Fade>();
@@ -176,10 +176,10 @@ public static class WorldObjects
         return stats;
     }
 
-    /// <summary>A door at x 91 with its animator's states: swinging open to the front or back, closing, unbarring.</summary>
-    static DoorsDelusionStats Doorway(string name, float z, Lock state)
+    /// <summary>A door (at x 91 here) with its animator's states: swinging open to the front or back, closing, unbarring.</summary>
+    public static DoorsDelusionStats Doorway(string name, float z, Lock state, float x = 91, Transform parent = null)
     {
-        var door = Usable(name, 91, z, "RayTrigDoor", 2).AddComponent<DoorsDelusion>();
+        var door = Usable(name, x, z, "RayTrigDoor", 2, parent).AddComponent<DoorsDelusion>();
         door.doorStats = Stats(door.gameObject, state);
         door.doorAnim = Anim(door.gameObject, "Closed");
         foreach (var (type, on) in new[] { (Door.DoorOpenFront, "doorOpenFront"), (Door.DoorOpenBack, "doorOpenBack"), (Door.DoorClosed, "Closed"), (Door.DoorUnbarred, "doorUnbar") })

@@ -59,8 +59,10 @@ public static class WorldPlayer
     static void Target(GameObject world, Vector3 at)
     {
         var enemy = Place("TrainingTarget", world, at);
+        enemy.AddComponent<Animator>();
         enemy.AddComponent<UnityEngine.AI.NavMeshAgent>().speed = 0;
         var controller = enemy.AddComponent<EnemyController>();
+        enemy.GetComponent<EnemyAnimator>().modelOfAnimator = enemy;
         controller.hostileType = EnemyController.HostileType.Passive;
         controller.meleeAttacks = EnemyController.MeleeAttacks.Melee_None;
         enemy.AddComponent<AudioSource>();

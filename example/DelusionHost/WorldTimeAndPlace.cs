@@ -46,6 +46,7 @@ public static class WorldTimeAndPlace
         wolf.hostileType = EnemyController.HostileType.Passive;
         wolf.meleeAttacks = EnemyController.MeleeAttacks.Melee_None;
         (wolf.mySpawner = wolf.GetComponent<EnemySpawner>()).enemyObject = wolf.gameObject;
+        wolf.myAudio = wolf.gameObject.AddComponent<EnemyAudio>();
         (wolf.GetComponent<EnemyCombat>().weaponClip = Make(wolf.gameObject, "WolfBite", wolf.transform.position, typeof(EnemyWpnCollider))).SetActive(false);
         var senses = Make(wolf.gameObject, "WolfSenses", wolf.transform.position, typeof(SphereCollider), typeof(EnemyDetector));
         senses.GetComponent<SphereCollider>().isTrigger = true;
@@ -69,6 +70,7 @@ public static class WorldTimeAndPlace
         snow.GetComponent<TundraSnow>().snowControllers = new[] { rock.transform.parent.GetComponent<DisableSnowControl>() };
         Usable(Make(world, "SnowCairn", new Vector3(22, 1, 44), typeof(TundraSnowTrigger)), "RayTrig").GetComponent<TundraSnowTrigger>().snowLevel = TundraSnow.SnowLevel.snow2;
         Usable(Make(world, "ThawCairn", new Vector3(28, 1, 44), typeof(TundraSnowTrigger)), "RayTrig");
+        foreach (var cairn in world.GetComponentsInChildren<TundraSnowTrigger>()) cairn.snowScript = snow.GetComponent<TundraSnow>();
 
         var lamps = Make(world, "NightLamps", new Vector3(25, 0, 52), typeof(TriggerByTimeOfDay)).GetComponent<TriggerByTimeOfDay>();
         lamps.objectsToTurnOn = new[] { Make(lamps.gameObject, "LampLit", new Vector3(25, 2, 52)) };

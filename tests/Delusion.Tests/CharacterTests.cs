@@ -150,6 +150,36 @@ public class CharacterTests : GameTest
         Assert.Empty(Stats.allBuffs);
         Assert.Equal((charm, defence), (Stats.charm.GetValue(), Stats.defence.GetValue()));
         Assert.True(DelusionSave.Instance.Facts.GetFact("PlayerIsDrunk", out drunk) && drunk == 0);
+
+        // poison, luck and truth bought at the shop counter (x 43) and drunk from the journal; a poisoned blow poisons
+        Stats.coin = 60;
+        Stand(41.5f, 3);
+        Host.Step("Interact");                                // the journal on its desk
+        Host.Step("Inventory");
+        Stand(43, 3);
+        Host.Step("Interact");
+        var inventory = DelusionInventory.Instance;
+        void Click(string id, string grid) => Host.Step($"click {grid}{inventory.currentlyShownItemsList.FindIndex(i => i.itemInstanceID == id)}.OnUse");
+        foreach (var potion in new[] { "potionPoison", "potionLuck", "potionTruth" })
+        {
+            for (int i = 0; i < 5 && !inventory.currentlyShownItemsList.Exists(item => item.itemInstanceID == potion); i++) Host.Step("click DelusionInventory.ScrollDownList");
+            Click(potion, "SmallSlot");
+            Host.Step("click DelusionMenu.AcceptConfirmScreen");
+        }
+        Host.Step("Cancel");
+        foreach (var (potion, buff) in new[] { ("potionPoison", "Poisoned Weapons"), ("potionLuck", "Luck"), ("potionTruth", "Reveal Truth") })
+        {
+            Host.Step("Inventory");
+            Host.Step("click DelusionCharPanels.ActivateInventory");
+            Host.Step("click DelusionCharPanels.SelectSubCatThree True");
+            Click(potion, "InvSlot");
+            Host.Step("click DelusionMenu.AcceptConfirmScreen");
+            Host.Run(2.5f);
+            Assert.True(DelusionBuffs.Instance.CheckIfBuffPresent(buff));
+        }
+        Stand(72, 9);
+        for (int i = 0; i < 2; i++) { Host.Step("Attack Tap"); Host.Run(0.6f); }
+        Assert.True(GameObject.Find("TrainingTarget").GetComponent<EnemyStats>().isPoisoned > 0);
     }
 
     [Fact]
@@ -173,7 +203,14 @@ public class CharacterTests : GameTest
             Assert.Equal(DelusionManager.GameState.RUNNING, DelusionManager.Instance.CurrentGameState);
         }
         Assert.Equal((DoorsDelusionStats.IsLocked.Unlocked, 1), (door.isLocked, Stats.picks));
+        Host.Run(1.1f);
+        Assert.True(InState("CharLockDoor", "doorOpenBack"));   // the picked door swings open, and closes on the next use
+        Host.Step("Interact");
+        Host.Run(1.1f);
+        Assert.True(InState("CharLockDoor", "Closed"));
     }
+
+    static bool InState(string animated, string state) => GameObject.Find(animated).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
     [Fact]
     public void D7_UnsealingBothLoreSealsCompletesTheLoreMaster()
@@ -190,6 +227,11 @@ public class CharacterTests : GameTest
         Assert.True(DelusionSave.Instance.Facts.GetFact("CharLoreUnsealed", out bool fact) && fact);
         Assert.NotNull(GameObject.Find("CharLoreReward"));
         Assert.Equal(DoorsDelusionStats.IsLocked.Unlocked, GameObject.Find("CharLoreDoor").GetComponent<DoorsDelusionStats>().isLocked);
+        Assert.True(InState("CharLoreDoor", "doorOpenBack"));
+        Stand(50, 13);
+        Host.Step("Interact");
+        Host.Run(1.1f);
+        Assert.True(InState("CharLoreDoor", "Closed"));
     }
 
     [Fact]

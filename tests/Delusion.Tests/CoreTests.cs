@@ -42,6 +42,9 @@ public class CoreTests : GameTest
         Assert.Equal(Stats.characterStats.maxMana.GetValue(), Stats.characterStats.currentMana);
         Assert.Equal("crystalCore", Stats.characterStats.lastSavePoint);
         Assert.True(GameObject.Find("SaveCrystal").GetComponent<CrystalSavePoint>().pointActive);
+        Host.Step("Cancel");
+        WalkRightTo(19);                                  // past the demo's boundary: the full game has none
+        Assert.True(Player.transform.position.x >= 19 && !DelusionSave.Instance.Facts.GetFact("DemoMessage", out int _));
 
         Boot();
         StartNewGame();

@@ -79,6 +79,14 @@ public class EnemyTests : GameTest
         Stand(88, -43);
         Assert.True(RunUntil(() => Health < health, 5));
         Assert.Equal(EnemyCombat.SpellType.Missile, Enemy("Caster").GetComponent<EnemyCombat>().currentSpellType);
+        var casting = Obj("Caster").GetComponent<Animator>();
+        int shots = 0;
+        bool firing = false;
+        bool Fired() { bool now = casting.GetCurrentAnimatorStateInfo(0).IsName("SpellFire1"); shots += now && !firing ? 1 : 0; firing = now; return shots == 3; }
+        Assert.True(RunUntil(Fired, 15));
+        Host.Run(0.5f);
+        var caster = Obj("Caster").GetComponent<EnemyStats>();
+        Assert.Equal(caster.maxHealth, caster.currentHealth);   // three missiles more, none went off in its hands
     }
 
     [Fact]

@@ -233,26 +233,45 @@ public class PlayerTests : GameTest
     {
         PlayWithKit(77);
         WalkTo(72, 9);
-        Host.Step("Attack Tap");
-        Host.Run(0.6f);
-        int health = Target.currentHealth;
-        Host.Step("Attack Tap");
-        Host.Run(0.35f);
-        int afterOne = Target.currentHealth;
-        Host.Step("Attack Tap");
-        Host.Run(0.5f);
-        Assert.Equal(DelusionPlayerWeapons.AttackType.AttackTwo, Weapons.currentAttack);
-        Host.Run(0.8f);
-        int afterTwo = Target.currentHealth;
-        Assert.Equal(DelusionPlayerWeapons.WeaponState.Idle, Weapons.currentWeaponState);
+        var target = Target;
+        var (health, afterOne, afterTwo) = Combo();
         Host.Step("Attack Hold");
         Host.Run(1.3f);
-        Assert.True(afterOne < health && afterTwo < afterOne && Target.currentHealth < afterTwo);
+        Assert.True(afterOne < health && afterTwo < afterOne && target.currentHealth < afterTwo);
+        Host.Run(2f);
+        Assert.False(target.gameObject.activeSelf);       // killed, it ran its death to the end
 
         WalkTo(75, 9);
         Host.Step("Attack Tap");
         Host.Run(0.3f);
         Assert.False(GameObject.Find("Breakable").GetComponent<SmashableSpawner>().simpleObject.activeSelf);
+
+        foreach (var kit in new[] { 79f, 78f })           // the dagger's combo, then the greatsword's, each in a new game: both swings hit
+        {
+            Boot();
+            PlayWithKit(kit);
+            WalkTo(72, 9);
+            (health, afterOne, afterTwo) = Combo();
+            Assert.True(afterOne < health && afterTwo < afterOne);
+        }
+    }
+
+    /// <summary>Three taps at the target: the weapon drawn, the first swing and the combo's second; its health before and after each.</summary>
+    static (int, int, int) Combo()
+    {
+        var target = Target;
+        Host.Step("Attack Tap");
+        Host.Run(0.6f);
+        int health = target.currentHealth;
+        Host.Step("Attack Tap");
+        Host.Run(0.35f);
+        int afterOne = target.currentHealth;
+        Host.Step("Attack Tap");
+        Host.Run(0.5f);
+        Assert.Equal(DelusionPlayerWeapons.AttackType.AttackTwo, Weapons.currentAttack);
+        Host.Run(0.8f);
+        Assert.Equal(DelusionPlayerWeapons.WeaponState.Idle, Weapons.currentWeaponState);
+        return (health, afterOne, target.currentHealth);
     }
 
     [Fact]
@@ -271,6 +290,7 @@ public class PlayerTests : GameTest
         Host.Run(0.2f);
         Assert.Equal(4, Ammo);
         Assert.True(Target.currentHealth < health);
+        Assert.False(Player.GetComponent<PlayerAnimations>().fireballPool.missilePool[0].explosionCollider.gameObject.activeSelf);   // no missile's explosion
 
         WalkTo(78, 3);
         Host.Step("Interact");

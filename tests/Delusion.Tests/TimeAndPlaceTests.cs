@@ -82,12 +82,18 @@ public class TimeAndPlaceTests : GameTest
     }
 
     [Fact]
-    public void B2_RestInTheRentedInnBedUntilNightThenItLocksAgain()
+    public void B2_RentTheStewardsBedRestInItUntilNightAndANewDayLocksItAgain()
     {
-        Saved(("InnBed", Rented()));
         Play();
+        WalkTo(32, -4);                                   // the coins by the path pay for it
+        WalkTo(61, 2);
+        Host.Step("Interact");
+        Host.Step("click DialogueChoice2_Btn.onClick");   // "I need a bed."
+        Host.Step("click DialogueChoice1_Btn.onClick");   // "Here is the coin."
+        Host.Step("click SpeechExit_Btn.onClick");
+        Assert.Equal(DoorsDelusionStats.IsLocked.Unbarred, Door("InnRoom"));
         Stats.currentHealth = 5;
-        WalkTo(21, 10);
+        WalkTo(69, 18);
         Host.Step("Interact");
         Assert.Equal(DelusionManager.GameState.REST, DelusionManager.Instance.CurrentGameState);
         var panel = DelusionCharPanels.Instance.restPanel.GetComponent<RestPanel>();
@@ -104,11 +110,14 @@ public class TimeAndPlaceTests : GameTest
         Assert.InRange(Clock.starTimeSeconds, 720f, 721f);
         Assert.Equal(Stats.maxHealth.GetValue(), Stats.currentHealth);
         Assert.Equal(0, Stats.daysPlayed);
-        Assert.False(Bed("InnBed").saveData.IsActive());
-        Assert.Equal(DoorsDelusionStats.IsLocked.Barred, Door("InnBed"));
+        Assert.Equal(DoorsDelusionStats.IsLocked.Unbarred, Door("InnRoom"));
         Host.Run(1.1f);
         Assert.False(DelusionGUI.Instance.fadeCanvasScript.gameObject.activeSelf);
 
+        Host.Step("Interact");                            // until noon: the day passes, the bed locks and its door is barred
+        Host.Step("click DelusionDayNight.SleepUntilNoon");
+        Host.Run(3.2f);
+        Assert.Equal((1, DoorsDelusionStats.IsLocked.Barred), (Stats.daysPlayed, Door("InnRoom")));
         Host.Step("Interact");
         Assert.Equal(DelusionManager.GameState.RUNNING, DelusionManager.Instance.CurrentGameState);
         Assert.Equal("You cannot rest here.", Note);

@@ -171,6 +171,7 @@ public class WorldTests : GameTest
         Assert.Equal("The lift is on its way.", Note);
         Use(98, 2);
         Assert.True(Find<Animator>("LiftLeverBottomHandle").GetBool("pulled"));
+        Assert.Null(GameObject.Find("ShrineFlame"));      // the lever moves the lift alone
         Host.Run(4.2f);
         Assert.Equal(0f, carriage.position.y, 2);
     }
@@ -209,6 +210,8 @@ public class WorldTests : GameTest
     public void EasyPopZonesPopAndFadeScenerySlideDoorsAndOpenASharedBarrierOnlyWhereTheirZonesMeet()
     {
         NewGame();
+        var barrier = GameObject.Find("SharedBarrier").transform;
+        for (int i = 0; i < 900; i++, Host.Frame()) Assert.Equal(0f, barrier.position.y, 2);   // the player away, the factory passing by
         var house = GameObject.Find("EPZoneHouse").transform;
         Assert.False(house.Find("HouseInterior").gameObject.activeSelf);
         Stand(92, 50);

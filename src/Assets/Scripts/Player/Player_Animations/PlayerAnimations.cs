@@ -438,6 +438,10 @@ public class PlayerAnimations : MonoBehaviour
     public void DisableAllWeaponClips()
     {
         swordCLIP.SetActive(false);
+        swordCwkCLIP.SetActive(false);
+        daggerCLIP.SetActive(false);
+        gswordCLIP.SetActive(false);
+        bowCwkCLIP.SetActive(false);
     }
 
     // Weapon Animation
