@@ -25,6 +25,7 @@ public static class WorldDialogue
         Collider(bed.gameObject, "RayTrigBed", false);
         bed.bedResetType = RestableBed.BedResetType.resetsAfterDay;
         bed.barredDoor = WorldObjects.Doorway("InnRoomDoor", 16, DoorsDelusionStats.IsLocked.Barred, 69, world.transform).GetComponent<DoorsDelusion>();
+        bed.barredDoor.transform.rotation = Quaternion.Euler(0, 180, 0);   // its front to the lane: barred from the room's side
         var deal = steward.gameObject.AddComponent<CharTransaction>();
         deal.coinCost = 5;
         deal.restableBedScript = bed;
