@@ -19,22 +19,20 @@ public static class Placeholders
     static readonly Type[] UiParts = { typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Slider),
         typeof(UnityEngine.UI.Button), typeof(UnityEngine.UI.Scrollbar), typeof(Animator) };
 
-    /// <summary>Fills the null inspector references of every component under root (placeholders it makes included).</summary>
+    /// <summary>Fills the null inspector references of every game component under root.</summary>
     public static void Fill(GameObject root)
     {
-        var queue = new Queue<Component>(root.GetComponentsInChildren<Component>());
-        while (queue.Count > 0)
+        foreach (var owner in root.GetComponentsInChildren<Component>())
         {
-            var owner = queue.Dequeue();
             if (owner is Transform || owner.GetType().Assembly == Engine) continue;
             Overwrite(owner);
-            FillFields(owner, owner.transform, queue);
+            FillFields(owner, owner.transform);
         }
     }
 
     /// <summary>Object fields, Object arrays and lists (null elements; art arrays left empty get one), and the
     /// fields of serializable classes inside.</summary>
-    static void FillFields(object holder, Transform parent, Queue<Component> queue)
+    static void FillFields(object holder, Transform parent)
     {
         foreach (var field in SerializedFields(holder.GetType()))
         {
@@ -43,7 +41,7 @@ public static class Placeholders
             var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (typeof(Object).IsAssignableFrom(type))
             {
-                if (value as Object == null) field.SetValue(holder, Made(type, field.Name, parent, queue));
+                if (value as Object == null) field.SetValue(holder, Make(type, field.Name, parent));
             }
             else if (element != null && value is System.Collections.IList list)
             {
@@ -55,22 +53,14 @@ public static class Placeholders
                         else for (int i = 0; i < ArtCount; i++) list.Add(null);
                     }
                     for (int i = 0; i < list.Count; i++)
-                        if (list[i] as Object == null) list[i] = Made(element, field.Name + i, parent, queue);
+                        if (list[i] as Object == null) list[i] = Make(element, field.Name + i, parent);
                 }
                 else if (element.IsClass && element.IsDefined(typeof(SerializableAttribute)))
-                    foreach (var item in list) if (item != null) FillFields(item, parent, queue);
+                    foreach (var item in list) if (item != null) FillFields(item, parent);
             }
             else if (value != null && type.IsClass && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute)))
-                FillFields(value, parent, queue);
+                FillFields(value, parent);
         }
-    }
-
-    static Object Made(Type type, string name, Transform parent, Queue<Component> queue)
-    {
-        var made = Make(type, name, parent);
-        if (made is Component c && c.GetType().Assembly != Engine && c.transform.parent == parent)
-            foreach (var inner in c.gameObject.GetComponents<Component>()) queue.Enqueue(inner);
-        return made;
     }
 
     static bool IsArt(Type type) => type.Assembly == Engine && type != typeof(GameObject) && !typeof(ScriptableObject).IsAssignableFrom(type);

@@ -158,12 +158,10 @@ public class CharacterTests : GameTest
         Host.Step("Inventory");
         Stand(43, 3);
         Host.Step("Interact");
-        var inventory = DelusionInventory.Instance;
-        void Click(string id, string grid) => Host.Step($"click {grid}{inventory.currentlyShownItemsList.FindIndex(i => i.itemInstanceID == id)}.OnUse");
         foreach (var potion in new[] { "potionPoison", "potionLuck", "potionTruth" })
         {
-            for (int i = 0; i < 5 && !inventory.currentlyShownItemsList.Exists(item => item.itemInstanceID == potion); i++) Host.Step("click DelusionInventory.ScrollDownList");
-            Click(potion, "SmallSlot");
+            ScrollTo(potion);
+            ClickSlot(potion, "SmallSlot");
             Host.Step("click DelusionMenu.AcceptConfirmScreen");
         }
         Host.Step("Cancel");
@@ -172,7 +170,7 @@ public class CharacterTests : GameTest
             Host.Step("Inventory");
             Host.Step("click DelusionCharPanels.ActivateInventory");
             Host.Step("click DelusionCharPanels.SelectSubCatThree True");
-            Click(potion, "InvSlot");
+            ClickSlot(potion);
             Host.Step("click DelusionMenu.AcceptConfirmScreen");
             Host.Run(2.5f);
             Assert.True(DelusionBuffs.Instance.CheckIfBuffPresent(buff));

@@ -36,6 +36,22 @@ public abstract class GameTest : IDisposable
 
     protected static GameObject Player => GameObject.Find("DreadPlayer");
 
+    /// <summary>The ids of the items the journal or shop shows.</summary>
+    protected static string[] Shown() => DelusionInventory.Instance.currentlyShownItemsList.ConvertAll(i => i.itemInstanceID).ToArray();
+
+    /// <summary>Clicks the slot of the grid (InvSlot or SmallSlot) that shows that item.</summary>
+    protected static void ClickSlot(string id, string grid = "InvSlot") => Host.Step($"click {grid}{Array.IndexOf(Shown(), id)}.OnUse");
+
+    /// <summary>Scrolls the shown list down until it shows that item.</summary>
+    protected static void ScrollTo(string id)
+    {
+        for (int i = 0; i < 10 && !Array.Exists(Shown(), x => x == id); i++)
+        {
+            Host.Step("click DelusionInventory.ScrollDownList");
+            Host.Run(0.3f);
+        }
+    }
+
     public void Dispose()
     {
         StandInHost.Reset();

@@ -35,11 +35,6 @@ public class InventoryTests : GameTest
         Host.Step("Interact");
     }
 
-    static string[] Shown() => Inv.currentlyShownItemsList.ConvertAll(i => i.itemInstanceID).ToArray();
-
-    /// <summary>Clicks the slot of the grid (InvSlot or SmallSlot) that shows that item.</summary>
-    static void ClickSlot(string id, string grid = "InvSlot") =>
-        Host.Step($"click {grid}{Inv.currentlyShownItemsList.FindIndex(i => i.itemInstanceID == id)}.OnUse");
 
     [Fact]
     public void C8_TheInventoryKeyOpensTheJournalItsTabsListItemsThatScrollAndSlotsShowTooltips()
@@ -212,16 +207,6 @@ public class InventoryTests : GameTest
         ClickSlot("lockpick", "SmallSlot");
         Host.Step("click DelusionMenu.AcceptConfirmScreen");
         Assert.Equal(1, Stats.picks);
-    }
-
-    /// <summary>Scrolls the shown list down until it shows that item.</summary>
-    static void ScrollTo(string id)
-    {
-        for (int i = 0; i < 10 && !System.Array.Exists(Shown(), x => x == id); i++)
-        {
-            Host.Step("click DelusionInventory.ScrollDownList");
-            Host.Run(0.3f);
-        }
     }
 
     [Fact]
