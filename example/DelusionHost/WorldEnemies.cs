@@ -141,6 +141,7 @@ public static class WorldEnemies
         body.AddComponent<Animator>();
         var npc = body.AddComponent<EnemyController>();
         (npc.myFaction, npc.hostileType, npc.canSpeakToPlayer, npc.npcDialogueObj) = (Factions.Union, EnemyController.HostileType.CannotFight, true, talk);
+        body.AddComponent<AudioSource>();
         npc.myAudio = body.AddComponent<EnemyAudio>();
         npc.mySpawner = body.GetComponent<EnemySpawner>();
         npc.mySpawner.enemyObject = body;

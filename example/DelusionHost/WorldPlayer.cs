@@ -27,6 +27,7 @@ public static class WorldPlayer
         lore.loreStats = lore.GetComponent<LoreStats>();
         lore.loreStats.noLoreNeeded = true;
         lore.lookTarget = lore.transform;
+        (lore.loreMaster = Place("LoreSealMaster", world, new Vector3(76, 1, 8)).AddComponent<LoreMaster>()).requiredTriggers = new[] { lore };
         lore.GetComponent<BoxCollider>().size = new Vector3(0.8f, 80, 1);
         Place("Tower", world, new Vector3(76, 15, 1)).AddComponent<BoxCollider>().size = new Vector3(1, 30, 1);
 

@@ -134,6 +134,7 @@ public class PlayerTests : GameTest
         Host.Run(1f);
         Assert.Equal(DelusionManager.GameState.RUNNING, DelusionManager.Instance.CurrentGameState);
         Assert.False(GameObject.Find("LoreSeal").GetComponent<LoreStats>().isSealed);
+        Assert.True(GameObject.Find("LoreSealMaster").GetComponent<LoreMaster>().loreCompletion.loreChallengeComplete);
 
         float fov = camera.GetComponent<Camera>().fieldOfView;
         Host.Step("Item");

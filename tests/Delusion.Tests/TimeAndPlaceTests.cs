@@ -152,8 +152,11 @@ public class TimeAndPlaceTests : GameTest
     public void B4_EnteringHallowTownSwitchesMusicRespawnSceneryAndEventsAndLeavingUndoesThem()
     {
         Play();
+        var played = new List<string>();
+        StandInHost.AudioPlayed = (source, clip) => played.Add(source.name);
         WalkTo(24, 22);
         Host.Run(1.5f);
+        Assert.Contains("Wolf", played);                             // its taunt
         Assert.Equal(DreadSubRegions.HallowTown, DelusionRegions.Instance.currentSubRegion);
         Assert.Equal("hallowTownMusic", Music);
         Assert.True(GameObject.Find("TownRespawn").GetComponent<DeathRespawnPoint>().pointActive);
