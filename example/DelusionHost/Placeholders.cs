@@ -81,7 +81,7 @@ public static class Placeholders
         if (typeof(Component).IsAssignableFrom(type))
         {
             if (type.Assembly != Engine) return Near(parent, type);
-            if (type.Assembly == Engine && parent.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) is Component own) return own;
+            if (parent.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) is Component own) return own;
             var go = Child(name, parent);
             return go.GetComponents<Component>().FirstOrDefault(type.IsInstanceOfType) ?? go.AddComponent(Concrete(type));
         }

@@ -42,12 +42,11 @@ public static class WorldTimeAndPlace
         var quake = Trigger(Make(world, "TownQuake", new Vector3(24, 1, 22), typeof(EndlessQuake), typeof(EndlessQuakeReset)), 2);
         quake.GetComponent<EndlessQuake>().resetScript = quake.GetComponent<EndlessQuakeReset>();
         var wolf = Make(Trigger(Make(world, "TownAmbush", new Vector3(24, 1, 22), typeof(EnemyCombatEncounter)), 2), "Wolf",
-            new Vector3(24, 1, 23.5f), typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(EnemyController)).GetComponent<EnemyController>();
+            new Vector3(24, 1, 23.5f), typeof(UnityEngine.AI.NavMeshAgent), typeof(Animator), typeof(AudioSource), typeof(EnemyController)).GetComponent<EnemyController>();
         wolf.GetComponent<EnemyAnimator>().modelOfAnimator = wolf.gameObject;
         wolf.hostileType = EnemyController.HostileType.Passive;
         wolf.meleeAttacks = EnemyController.MeleeAttacks.Melee_None;
         (wolf.mySpawner = wolf.GetComponent<EnemySpawner>()).enemyObject = wolf.gameObject;
-        wolf.gameObject.AddComponent<AudioSource>();
         wolf.myAudio = wolf.gameObject.AddComponent<EnemyAudio>();
         (wolf.GetComponent<EnemyCombat>().weaponClip = Make(wolf.gameObject, "WolfBite", wolf.transform.position, typeof(EnemyWpnCollider))).SetActive(false);
         var senses = Make(wolf.gameObject, "WolfSenses", wolf.transform.position, typeof(SphereCollider), typeof(EnemyDetector));

@@ -35,7 +35,6 @@ public class InventoryTests : GameTest
         Host.Step("Interact");
     }
 
-
     [Fact]
     public void C8_TheInventoryKeyOpensTheJournalItsTabsListItemsThatScrollAndSlotsShowTooltips()
     {
