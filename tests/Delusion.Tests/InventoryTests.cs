@@ -66,6 +66,16 @@ public class InventoryTests : GameTest
 
         Host.Step("Inventory");
         Assert.Equal(DelusionManager.GameState.RUNNING, DelusionManager.Instance.CurrentGameState);
+
+        Player.transform.position = new Vector3(58, 1, -7);       // walks into the goblin pact: a quest begun
+        Host.Step("Move 0 1");
+        Host.Run(0.3f);
+        Host.Step("Move 0 0");
+        Host.Step("Inventory");
+        Host.Step("click DelusionCharPanels.ActivateQuest");
+        Assert.Equal(1, Inv.smallGridDisplaySlots.Count(slot => slot.activeSelf));
+        Host.Step("click DelusionInventory.StartCompletedQuests");
+        Assert.Equal(0, Inv.smallGridDisplaySlots.Count(slot => slot.activeSelf));
     }
 
     [Fact]

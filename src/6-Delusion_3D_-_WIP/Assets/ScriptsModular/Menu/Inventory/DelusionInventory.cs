@@ -1453,7 +1453,6 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     private void QuestScreen()
     {
         activeSelectionMode = SelectionMode.Quests;
-        activeQuestCat = ActiveQuestCategory.active;
         invCategoryTabsParent.SetActive(true);
         coinsPanel.SetActive(false);
         currentTopRow = 1;
