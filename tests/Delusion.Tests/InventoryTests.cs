@@ -1,5 +1,6 @@
 // C8-C14: journal, equipment, quick slots, quick use, shops, crafting and alchemy.
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -309,5 +310,21 @@ public class InventoryTests : GameTest
         Host.Step("click EquipWeapon1.OnPointerClick Right");
         Assert.Empty(errors);
         Assert.Null(Equipment.eqpWeapons[0]);
+    }
+
+    [Fact]
+    public void TheItemTablesReadACastTimeWithADecimalPointUnderACommaDecimalCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Boot();
+            Assert.Equal(2f, DelusionItemDatabase.Instance.GetItem("spellHeal").castTime);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -223,7 +224,7 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
                 Item newItem = new Item();
 
                 //AssignID
-                newItem.itemID = splitMaster[0];
+                newItem.itemID = splitMaster[0].Trim();
 
                 //Assign the Item Sub-Category
                 string temp = splitMaster[2].Trim();
@@ -348,7 +349,7 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
                 //Assign Cast Time
                 if (!(string.IsNullOrEmpty(splitMaster[7].Trim())))
                 {
-                    if (!(float.TryParse(splitMaster[7], out newItem.castTime)))
+                    if (!(float.TryParse(splitMaster[7], NumberStyles.Float, CultureInfo.InvariantCulture, out newItem.castTime)))
                     {
                         Debug.LogError("Can't parse cast time for " + newItem.itemID);
                     }
@@ -356,7 +357,7 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
 
                 if (!(string.IsNullOrEmpty(splitMaster[7].Trim())))
                 {
-                    if (!(float.TryParse(splitMaster[7], out newItem.castTime)))
+                    if (!(float.TryParse(splitMaster[7], NumberStyles.Float, CultureInfo.InvariantCulture, out newItem.castTime)))
                     {
                         Debug.LogError("Can't parse cast time for " + newItem.itemID);
                     }
