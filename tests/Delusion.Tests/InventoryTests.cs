@@ -192,6 +192,7 @@ public class InventoryTests : GameTest
         Host.Step("click DelusionMenu.AcceptConfirmScreen");
         Assert.Equal(27 - 14, Stats.coin);
         Assert.Equal(1, Inv.GetItemFromInvAnyRarity("potionMana").amount);
+        Assert.True(DelusionSave.Instance.Facts.GetFact("potionMana", out int held) && held == 1);
         var stock = GameObject.Find("ShopCounter").GetComponent<ShopUse>().shopInventory;
         Assert.Equal(1, stock.Find(i => i.itemInstanceID == "potionMana").amount);
         Assert.Contains(stock, i => i.itemInstanceID == "sword");

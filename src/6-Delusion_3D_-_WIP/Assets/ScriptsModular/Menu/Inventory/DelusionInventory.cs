@@ -581,7 +581,8 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     {
         if (stackable.item.isStackable)
         {
-            if (stackable.ReduceAmount_TrueIfDepleted(amount))
+            stackable.amount -= amount;
+            if (stackable.amount < 1)
             {
                 actualShopList.Remove(stackable);
                 actualShopList.TrimExcess();
