@@ -48,6 +48,11 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
         Subscribe();
     }
 
+    void OnDisable()
+    {
+        UnSubscribe();
+    }
+
     void OnDestroy()
     {
         if (MonoSingleton<DelusionInput>.Instance != null)
@@ -72,7 +77,7 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
         {
             return;
         }
-        if(EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && canScrollPage == CanScrollPage.CanScrollUp && MonoSingleton<DelusionInventory>.Instance.scrollUpPossible)
+        if(EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && canScrollPage != CanScrollPage.CanScrollDown && MonoSingleton<DelusionInventory>.Instance.scrollUpPossible)
         {
             MonoSingleton<DelusionInventory>.Instance.ScrollUpList();
         }
@@ -84,7 +89,7 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
         {
             return;
         }
-        if(EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && canScrollPage == CanScrollPage.CanScrollDown && MonoSingleton<DelusionInventory>.Instance.scrollDownPossible)
+        if(EventSystem.current.currentSelectedGameObject == gameObject && buttonIsSelected && canScrollPage != CanScrollPage.CanScrollUp && MonoSingleton<DelusionInventory>.Instance.scrollDownPossible)
         {
             MonoSingleton<DelusionInventory>.Instance.ScrollDownList();
         }
@@ -92,6 +97,7 @@ public class ButtonInventoryScroll : MonoBehaviour, ISelectHandler, IDeselectHan
 
     void Subscribe()
     {
+        UnSubscribe();
         switch (canScrollPage)
         {
             case CanScrollPage.CanScrollUp:
