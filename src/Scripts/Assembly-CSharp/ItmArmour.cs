@@ -12,7 +12,7 @@ using XNode;
 [System.Serializable]
 public class ItmArmour : Item
 {
-    void Awake()
+    public ItmArmour()
     {
         subItemCategory = SubItemCategory.Body;
     }

@@ -12,7 +12,7 @@ using XNode;
 [System.Serializable]
 public class ItmHelmet : Item
 {
-    void Awake()
+    public ItmHelmet()
     {
         subItemCategory = SubItemCategory.Head;
     }

@@ -20,7 +20,7 @@ public class ItmPotion : Item
         luck,
     }
 
-    void Awake()
+    public ItmPotion()
     {
         subItemCategory = SubItemCategory.Useable;
     }

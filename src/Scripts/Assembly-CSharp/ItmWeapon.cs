@@ -19,7 +19,7 @@ public class ItmWeapon : Item
         bow
     }
 
-    void Awake()
+    public ItmWeapon()
     {
         subItemCategory = SubItemCategory.Weapon;    
     }
