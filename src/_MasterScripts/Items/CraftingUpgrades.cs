@@ -13,6 +13,7 @@ public class CraftingUpgrades {
     public CraftPossible voidPossible;
     public CraftType craftType;
     public ItemRarity thisRarity;
+    public bool isHat;
 
 
     private List<ItemInstance> inventoryUseables = new List<ItemInstance>();
@@ -56,7 +57,7 @@ public class CraftingUpgrades {
         switch (thisRarity) {
             case ItemRarity.Poor:
 
-                commonPossible = CheckEnoughMaterials(MonoSingleton<DelusionItemDatabase>.Instance.itemUpgradeData.clothingCommon);
+                commonPossible = CheckEnoughMaterials(isHat ? MonoSingleton<DelusionItemDatabase>.Instance.itemUpgradeData.hatsCommon : MonoSingleton<DelusionItemDatabase>.Instance.itemUpgradeData.clothingCommon);
                 break;
         }
     }

@@ -234,6 +234,7 @@ public class ItemInstance : IComparable<ItemInstance> {
 
     public CraftingUpgrades CalculatePossibleUpgrades() {
         CraftingUpgrades craftingUpgrade = new CraftingUpgrades(rarity, CalculateCraftType());
+        craftingUpgrade.isHat = item.subItemCategory == SubItemCategory.Head;
 
         craftingUpgrade.CalculatePossibleUpgrades();
 
