@@ -262,9 +262,9 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
 
         Debug.Log("remove item? " + playerTask.activeStage.itemRemoved);
 
-        if (playerTask.activeStage.itemsToRemove != null)
+        if (playerTask.activeStage.itemsToRemove != null || !string.IsNullOrEmpty(playerTask.activeStage.itemRemoved))
         {
-            if (playerTask.activeStage.itemsToRemove.Count > 1)
+            if (playerTask.activeStage.itemsToRemove?.Count > 1)
             {               
                 RemoveMultipleItems(playerTask.activeStage);
             }

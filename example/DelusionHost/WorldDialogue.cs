@@ -39,7 +39,6 @@ public static class WorldDialogue
         crier.dialogueTriggerStageOrMore = Crier(crier.transform, "CrierNews", t => { t.softTrigger = t.onlyTriggersOnFact = true; t.factMustBeTrue = "BellRung"; });
         var approach = Place("CrierSquare", 62, 12).AddComponent<ProximityTrigger>();
         approach.TriggerRadiusOverride = 1.5f;
-        approach.GetComponent<SphereCollider>().isTrigger = true;
 
         // the gate: walking in starts the academy task, moves the world state on, swaps objects, opens the portal's
         // animator and plays music; walking out closes it again

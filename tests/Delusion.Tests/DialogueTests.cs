@@ -355,6 +355,28 @@ public class DialogueTests : GameTest
         Assert.Equal("Someone left this note here.", books.questNote_Text.text);
         Host.Step("Cancel");
         Assert.Equal(DelusionManager.GameState.RUNNING, State);
+
+        GameObject.Find("Book").GetComponent<BookUse>().bookState = BookState.SingleImage;   // the log has no picture: it opens as text
+        Use(68);
+        Assert.Equal(DelusionManager.GameState.BOOK, State);
+        Assert.True(books.page1_Text.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheStewardTakesTheBedsPriceInAnItemOfAnyRarity()
+    {
+        Enter();
+        var inventory = DelusionInventory.Instance;
+        var deal = GameObject.Find("StewardNPC").GetComponent<CharTransaction>();
+        deal.transactionCost = CharTransaction.TransactionCost.item;
+        deal.itemCostID = "sword";
+        inventory.StoreItem(inventory.CreateItem("sword", ItemRarity.Fine, 1), ItemPopupMode.ForceNote);
+        Use(61);
+        Reply(2);                                           // "I need a bed."
+        Assert.Equal(new[] { "Here is the coin.", "Something else." }, Choices);
+        Reply(1);
+        Assert.Equal("Your bed is ready.", Said);
+        Assert.Null(inventory.GetItemFromInvAnyRarity("sword"));
     }
 
     [Fact]

@@ -37,6 +37,7 @@ public class ProximityTrigger : MonoBehaviour
 		{
 			SphereColliderRef.radius = TriggerRadiusOverride;
 		}
+		SphereColliderRef.isTrigger = true;
 
 		RigidBodyRef.isKinematic = true;
 		RigidBodyRef.useGravity = false;

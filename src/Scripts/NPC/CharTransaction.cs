@@ -98,7 +98,7 @@ public class CharTransaction : MonoBehaviour
             Debug.Log("looking for itemID: " + itemCostID);
             if (DelusionInventory.Instance.GetItemFromInvAnyRarity(itemCostID) != null)
             {
-                itemCostInstance = DelusionInventory.Instance.GetItemFromInventory(itemCostID, itemCostRarity);
+                itemCostInstance = DelusionInventory.Instance.GetItemFromInvAnyRarity(itemCostID);
             }
         }
 

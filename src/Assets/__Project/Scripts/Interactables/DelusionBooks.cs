@@ -525,11 +525,11 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
             }
         }
         // move to image if below the minimum
-        else if (currentBookState == BookState.SingleText && startingBookState == BookState.SingleImage)
+        else if (currentBookState == BookState.SingleText && startingBookState == BookState.SingleImage && currentBookData.hasSprite)
         {
             StartSingleImage();
         }
-        else if (currentBookState == BookState.DoubleText && startingBookState == BookState.DoubleImage)
+        else if (currentBookState == BookState.DoubleText && startingBookState == BookState.DoubleImage && currentBookData.hasSprite)
         {
             StartDoubleImage();
         }
