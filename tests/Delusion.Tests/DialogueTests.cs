@@ -242,7 +242,7 @@ public class DialogueTests : GameTest
         WalkTo(62, 11);
         Assert.Equal(new[] { "Bell Use", "WardenNPC Talk", "CrierSquare Approach" }, questEvents);
         Assert.Equal(new[] { "updated WatchTaken", "bool WatchTaken True", "updated wardenWatch", "int wardenWatch 10", "added wardenWatch",
-            "updated wardenWatch", "bool wardenWatch True", "updated wardenWatch", "int wardenWatch 10", "removed wardenWatch" }, facts);
+            "updated wardenWatch", "bool wardenWatch True", "updated wardenWatch", "int wardenWatch 10" }, facts);
     }
 
     [Fact]

@@ -103,6 +103,7 @@ public class FactDB
     public void SetFact(string key, int value)
     {
         bool increased = false;
+        bool decreased = false;
 
         // Update dictionary value if key already exists, otherwise add it to dictionary
         if (m_intFacts.ContainsKey(key))
@@ -110,11 +111,13 @@ public class FactDB
             var oldValue = m_intFacts[key];
             m_intFacts[key] = value;
             increased = value > oldValue;
+            decreased = value < oldValue;
         }
         else
         {
             m_intFacts.Add(key, value);
             increased = value > 0;
+            decreased = value < 0;
         }
 
         DelusionQuest.Instance.FactUpdated.Invoke(key);
@@ -125,7 +128,7 @@ public class FactDB
         {
             DelusionQuest.Instance.FactItemAdded.Invoke(key);
         }
-        else
+        else if (decreased)
         {
             DelusionQuest.Instance.FactItemRemoved.Invoke(key);
         }
@@ -169,7 +172,7 @@ public class FactDB
 
     public static bool ValidateFactCondition(string FactKey, string FactVal, EFactValueCondition Condition)
     {
-        if (FactVal.All(char.IsDigit))
+        if (FactVal.TrimStart('-').All(char.IsDigit))
         {
             if (int.TryParse(FactVal, out int IntVal))
             {

@@ -243,7 +243,7 @@ public class NPCBase : MonoBehaviour
         string[] words = stringToParse.Split(',');
         string taskID = words[0].Trim();
         int intToParse = -1;
-        int.TryParse(words[1].Trim(), out intToParse);
+        if (!int.TryParse(words[1].Trim(), out intToParse)) intToParse = -1;
         DelusionTasks.Instance.TaskStageTrigger(taskID, intToParse, hasPopup);
     }
 

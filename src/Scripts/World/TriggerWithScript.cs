@@ -183,6 +183,7 @@ public class TriggerWithScript : UsableBase, ISaveable
         {
             instantNoSound = true;
             Activate();
+            instantNoSound = false;
         }
     }
     #endregion

@@ -59,7 +59,7 @@ public class FactBasedConditionText: IEquatable<FactBasedConditionText>
     {
         int hashCode = -1802637419;
         hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(Text);
-        hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<List<string>>.Default.GetHashCode(ExtendedText);
+        hashCode = hashCode * -1521134295 + ExtendedText.Count.GetHashCode();
         hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(FactKey);
         hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(FactValue);
         hashCode = hashCode * -1521134295 + Condition.GetHashCode();
@@ -160,8 +160,8 @@ public class DialogueNodeTextData : IEquatable<DialogueNodeTextData>
     {
         int hashCode = 1035057838;
         hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(Default);
-        hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<List<string>>.Default.GetHashCode(ExtendedDefault);
-        hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<List<FactBasedConditionText>>.Default.GetHashCode(FactBasedConditions);
+        hashCode = hashCode * -1521134295 + ExtendedDefault.Count.GetHashCode();
+        hashCode = hashCode * -1521134295 + FactBasedConditions.Count.GetHashCode();
         hashCode = hashCode * -1521134295 + System.Collections.Generic.EqualityComparer<HideChoiceCondition>.Default.GetHashCode(HideCondition);
         hashCode = hashCode * -1521134295 + IsHidden.GetHashCode();
         return hashCode;
