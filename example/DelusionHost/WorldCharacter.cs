@@ -75,15 +75,14 @@ public static class WorldCharacter
     static ItemInstance Equipped(string id, EquippedSlot slot) =>
         new ItemInstance { itemInstanceID = id, amount = 1, isEquipped = true, equippedSlot = slot };
 
-    /// <summary>A walk-in trigger at (x, 1, -5) that moves the world state on (keeping the cell's music on; the world
-    /// state's music follows), and an object 3 m behind it that the state turns on.</summary>
+    /// <summary>A walk-in trigger at (x, 1, -5) that moves the world state on (no music of its own: the world state's
+    /// music follows), and an object 3 m behind it that the state turns on.</summary>
     static void WorldState(GameObject area, string name, float x, CharWorldState state)
     {
         var trigger = Trigger(Place(name + "Trigger", area, new Vector3(x, 1, -5))).gameObject.AddComponent<TriggerOnPlayerEnter>();
         trigger.setsNewWorldState = true;
         trigger.newCharWorldState = state;
         trigger.staysActivated = true;
-        trigger.musicToPlay = DelusionMusic.Instance.charCreation;
         var listener = Place(name + "Listener", area, new Vector3(x, 1, -8)).AddComponent<TriggerByFactOrTask>();
         listener.typeOfTrigger = TriggerByFactOrTask.FactOrTask.CharWorldState;
         listener.worldState = state;

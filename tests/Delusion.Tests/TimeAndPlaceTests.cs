@@ -196,6 +196,11 @@ public class TimeAndPlaceTests : GameTest
         var ambience = GameObject.Find("AtmosphereAudio").GetComponent<AudioSource>();
         Assert.True(ambience.isPlaying && ambience.loop);
         Assert.InRange(ambience.volume, 0.7f, 0.8f);
+
+        WalkTo(21, 32);                                              // into the town music and out before its fade ends
+        WalkTo(24, 32);
+        Host.Run(2.5f);
+        Assert.Equal("hallowMusic", Music);
     }
 
     [Fact]

@@ -6,6 +6,7 @@ public class DelusionMusic : MonoSingleton<DelusionMusic>
 	public bool restartMusic;
 	bool inCombat;
 	float maxVol = 1;
+	AudioClip requestedClip;
 
 	public AudioSource musicLayer;
 
@@ -130,8 +131,9 @@ public class DelusionMusic : MonoSingleton<DelusionMusic>
 
 	public void PlayMusic(AudioClip newClip)
 	{
-		if (musicLayer.clip == newClip)
+		if (requestedClip == newClip)
 			return;
+		requestedClip = newClip;
 		StopAllCoroutines();
 
 		if (musicLayer.isPlaying == false)
@@ -144,6 +146,8 @@ public class DelusionMusic : MonoSingleton<DelusionMusic>
 	}
 	public void StopMusic()
 	{
+		requestedClip = null;
+		StopAllCoroutines();
 		StartCoroutine(FadeDownMusic(musicLayer));
 	}
 
