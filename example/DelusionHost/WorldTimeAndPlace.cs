@@ -2,8 +2,9 @@
 // locks after a rest and a lodge bed that locks after a day (each unbars its door while rented), and a traveller's kit
 // (time spell, map); a no-rest zone at (28, 12). The Hallow Town region at (24, 22) with its respawn point, scenery,
 // earthquake and wolf ambush, and the cell gate that moves the world state on at (28, 22); the town music, ambience
-// and a map landmark at z 32; snow cairns used from z 42; lamps lit at night at z 52; the sun, a ring turning with
-// the time and the skybox camera. Values the scene sets on one object are set here; those of a kind, in Data/<Type>.json.
+// and a map landmark at z 32, the town's ambience at z 35; snow cairns used from z 42; lamps lit at night at z 52; the
+// sun, a ring turning with the time and the skybox camera. Values the scene sets on one object are set here; those of
+// a kind, in Data/<Type>.json.
 using UnityEngine;
 
 public static class WorldTimeAndPlace
@@ -61,6 +62,7 @@ public static class WorldTimeAndPlace
         Trigger(Make(world, "HallowTownMusic", new Vector3(21, 1, 32), typeof(MusicHallowTown)), 2);
         Make(world, "AtmosphereAudio", new Vector3(23, 0, 32), typeof(AtmosphereAudio));
         Trigger(Make(world, "CaveAmbience", new Vector3(24, 1, 32), typeof(AtmosphereAudioTrigger)), 2);
+        Trigger(Make(world, "TownAmbience", new Vector3(24, 1, 35), typeof(AtmosphereAudioTrigger)), 2).GetComponent<AtmosphereAudioTrigger>().sound = AtmosphereType.Town;
         Trigger(Make(world, "Landmark", new Vector3(27, 1, 32), typeof(RegionMapLandmark)), 2);
 
         var snow = Make(world, "TundraSnow", new Vector3(25, 0, 46), typeof(TundraSnow));

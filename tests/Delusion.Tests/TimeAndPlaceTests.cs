@@ -201,6 +201,10 @@ public class TimeAndPlaceTests : GameTest
         WalkTo(24, 32);
         Host.Run(2.5f);
         Assert.Equal("hallowMusic", Music);
+        WalkTo(24, 35);                                              // the town's ambience, and back while the cave's still fades out
+        WalkTo(24, 32);
+        GameObject.Find("AtmosphereAudio").GetComponent<AtmosphereAudio>().mixer.GetFloat("Reverb_Decay", out float decay);
+        Assert.Equal(2.5f, decay);
     }
 
     [Fact]

@@ -104,8 +104,8 @@ public class AtmosphereAudio : MonoBehaviour
     public AudioMixer mixer;
     public float masterVolume = 1;
 
-    float reverbMixCurrent = -80;
-    float reverbMixTarget = -80;
+    float reverbMixCurrent = 0;
+    float reverbMixTarget = 0;
     float reverbSmoothVel;
     const float reverbSmoothTime = 1;
 
@@ -145,6 +145,7 @@ public class AtmosphereAudio : MonoBehaviour
             {
                 srcs[i].FadeIn();
                 FadeOut(i);
+                SetReverb(atmosphereDatabase[(int)a].reverbVol, atmosphereDatabase[(int)a].reverbDecay);
                 return;
             }
         }

@@ -1,3 +1,3 @@
 // Index into AtmosphereAudio.atmosphereDatabase.
 [System.Serializable]
-public enum AtmosphereType        { Default }
+public enum AtmosphereType        { Default, Town }
