@@ -186,7 +186,7 @@ public class DelusionRegions : MonoSingleton<DelusionRegions>
     public void ExitMapLandmark(string landmarkName)
     {
         if (currentMapLandmark == landmarkName) currentMapLandmark = "";
-        else Debug.LogError("Exiting landmark but does not match current landmark.");
+        else { Debug.LogError("Exiting landmark but does not match current landmark."); return; }
         playerNearMapLandmark = false;
         mapIsLandmark = false;
     }
@@ -207,7 +207,7 @@ public class DelusionRegions : MonoSingleton<DelusionRegions>
     public string GetFactionRepAsString(Factions faction)
     {
         var rep = CheckFactionReputation(faction);
-        return MonoSingleton<DelusionTextFiles>.Instance.GetText(GetReputationString(rep));
+        return GetReputationString(rep);
     }
     public string GetFactionNameAsString(Factions faction) => MonoSingleton<DelusionTextFiles>.Instance.GetText(GetFactionString(faction, false));
 

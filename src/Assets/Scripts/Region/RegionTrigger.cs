@@ -26,6 +26,7 @@ public class RegionTrigger : MonoBehaviour
     private void OnTriggerExit(Collider other){
         if (other.CompareTag("RegionTrigger")) {
             Debug.Log(other.tag + " has left region: " + gameObject.name);
+            playerIsInRegion = false;
             RegionLeft();
         }
     }
