@@ -331,7 +331,7 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
                 if (!taskTextData.TryGetValue(splitTasks[1].Trim(), out rootTask))
                 {
                     Debug.LogError("Could not find parent task for stage: " + splitTasks[0] + " with taskID: " + splitTasks[1]);
-                    return;
+                    continue;
                 }
 
                 TaskStage stage = new TaskStage();
@@ -389,7 +389,7 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
                     string[] toSetTrue = splitTasks[7].Split(',');
                     foreach(string s in toSetTrue)
                     {
-                        stage.factsToSetTrue.Add(s);
+                        stage.factsToSetTrue.Add(s.Trim());
                     }
                 }
 
@@ -400,7 +400,7 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
                     string[] toSetFalse = splitTasks[8].Split(',');
                     foreach (string s in toSetFalse)
                     {
-                        stage.factsToSetFalse.Add(s);
+                        stage.factsToSetFalse.Add(s.Trim());
                     }
                 }
 
@@ -518,7 +518,7 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
                     string[] names = splitTasks[16].Split(',');
                     for (int j = 0; j < names.Length; j++)
                     {
-                        names[j].Trim();                      
+                        names[j] = names[j].Trim();                      
                         factionNames.Add(names[j]);
                     }
 

@@ -382,4 +382,17 @@ public class DialogueTests : GameTest
         Assert.False(agent.isStopped);
         Assert.InRange(steward.transform.position.x, 58.5f, 60f);
     }
+
+    [Fact]
+    public void AStageRowOfAMistypedTaskLeavesTheLaterTasksAndAStageSetsEachFactItLists()
+    {
+        var texts = DelusionTextFiles.Instance;
+        texts.taskData_allLanguages = new TextAsset(texts.taskData_allLanguages.text
+            .Replace("10|academyEntry|", "10|academyEntri|").Replace("|WatchTaken|", "|WatchTaken, WatchSworn|"));
+        Host.Step("click DelusionSettings.SetLanguageEnglish");        // the texts parsed again
+        Enter();
+        TakeWatch();
+        Assert.Equal(10, IntFact("wardenWatch"));
+        Assert.True(Fact("WatchTaken") && Fact("WatchSworn"));
+    }
 }
