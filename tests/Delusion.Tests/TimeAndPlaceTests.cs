@@ -196,6 +196,15 @@ public class TimeAndPlaceTests : GameTest
         var ambience = GameObject.Find("AtmosphereAudio").GetComponent<AudioSource>();
         Assert.True(ambience.isPlaying && ambience.loop);
         Assert.InRange(ambience.volume, 0.7f, 0.8f);
+
+        WalkTo(21, 32);                                              // into the town music and out before its fade ends
+        WalkTo(24, 32);
+        Host.Run(2.5f);
+        Assert.Equal("hallowMusic", Music);
+        WalkTo(24, 35);                                              // the town's ambience, and back while the cave's still fades out
+        WalkTo(24, 32);
+        GameObject.Find("AtmosphereAudio").GetComponent<AtmosphereAudio>().mixer.GetFloat("Reverb_Decay", out float decay);
+        Assert.Equal(2.5f, decay);
     }
 
     [Fact]
