@@ -316,6 +316,13 @@ public class PlayerTests : GameTest
         Host.Run(0.3f);
         Assert.Equal(4, Ammo);
         Assert.True(Target.currentHealth < health);
+
+        Host.Run(1f);                                     // the gun shot empty, then tapped once more: no shot, no stamina
+        for (int i = 0; i < 6 && DelusionInventory.Instance.GetItemFromInvAnyRarity("ammo") != null; i++) { Host.Step("Attack Tap"); Host.Run(1.2f); }
+        Host.Run(2f);
+        float stamina = Stats.currentStamina;
+        Host.Step("Attack Tap");
+        Assert.True(stamina > 0 && Stats.currentStamina >= stamina);
     }
 
     [Fact]

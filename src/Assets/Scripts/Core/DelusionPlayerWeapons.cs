@@ -752,13 +752,13 @@ public class DelusionPlayerWeapons : MonoSingleton<DelusionPlayerWeapons>
 
 	private void ClockworkAttack()
 	{
-		if (!MonoSingleton<DelusionStats>.Instance.ChangeStamina(smallStaminaAttack, false)) return;
-
 		if (ClockworkGunEquipped() && !CheckAmmo()) // Check ammo for guns but not other clockwork weapons
 		{
 			MonoSingleton<DelusionNote>.Instance.StartSimpleNote("ammo", "NOTE_AMMO_DEPLETED", false);
 			return;
 		}
+
+		if (!MonoSingleton<DelusionStats>.Instance.ChangeStamina(smallStaminaAttack, false)) return;
 
 		MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.weaponSlash);
 		SetWeaponActionState(WeaponState.Attacking, false);
