@@ -497,11 +497,11 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
         yield return new WaitForSeconds(1.9f);
         if (MonoSingleton<DelusionBuffs>.Instance.CheckItemBuffs("ringPotion"))
         {
-            MonoSingleton<DelusionStats>.Instance.ChangeHealth(50);
+            MonoSingleton<DelusionStats>.Instance.ChangeHealth(75);
         }
         else
         {
-            MonoSingleton<DelusionStats>.Instance.ChangeHealth(75);
+            MonoSingleton<DelusionStats>.Instance.ChangeHealth(50);
         }
         MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.potionDrink);
     }

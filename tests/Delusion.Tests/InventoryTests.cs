@@ -300,4 +300,21 @@ public class InventoryTests : GameTest
         Assert.Empty(errors);
         Assert.Null(Equipment.eqpWeapons[0]);
     }
+
+    [Fact]
+    public void C11_AHealthPotionHealsMoreWithThePotionRingWorn()
+    {
+        StartWithKitAndJournal();
+        Host.Step("Inventory");
+        Host.Step("click DelusionCharPanels.SelectSubCatTwo True");
+        ClickSlot("ringPotion");
+        Host.Step("click DelusionMenu.AcceptConfirmScreen");
+        Host.Step("Inventory");
+        Assert.True(DelusionBuffs.Instance.CheckItemBuffs("ringPotion"));
+        DelusionStats.Instance.ChangeHealth(-80);
+        float health = Stats.currentHealth;
+        Host.Step("Item");
+        Host.Run(2.5f);
+        Assert.True(Stats.currentHealth >= health + 75);
+    }
 }
