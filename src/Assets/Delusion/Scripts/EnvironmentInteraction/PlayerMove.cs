@@ -127,6 +127,7 @@ public class PlayerMove : MonoBehaviour
     {
         delusionControls.Disable();
         CancelInvoke(nameof(VerySlowUpdate));
+        OnDestroy(); // the input handlers go as well; OnEnable adds them again
     }
 
     private void OnDestroy()
