@@ -144,10 +144,10 @@ public class PlayerLook : MonoBehaviour
 
     private void ForceLookInstant()
     {
-        Quaternion lookRot = Quaternion.LookRotation(forcedTarget.position - transform.position);
+        Quaternion lookRot = Quaternion.LookRotation(snapLookTarget.position - transform.position);
         playerBody.rotation = lookRot;
 
-        Quaternion forceLook = Quaternion.LookRotation(forcedTarget.position - transform.position);
+        Quaternion forceLook = Quaternion.LookRotation(snapLookTarget.position - transform.position);
         forceLook.y = 0; forceLook.z = 0;
 
         transform.localRotation = forceLook;
