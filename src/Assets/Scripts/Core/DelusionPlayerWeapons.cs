@@ -84,7 +84,7 @@ public class DelusionPlayerWeapons : MonoSingleton<DelusionPlayerWeapons>
 			playerAnims = player.GetComponent<PlayerAnimations>();
 		}
 
-		playerAnims.DisableAllWeapons();
+		if (playerAnims != null) playerAnims.DisableAllWeapons();
 	}
 
 	internal void IdleAnim()

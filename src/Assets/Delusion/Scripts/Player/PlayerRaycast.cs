@@ -97,7 +97,7 @@ public class PlayerRaycast : MonoBehaviour
             if (whatIHit.collider.CompareTag("RayTrigTeleport"))
             {
                 // We only need to cache the TransitCrystal once per viewpoint.
-                if (transitCrystal == null) { transitCrystal = whatIHit.collider.gameObject.GetComponent<TransitCrystalPoint>(); }
+                if (transitCrystal == null || transitCrystal.gameObject != whatIHit.collider.gameObject) { transitCrystal = whatIHit.collider.gameObject.GetComponent<TransitCrystalPoint>(); }
                 
                 if (transitCrystal != null && MonoSingleton<DelusionPlayerSpell>.Instance.teleportEquipped)
                 {

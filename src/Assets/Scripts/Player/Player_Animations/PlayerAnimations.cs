@@ -226,7 +226,7 @@ public class PlayerAnimations : MonoBehaviour
 
         foreach (ParticleSystem ps in particles)
         {
-            if (ps == null) break;
+            if (ps == null) continue;
             ps.gameObject.SetActive(true);
             ps.Play();
         }
@@ -241,6 +241,7 @@ public class PlayerAnimations : MonoBehaviour
 
         foreach (ParticleSystem ps in particles)
         {
+            if (ps == null) continue;
             ps.Stop();
         }
     }
