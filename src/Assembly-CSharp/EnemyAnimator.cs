@@ -180,7 +180,7 @@ public class EnemyAnimator : MonoBehaviour
                 break;
         }
 
-        if (itemExists == false) { arrayToToggle[0].SetActive(isActive); }
+        if (itemExists == false && arrayToToggle[0] != null) { arrayToToggle[0].SetActive(isActive); }
     }
 
     public void ActivateSpellEffect(EnemyCombat.SpellType spell, GameObject[] array)
@@ -213,7 +213,7 @@ public class EnemyAnimator : MonoBehaviour
                     array[i].GetComponent<SpellEffect>().StartEffect();
                 }
             }
-            else
+            else if (array[i] != null)
             {
                 array[i].SetActive(false);
             }
@@ -225,7 +225,7 @@ public class EnemyAnimator : MonoBehaviour
 
         for (int i = 0; i < array.Length; i++)
         {
-            array[i].SetActive(false);
+            if (array[i] != null) { array[i].SetActive(false); }
         }
     }
 
@@ -371,6 +371,7 @@ public class EnemyAnimator : MonoBehaviour
 
         animator.SetTrigger("activateHolster");
         isHolstering = true;
+        holsterStopTimer = 0;
 
         if (controller != null)
         {

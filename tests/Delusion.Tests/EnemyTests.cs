@@ -216,6 +216,30 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void G6_ALevelTwoGhoulComesStrongerAndDiesAndAGuardWithoutAHolsteredWeaponResetsWhenThePlayerDies()
+    {
+        Play();
+        var ghoul = Obj("GhoulSpawner").GetComponent<EnemySpawner>().enemyObject.GetComponent<EnemyController>();
+        ghoul.myLevel = EnemyController.CombatantLevel.Level_2;
+        foreach (var fists in new[] { ghoul, Enemy("PatrolGuard") })
+            fists.GetComponent<EnemyAnimator>().meleeWpnsHolstered = new GameObject[1];   // fists: no holstered weapon in its slot
+        At(77, 3);
+        Host.Step("Interact");                           // the weapon kit
+        At(85, 36);                                       // into the crypt: its ghoul a level up, half as strong again
+        Assert.Equal((90, 90, 12), (ghoul.myStats.maxHealth, ghoul.myStats.currentHealth, ghoul.myStats.enemyDamage));
+        WalkPast(41.7f);
+        for (int i = 0; i < 10 && ghoul.myStats.currentHealth > 0; i++) { Host.Step("Attack Tap"); Host.Run(1f); }
+        Host.Run(1.5f);
+        Assert.False(ghoul.gameObject.activeSelf);        // it died
+
+        At(87, 38.5f);
+        Host.Step("Move 0 1");                            // into the pit
+        RunUntil(() => DelusionManager.Instance.CurrentGameState != DelusionManager.GameState.RUNNING, 2);
+        Host.Step("Move 0 0");
+        Assert.True(RunUntil(() => DelusionManager.Instance.CurrentGameState == DelusionManager.GameState.RUNNING, 6));   // the guard's reset lets the player respawn
+    }
+
+    [Fact]
     public void G7_TheCreatureWandersBetweenItsPointsAndFollowsThePlayerItSees()
     {
         Play();

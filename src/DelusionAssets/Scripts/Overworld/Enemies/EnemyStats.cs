@@ -14,6 +14,8 @@ public class EnemyStats : MonoBehaviour
     [Header("Damage")]
     public int enemyDamage = 8;
     private int defaultDamage;
+    private int baseMaxHealth, baseMaxStamina, baseDamage;
+    private float baseStamRegen;
 
     [Header("Stamina")]
     public int maxStamina = 100;
@@ -54,7 +56,10 @@ public class EnemyStats : MonoBehaviour
 
     private void Awake()
     {
-       
+        baseMaxHealth = maxHealth;
+        baseMaxStamina = maxStamina;
+        baseDamage = enemyDamage;
+        baseStamRegen = stamRegenPerSec;
     }
 
     private void Start()
@@ -104,10 +109,10 @@ public class EnemyStats : MonoBehaviour
 
     private void CalculateLevelledStats()
     {
-        LevelMultiplier(maxHealth, 1.5f, 2.0f);
-        LevelMultiplier(maxStamina, 1.5f, 2.0f);
-        LevelMultiplier(enemyDamage, 1.5f, 2.0f);
-        LevelMultiplier(stamRegenPerSec, 1.2f, 1.3f);
+        maxHealth = (int)LevelMultiplier(baseMaxHealth, 1.5f, 2.0f);
+        maxStamina = (int)LevelMultiplier(baseMaxStamina, 1.5f, 2.0f);
+        enemyDamage = (int)LevelMultiplier(baseDamage, 1.5f, 2.0f);
+        stamRegenPerSec = LevelMultiplier(baseStamRegen, 1.2f, 1.3f);
         LevelMultiplier(maxStamina, 1.2f, 1.3f);
 
         currentHealth = maxHealth;
