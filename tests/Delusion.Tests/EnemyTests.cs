@@ -125,6 +125,23 @@ public class EnemyTests : GameTest
     }
 
     [Fact]
+    public void G4_AFireballHurtsTheGoblinWithItsMissileAndThenItsOwnExplosionDamage()
+    {
+        Play();
+        Stand(79, 3);
+        Host.Step("Interact");                           // the mage kit: a dagger, the fireball the quick spell
+        var goblin = Enemy("Goblin").GetComponent<EnemyStats>();
+        Stand(85, -36.2f);
+        Host.Step("Spell 1");
+        Host.Run(1.1f);
+        Host.Step("Spell 0");
+        var fireball = Player.GetComponent<PlayerAnimations>().fireballPool.missilePool[0];
+        // the missile strikes it unaware with a dagger in hand (four times its damage), then the explosion, fought
+        Assert.Equal(goblin.maxHealth - 4 * fireball.missileDamage - fireball.explosionDamage, goblin.currentHealth);
+        Assert.True(goblin.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void G5_AKilledGoblinDropsLootCountsInKillFactsAndReputationAndIsReportedToQuests()
     {
         PlayWithSword();

@@ -124,7 +124,7 @@ public class MagicMissile : MonoBehaviour
         explosionCollider.gameObject.SetActive(true);
         explosionCollider.enabled = true;
         explosionCollider.ClearHitList();
-        explosionCollider.damage = missileDamage;
+        explosionCollider.damage = explosionDamage;
     }
 
     public void ExplosionAnimComplete()
