@@ -382,4 +382,17 @@ public class DialogueTests : GameTest
         Assert.False(agent.isStopped);
         Assert.InRange(steward.transform.position.x, 58.5f, 60f);
     }
+
+    [Fact]
+    public void TheStewardStandsThroughALongTalkAtHisPost()
+    {
+        Enter();
+        var agent = GameObject.Find("Steward").GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Use(61);
+        Host.Run(41f);                                      // read long: his eight-second idle timer (game time, a fifth in talk) runs out
+        Assert.True(agent.isStopped);
+        Leave();
+        Host.Run(0.5f);
+        Assert.False(agent.isStopped);
+    }
 }

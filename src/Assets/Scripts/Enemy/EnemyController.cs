@@ -370,7 +370,7 @@ public class EnemyController : MonoBehaviour
     }
     void CheckNotMoving() 
     {
-        if (combatMode != CombatModes.Patrolling) 
+        if (combatMode != CombatModes.Patrolling || isSpeakingToPlayer) 
         {
             return;
         }
