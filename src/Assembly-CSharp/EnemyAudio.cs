@@ -107,24 +107,24 @@ public class EnemyAudio : MonoBehaviour
 
     public void EnemyAudioAttack()
     {
-        SelectAlternateAudio(audioAttack_Blade, audioAttack_Flesh);
+        SelectAlternateAudio(audioAttack_Blade, audioAttack_Flesh, meleeWeaponMaterial);
     }
 
     public void EnemyAudioStrongAttack()
     {
-        SelectAlternateAudio(audioStrongAttack_Blade, audioStrongAttack_Flesh);
+        SelectAlternateAudio(audioStrongAttack_Blade, audioStrongAttack_Flesh, meleeWeaponMaterial);
     }
 
     public void EnemyAudioDamage()
     {
-        SelectAlternateAudio(audioDamage_Metal, audioDamage_Flesh);
+        SelectAlternateAudio(audioDamage_Metal, audioDamage_Flesh, armourMaterial);
     }
 
-    void SelectAlternateAudio(AudioClip[] metalAudioClips, AudioClip[] fleshAudioClips)
+    void SelectAlternateAudio(AudioClip[] metalAudioClips, AudioClip[] fleshAudioClips, AudioAttackType material)
     {
 
         // metal or flesh weapons will have same weighting for fleshing
-        if (meleeWeaponMaterial == AudioAttackType.Metal && CheckAudioExists(metalAudioClips))
+        if (material == AudioAttackType.Metal && CheckAudioExists(metalAudioClips))
         {
             PlayEnemyAudio(metalAudioClips);
             return;

@@ -393,7 +393,7 @@ public class EnemyDetector : MonoBehaviour
     {
         if (enemyControl != null)
         {
-            GameObject otherCombatantTrigger = enemyControl.myDetector.combatantTrigger.gameObject;
+            GameObject otherCombatantTrigger = enemyControl.myDetector.combatantTrigger != null ? enemyControl.myDetector.combatantTrigger.gameObject : null;
             if (otherCombatantTrigger == null)
             {
                 Debug.Log(enemyControl.gameObject.name + "is missing the combatantTrigger assignment.");
@@ -611,10 +611,10 @@ public class EnemyDetector : MonoBehaviour
 
         for (int i = 0; i < combatants.Count; i++)
         {
-            if (GetComponent<EnemyController>() != null)
+            if (combatants[i].GetComponent<EnemyController>() != null)
             {
                 EnemyStats stats = combatants[i].GetComponent<EnemyController>().myStats;
-                float healthPercent = stats.currentHealth / stats.maxHealth;
+                float healthPercent = (float)stats.currentHealth / stats.maxHealth;
 
                 if (healthPercent < 0.8 && healthPercent < lowestHealthPercent)
                 {

@@ -108,7 +108,7 @@ public class EnemyWpnCollider : MonoBehaviour
             return;
         }
 
-        if (myController.myDetector.CheckControllerIsEnemy(target.myController) == false)
+        if (myController != null && myController.myDetector.CheckControllerIsEnemy(target.myController) == false)
             return;
 
 

@@ -59,6 +59,7 @@ public class PassiveController : MonoBehaviour
     public bool patrolPaused = false;
 
     float arseKickTimer = 30f;
+    IEnumerator patrolWait;
 
     //Audio
     AudioSource enemyAudio;
@@ -87,7 +88,7 @@ public class PassiveController : MonoBehaviour
 
         enemyAudio = GetComponent<AudioSource>();
 
-        StartCoroutine(GoToNextPoint());
+        StartCoroutine(patrolWait = GoToNextPoint());
 
 
     }
@@ -115,7 +116,7 @@ public class PassiveController : MonoBehaviour
         arseKickTimer -= Time.deltaTime;
         if(arseKickTimer <= 0)
         {
-            
+            if (patrolWait != null) { StopCoroutine(patrolWait); }
             patrolPaused = false;
             arseKickTimer = 60f;
         }
@@ -165,7 +166,7 @@ public class PassiveController : MonoBehaviour
 
                         if (!patrolPaused) //Cycling pause after each point
                         {
-                            StartCoroutine(GoToNextPoint());
+                            StartCoroutine(patrolWait = GoToNextPoint());
                         }
                     }
                       

@@ -44,6 +44,8 @@ public class Arrow : MonoBehaviour
         {
             thisRigidBody.velocity = Vector3.zero;
             thisRigidBody.angularVelocity = Vector3.zero;
+            thisRigidBody.isKinematic = true;
+            thisRigidBody.detectCollisions = false;
         }
     }
 

@@ -97,7 +97,7 @@ else if(weaponOwner != WeaponOwner.Player && other.CompareTag("PlayerDamage"))
 
     private void PlayerDamage(Collider other)
     {
-        if(myController.IsHostileToPlayer() != EnemyController.HostileType.Aggressive) { return; }
+        if(myController != null && myController.IsHostileToPlayer() != EnemyController.HostileType.Aggressive) { return; }
 
         if(!MonoSingleton<DelusionPlayerActions>.Instance.isDodging 
         && MonoSingleton<DelusionPlayerActions>.Instance.playerState != DelusionPlayerActions.PlayerState.Dying)
