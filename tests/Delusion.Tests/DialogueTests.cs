@@ -417,4 +417,17 @@ public class DialogueTests : GameTest
         Assert.Equal(10, IntFact("wardenWatch"));
         Assert.True(Fact("WatchTaken") && Fact("WatchSworn"));
     }
+
+    [Fact]
+    public void TheStewardStandsThroughALongTalkAtHisPost()
+    {
+        Enter();
+        var agent = GameObject.Find("Steward").GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Use(61);
+        Host.Run(41f);                                      // read long: his eight-second idle timer (game time, a fifth in talk) runs out
+        Assert.True(agent.isStopped);
+        Leave();
+        Host.Run(0.5f);
+        Assert.False(agent.isStopped);
+    }
 }
