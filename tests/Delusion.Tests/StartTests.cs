@@ -39,4 +39,20 @@ public class StartTests : GameTest
         Host.Run(2f);
         Assert.Equal(DelusionManager.GameState.BOOK, DelusionManager.Instance.CurrentGameState);
     }
+
+    [Fact]
+    public void TheBootSceneLoadedAgainKeepsOneOfEachSingletonAndTheGameGoesOn()
+    {
+        StartNewGame();
+        var gui = DelusionGUI.Instance;
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(DelusionScenes.Boot, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        Host.Run(0.5f);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DelusionGUI>());
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<DelusionSceneControl>());
+        Assert.Same(gui, DelusionGUI.Instance);
+        Assert.NotNull(DelusionManager.Instance);
+        Assert.Equal("DelusionMain", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Host.Step("Menu");
+        Assert.Equal(DelusionManager.GameState.PAUSED, DelusionManager.Instance.CurrentGameState);
+    }
 }

@@ -45,8 +45,9 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     /// </summary>
     protected void Awake()
     {
-        if (instance != null && instance != Instance) {
+        if (instance != null && instance != this) {
            Destroy(gameObject);
+           return;
         }
 
         DontDestroyOnLoad(this);
@@ -58,7 +59,9 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     /// If this singleton gets destroyed, it is no longer exists.
     /// </summary>
     public virtual void OnDestroy() {
-        IsBeingDestroyed = true;
+        if (instance == null || instance == this) {
+            IsBeingDestroyed = true;
+        }
         Debug.Log(gameObject.name + " got destroyed.");
     }
 }
