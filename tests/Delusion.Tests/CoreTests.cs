@@ -74,6 +74,27 @@ public class CoreTests : GameTest
     }
 
     [Fact]
+    public void ASaveFileHoldingWhatNoSaveHoldsIsNotRead()
+    {
+        StartNewGame();
+        Host.Run(1f);
+        DelusionSave.Instance.Save();
+        Boot();
+        Host.Step("Menu");
+        Host.Step("click DelusionMenu.ActivateLoadScreen");
+        Assert.StartsWith("SAVE ONE", Menu.saveSlotText[0].text);
+
+        // the slot's file as another party left it: the game's state plus an object no save holds
+        var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        Dictionary<string, object> state;
+        using (var stream = File.OpenRead(SaveFile)) state = (Dictionary<string, object>)formatter.Deserialize(stream);
+        state["settings"] = new GameSettings();
+        using (var stream = File.Create(SaveFile)) formatter.Serialize(stream, state);
+        var refused = Assert.ThrowsAny<Exception>(() => Host.Step("click DelusionMenu.ActivateLoadScreen"));
+        Assert.IsType<System.Runtime.Serialization.SerializationException>(refused.InnerException);
+    }
+
+    [Fact]
     public void ConfirmPanelsReturnToTitleEraseASlotResetControlsAndQuit()
     {
         StartNewGame();

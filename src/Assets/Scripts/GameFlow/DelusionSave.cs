@@ -1,3 +1,4 @@
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.Linq;
@@ -12,6 +13,27 @@ internal class PlayerData
 
     public CharacterStats savedStats = ScriptableObject.CreateInstance<CharacterStats>();
     public InventoryData savedInventory = ScriptableObject.CreateInstance<InventoryData>();
+}
+
+// Reads back only the types a save file holds: the state dictionary (with its key comparer) of texts and numbers
+// (CaptureState), and the saved states of the world's objects (each ISaveable's CaptureState). Any other type is refused.
+internal class SaveFileBinder : SerializationBinder
+{
+    static readonly HashSet<System.Type> saveTypes = new HashSet<System.Type>
+    {
+        typeof(Dictionary<string, object>), typeof(KeyValuePair<string, object>), System.Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[System.String]"),
+        typeof(SaveData), typeof(RespawnTimer), typeof(LoreCompletion), typeof(TriggerByRestData), typeof(DoorsDelusionStats.IsLocked),
+        typeof(List<ItemInstance>), typeof(ItemInstance), typeof(Item), typeof(StatModifier),
+        typeof(ItemInstance.InstantUse), typeof(ItemInstance.BarterValue), typeof(ItemRarity), typeof(EquippedSlot), typeof(SkillType),
+        typeof(ItemCategory), typeof(SubItemCategory), typeof(SellCategory), typeof(StatModifier.StatModType),
+    };
+
+    public override System.Type BindToType(string assemblyName, string typeName)
+    {
+        System.Type type = System.Type.GetType(typeName + ", " + assemblyName);
+        if (type != null && saveTypes.Contains(type)) return type;
+        throw new SerializationException("A save file does not hold " + typeName);
+    }
 }
 
 public class DelusionSave : MonoSingleton<DelusionSave>
@@ -170,7 +192,7 @@ public class DelusionSave : MonoSingleton<DelusionSave>
         }
         using (var stream = File.Open(saveFile, FileMode.Open))
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new SaveFileBinder() };
             return (Dictionary<string, object>)formatter.Deserialize(stream);
         }
     }
@@ -313,7 +335,7 @@ public class DelusionSave : MonoSingleton<DelusionSave>
 
             using (var stream = File.Open(saveFile, FileMode.Open))
             {
-                var formatter = new BinaryFormatter();
+                var formatter = new BinaryFormatter { Binder = new SaveFileBinder() };
                 state = (Dictionary<string, object>)formatter.Deserialize(stream);
             }
 
