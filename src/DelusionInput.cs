@@ -111,10 +111,10 @@ public class DelusionInput : MonoSingleton<DelusionInput> {
 
         if (playerInput == null) {
             Debug.LogWarning("trying to switch action map but PLAYER INPUT IS NULL.");
-            playerInput = Resources.Load<PlayerInput>("Input/DelusionInputAsset");
+            playerInput = FindObjectOfType<PlayerInput>();
 
             if (playerInput == null) {
-                Debug.LogError("Could not get DelusionInputAsset from Resources.Load");
+                Debug.LogError("Could not find the PlayerInput in the scene");
                 return;
             }
         }
@@ -182,7 +182,7 @@ public class DelusionInput : MonoSingleton<DelusionInput> {
     public event Action Interact;
     bool delayedInteract = false;
     public void OnInteract (InputAction.CallbackContext context) {
-        if (delayedInteract) return;
+        if (delayedInteract || !context.performed) return;
         if (Interact != null && context.performed) Interact();
         StartCoroutine(DelayedInteract());
     }

@@ -240,6 +240,10 @@ public class CoreTests : GameTest
         DelusionInput.Instance.Jump += () => jumped = true;
         Host.Step("key j");
         Assert.True(jumped);
+        int interacts = 0;
+        DelusionInput.Instance.Interact += () => interacts++;
+        Host.Step("Interact");
+        Assert.Equal(1, interacts);
     }
 
     [Fact]
