@@ -68,6 +68,7 @@ public class CoreTests : GameTest
         for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "DelusionMain"; i++) Host.Frame();
         Host.Step("DebugSave");
         Assert.False(File.Exists(SaveFile));
+        Manager.PlayerCameraZoom(1f, true);               // the camera back to its field of view, as a scope put away does
         Host.Run(1f);
         Host.Step("DebugSave");
         Assert.True(File.Exists(SaveFile));

@@ -521,17 +521,19 @@ public class DelusionManager : MonoSingleton<DelusionManager>
         }
 
         multiplier = Mathf.Clamp(multiplier, 1, 6);
-        defaultFogDistance = RenderSettings.fogEndDistance;
+        if (!fogZoomed) defaultFogDistance = RenderSettings.fogEndDistance;
 
         float normalizedFOVMax = playerCamera.fieldOfView / multiplier;
         if (overTime == true)
         {
             Debug.Log("zoom over time 1");
-            StopAllCoroutines();
-            StartCoroutine(ZoomOverTime(normalizedFOVMax));
+            if (zoomOverTime != null) StopCoroutine(zoomOverTime);
+            zoomOverTime = ZoomOverTime(normalizedFOVMax);
+            StartCoroutine(zoomOverTime);
         }
         else
         {
+            fogZoomed = true;
             RenderSettings.fogEndDistance = defaultFogDistance * 2;
             SetPlayerFOV(normalizedFOVMax);
         }
@@ -541,7 +543,8 @@ public class DelusionManager : MonoSingleton<DelusionManager>
 
     public void ReturnFOVToDefault()
     {
-        StopAllCoroutines();
+        if (zoomOverTime != null) StopCoroutine(zoomOverTime);
+        fogZoomed = false;
         RenderSettings.fogEndDistance = defaultFogDistance;
         SetPlayerFOV(MonoSingleton<DelusionSettings>.Instance.settings.defaultFieldOfView);
     }
@@ -571,6 +574,8 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     }
 
     private float defaultFogDistance = 1000;
+    private bool fogZoomed;
+    private IEnumerator zoomOverTime;
 
     public void SetPlayerFOV(float fov)
     {
