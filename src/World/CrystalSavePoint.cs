@@ -113,6 +113,7 @@ public class CrystalSavePoint : UsableBase, ISaveable
         if (state is SaveData)
         {
             saveData = (SaveData)state;
+            SetArmillarySphere();
         }
     }
     #endregion

@@ -100,12 +100,9 @@ public class DelusionSceneControl : MonoSingleton<DelusionSceneControl>
         StartCoroutine(ActivateSceneSwitchDelay());
 
 
-        //Stop action if were are currently fading already
-        if (!isFading)
-        {
-            DelusionManager.Instance.UpdateState(DelusionManager.GameState.SCENE_SWITCH);
-            StartCoroutine(FadeAndSwitchScenes(sceneName));
-        }
+        //Switch once a fade already running has ended
+        DelusionManager.Instance.UpdateState(DelusionManager.GameState.SCENE_SWITCH);
+        StartCoroutine(FadeAndSwitchScenes(sceneName));
     }
 
     IEnumerator ActivateSceneSwitchDelay()
@@ -117,6 +114,8 @@ public class DelusionSceneControl : MonoSingleton<DelusionSceneControl>
 
     IEnumerator FadeAndSwitchScenes(string sceneName)
     {
+        while (isFading)
+            yield return null;
         loadScreenCanvas.SetActive(true);
         rotatingIcon.SetActive(true);
         yield return StartCoroutine(Fade(1f, setFadeDuration));

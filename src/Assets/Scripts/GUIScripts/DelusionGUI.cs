@@ -347,7 +347,8 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
     }
     IEnumerator DelayedGUIChange(int delayFrames)
     {
-        yield return delayFrames;
+        for (int i = 0; i < Mathf.Max(delayFrames, 1); i++)
+            yield return null;
         if (OnGUIChange != null)
         {
             OnGUIChange();

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 #region NOTIFICATION
-public class Notification
+public struct Notification
 {
 	public Sprite noteSprite;  // The sprite to display for the note
 	public string noteText;    // The text to display for the note
