@@ -68,9 +68,31 @@ public class CoreTests : GameTest
         for (int i = 0; i < 300 && SceneManager.GetActiveScene().name != "DelusionMain"; i++) Host.Frame();
         Host.Step("DebugSave");
         Assert.False(File.Exists(SaveFile));
+        Manager.PlayerCameraZoom(1f, true);               // the camera back to its field of view, as a scope put away does
         Host.Run(1f);
         Host.Step("DebugSave");
         Assert.True(File.Exists(SaveFile));
+    }
+
+    [Fact]
+    public void ASaveFileHoldingWhatNoSaveHoldsIsNotRead()
+    {
+        StartNewGame();
+        Host.Run(1f);
+        DelusionSave.Instance.Save();
+        Boot();
+        Host.Step("Menu");
+        Host.Step("click DelusionMenu.ActivateLoadScreen");
+        Assert.StartsWith("SAVE ONE", Menu.saveSlotText[0].text);
+
+        // the slot's file as another party left it: the game's state plus an object no save holds
+        var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        Dictionary<string, object> state;
+        using (var stream = File.OpenRead(SaveFile)) state = (Dictionary<string, object>)formatter.Deserialize(stream);
+        state["settings"] = new GameSettings();
+        using (var stream = File.Create(SaveFile)) formatter.Serialize(stream, state);
+        var refused = Assert.ThrowsAny<Exception>(() => Host.Step("click DelusionMenu.ActivateLoadScreen"));
+        Assert.IsType<System.Runtime.Serialization.SerializationException>(refused.InnerException);
     }
 
     [Fact]
@@ -219,6 +241,10 @@ public class CoreTests : GameTest
         DelusionInput.Instance.Jump += () => jumped = true;
         Host.Step("key j");
         Assert.True(jumped);
+        int interacts = 0;
+        DelusionInput.Instance.Interact += () => interacts++;
+        Host.Step("Interact");
+        Assert.Equal(1, interacts);
     }
 
     [Fact]
