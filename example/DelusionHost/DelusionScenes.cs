@@ -34,7 +34,6 @@ public static class DelusionScenes
         StandInHost.BuildScenes.Clear();
         StandInHost.BuildScenes.AddRange(new[] { Boot, Audio, Menu, Main, Debug, AdditiveDebug });
         StandInHost.SceneBuilder = Build;
-        StandInHost.ResourceLoader = LoadResource;
         StandInHost.AnimatorParameterSet = Host.Transition;
         SceneManager.LoadScene(Boot);
     }
@@ -123,7 +122,4 @@ public static class DelusionScenes
     }
 
     static TextAsset Text(string path) => Resources.Load<TextAsset>(path);
-
-    static UnityEngine.Object LoadResource(string path, Type type) =>
-        path == "Input/DelusionInputAsset" ? UnityEngine.Object.FindObjectOfType<DelusionInput>()?.playerInput : null;
 }

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Resources and TextAsset (Unity can't be had here): Resources.Load reads a TextAsset from a
-// file under StandInHost.ResourcesRoot (.txt .json .csv .tsv .bytes tried in turn); other types come from the host's
-// StandInHost.ResourceLoader, else null.
+// file under StandInHost.ResourcesRoot (.txt .json .csv .tsv .bytes tried in turn); other types are null.
 using System;
 using System.IO;
 
@@ -21,8 +20,6 @@ namespace UnityEngine
 
         internal static Object Load(string path, Type type)
         {
-            var fromHost = StandInHost.ResourceLoader?.Invoke(path, type);
-            if (fromHost != null && type.IsInstanceOfType(fromHost)) return fromHost;
             if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (var ext in extensions)
             {

@@ -20,9 +20,6 @@ namespace UnityEngine
         /// <summary>Scene names in build order: their index is Scene.buildIndex.</summary>
         public static readonly List<string> BuildScenes = new List<string>();
 
-        /// <summary>Loads non-TextAsset resources: (path, requested type) -> object or null.</summary>
-        public static Func<string, Type, Object> ResourceLoader;
-
         /// <summary>The folder Resources.Load reads text assets from (default: "Resources" beside the program).</summary>
         public static string ResourcesRoot = DefaultResourcesRoot;
         static string DefaultResourcesRoot => System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
@@ -83,7 +80,7 @@ namespace UnityEngine
 
         /// <summary>Destroys every object (DontDestroyOnLoad ones too) and clears the stand-in's static state: time, scenes,
         /// physics contacts, PlayerPrefs cache, screen/cursor/render settings, Random. The host's hooks and settings
-        /// (Log, SceneBuilder, BuildScenes, ResourceLoader, ResourcesRoot, GroundHeight, persistentDataPath) are kept.</summary>
+        /// (Log, SceneBuilder, BuildScenes, ResourcesRoot, GroundHeight, persistentDataPath) are kept.</summary>
         public static void Reset()
         {
             Engine.Reset();
