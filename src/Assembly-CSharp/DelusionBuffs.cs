@@ -595,7 +595,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
 
     IEnumerator CheckDrunkNote()
     {
-        yield return 2;
+        yield return new WaitForSeconds(2);
 
         if (CheckIfBuffPresent("Drunk") == false) { MonoSingleton<DelusionNote>.Instance.StartSimpleNote("winePoor", "NOTE_DRUNK_0", false); }
     }

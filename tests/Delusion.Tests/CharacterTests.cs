@@ -254,6 +254,20 @@ public class CharacterTests : GameTest
     }
 
     [Fact]
+    public void D2_GlimmersShortOfTheNextDelusionStillCountTowardsTheTotalThatRaisesItsCost()
+    {
+        CreateCharacter("One", "Four", "One");
+        foreach (var key in new[] { "l", "h", "p", "4", "2" }) { UnityEngine.InputSystem.InputStandIn.PressKey(key); Host.Frame(); }
+        for (int i = 0; i < 4; i++) Host.Step("Debug7");
+        Assert.Equal((20, 0, 14), (Stats.totalGlimmersGained, Stats.glimmers, Stats.delusions));
+        Use(58);                                            // the charmer's two glimmers, one short of the next delusion
+        Host.Step("Confirm");
+        Host.Run(0.6f);
+        Host.Step("click DialogueChoice1_Btn.onClick");
+        Assert.Equal((22, 2, 14), (Stats.totalGlimmersGained, Stats.glimmers, Stats.delusions));
+    }
+
+    [Fact]
     public void D9_TheJournalPanelsAndTabsPageAndTheStatSlotsShowTheValues()
     {
         CreateCharacter("One", "Four", "One");

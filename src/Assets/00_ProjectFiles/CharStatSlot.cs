@@ -6,7 +6,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 {
     protected Color normalColour = Color.white;
     protected Color disabledColour = new Color(1f, 1f, 1f, 0f);
-    protected Color transparentColour = new Color(255f, 255f, 255f, 100f);
+    protected Color transparentColour = new Color(1f, 1f, 1f, 100f / 255f);
 
     public enum CharSlotCategory
     {
@@ -198,7 +198,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             case CharSlotStatusType.Stamina:
                 value = (int)MonoSingleton<DelusionStats>.Instance.characterStats.currentStamina;
                 valueString = value.ToString() + " / " + MonoSingleton<DelusionStats>.Instance.characterStats.maxStamina.GetValue();
-                SetStatusValues("MANA", "STAT_STAMINA", valueString);
+                SetStatusValues("STAMINA", "STAT_STAMINA", valueString);
                 break;
             case CharSlotStatusType.Regen:
                 valueString = MonoSingleton<DelusionStats>.Instance.characterStats.regen.GetValue().ToString();
@@ -313,6 +313,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
             if (image != null)
             {
                 image.sprite = i.ReturnItemSprite();
+                image.color = normalColour;
             }
 
             int dam = MonoSingleton<DelusionStats>.Instance.CalculateFullWeaponDamage(i.ReturnStatValue());

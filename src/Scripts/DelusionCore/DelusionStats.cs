@@ -990,6 +990,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         if(newGlimmers < glimmersNeeded)
         {
             characterStats.glimmers += newGlimmers;
+            characterStats.totalGlimmersGained += newGlimmers;
         }
         else
         {

@@ -93,6 +93,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
     public override void OnDestroy() {
         base.OnDestroy();
+        controls.Dispose();
         if (MonoSingleton<DelusionInput>.Instance == null) {
             return;
         }
@@ -528,6 +529,10 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
                 if (num < 3) {
                     ChangeSubCategory((SubCatType)num, true);
                 }
+                break;
+            case ActiveCharacterPanel.shop:
+            case ActiveCharacterPanel.craft:
+                SelectSubCatTwo(true);
                 break;
             default:
                 SelectSubCatOne(true);
