@@ -56,20 +56,20 @@ public static class WorldObjects
         lift.leverTop = RecallLever(lift, "LiftLeverTop", 16, 5, DelusionLiftLever.LiftLeverType.leverTop);
         Place("LiftLanding", 98, 13.25f, lift.transform, 5).AddComponent<BoxCollider>().size = new Vector3(3, 0.01f, 4.5f);
 
-        // H4: the moving factory shuttles and turns between A and B carrying the player; gears turn and tracks scroll
-        var factory = Platform("MovingFactory", 97, 65, 4, root).AddComponent<MovingFactory>();
-        factory.moveObjectTransform = factory.transform;
+        // H4: the factory's control shuttles and turns the moving factory between A and B carrying the player; gears turn and tracks scroll
+        var factory = Place("FactoryControl", 97, 65).AddComponent<MovingFactory>();
+        factory.moveObjectTransform = Platform("MovingFactory", 97, 65, 4, root).transform;
         factory.pointA = Place("FactoryPointA", 97, 65).transform;
         factory.pointB = Place("FactoryPointB", 97, 75).transform;
         factory.pointB.rotation = Quaternion.Euler(0, 180, 0);
         factory.moveTime = 4;
         factory.rotateTime = 2;
         factory.pauseTime = 1;
-        factory.rotateA = Place("GearA", 96, 64, factory.transform, 1).AddComponent<RotationConstant>();
-        factory.rotateB = Place("GearB", 98, 64, factory.transform, 1).AddComponent<RotationConstant>();
-        factory.rotateC = Place("GearC", 97, 66, factory.transform, 1).AddComponent<RotationConstant>();
-        factory.scrollLeft = Track("TrackLeft", 95.5f, factory.transform);
-        factory.scrollRight = Track("TrackRight", 98.5f, factory.transform);
+        factory.rotateA = Place("GearA", 96, 64, factory.moveObjectTransform, 1).AddComponent<RotationConstant>();
+        factory.rotateB = Place("GearB", 98, 64, factory.moveObjectTransform, 1).AddComponent<RotationConstant>();
+        factory.rotateC = Place("GearC", 97, 66, factory.moveObjectTransform, 1).AddComponent<RotationConstant>();
+        factory.scrollLeft = Track("TrackLeft", 95.5f, factory.moveObjectTransform);
+        factory.scrollRight = Track("TrackRight", 98.5f, factory.moveObjectTransform);
 
         // H5: EasyPop zones: one pops the house inside and fades its wall, one slides a door, two share a barrier
         var pop = Zone("EPZoneHouse", 50).AddComponent<EPTransition_Fade>();

@@ -28,7 +28,8 @@ public static class WorldPlayer
         lore.loreStats.noLoreNeeded = true;
         lore.lookTarget = lore.transform;
         (lore.loreMaster = Place("LoreSealMaster", world, new Vector3(76, 1, 8)).AddComponent<LoreMaster>()).requiredTriggers = new[] { lore };
-        lore.GetComponent<BoxCollider>().size = new Vector3(0.8f, 80, 1);
+        lore.GetComponent<BoxCollider>().center = new Vector3(0, 14, 0);
+        lore.GetComponent<BoxCollider>().size = new Vector3(0.8f, 30, 1);
         Place("Tower", world, new Vector3(76, 15, 1)).AddComponent<BoxCollider>().size = new Vector3(1, 30, 1);
 
         Kit(world, "WeaponKit", 77, Item("sword", 1, EquippedSlot.Weapon1, ItemRarity.Common), Item("bow", 1, EquippedSlot.Weapon2, ItemRarity.Common),

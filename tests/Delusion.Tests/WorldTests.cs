@@ -174,6 +174,11 @@ public class WorldTests : GameTest
         Assert.Null(GameObject.Find("ShrineFlame"));      // the lever moves the lift alone
         Host.Run(4.2f);
         Assert.Equal(0f, carriage.position.y, 2);
+        var lever = Find<DelusionLever>("LiftLeverBottomHandle");
+        Assert.Equal(DelusionLever.LeverState.Pulled, lever.ReturnLeverState());
+        lever.SendMessage("ResetLeverInstant");              // as a script resets it
+        Assert.Equal(DelusionLever.LeverState.Ready, lever.ReturnLeverState());
+        Assert.False(Find<Animator>("LiftLeverBottomHandle").GetBool("pulled"));
     }
 
     [Fact]

@@ -82,7 +82,8 @@ public class DelusionLever : UsableBase
 
     public void ResetLeverInstant()
     {
-        leverAnim.Play("lever_Pulled", 0);
+        leverAnim.SetBool("pulled", false);
+        leverAnim.Play("lever_Ready", 0);
     }
 
     public override void ActivateObject()

@@ -45,11 +45,11 @@ public class MovingFactory : MonoBehaviour
     {
         if (isMoving)
         {
-            transform.position = Vector3.Lerp(currentMovePos, moveDestination, timeLeft);
+            moveObjectTransform.position = Vector3.Lerp(currentMovePos, moveDestination, timeLeft);
         }
         else if (isRotating)
         {
-            transform.eulerAngles = Vector3.Lerp(currentRotatePos, rotateDestination, timeLeft);
+            moveObjectTransform.rotation = Quaternion.Slerp(Quaternion.Euler(currentRotatePos), Quaternion.Euler(rotateDestination), timeLeft);
         }
     }
 

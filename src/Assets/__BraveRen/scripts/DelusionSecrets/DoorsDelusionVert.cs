@@ -67,6 +67,7 @@ public class DoorsDelusionVert : UsableBase, ISaveable
         {
             SetDoor(true, false);
             doorAnim.SetBool("open", true);
+            saveData.ToggleActivate(true);
         }
     }
 
