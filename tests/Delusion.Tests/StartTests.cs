@@ -45,8 +45,11 @@ public class StartTests : GameTest
     {
         StartNewGame();
         var gui = DelusionGUI.Instance;
+        var errors = new List<string>();
+        StandInHost.Log = l => { if (l.StartsWith("Exception")) errors.Add(l); };
         UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(DelusionScenes.Boot, UnityEngine.SceneManagement.LoadSceneMode.Additive);
         Host.Run(0.5f);
+        Assert.Empty(errors);                              // the duplicates go without running their controls
         Assert.Single(UnityEngine.Object.FindObjectsOfType<DelusionGUI>());
         Assert.Single(UnityEngine.Object.FindObjectsOfType<DelusionSceneControl>());
         Assert.Same(gui, DelusionGUI.Instance);

@@ -46,6 +46,7 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T
     protected void Awake()
     {
         if (instance != null && instance != this) {
+           enabled = false;
            Destroy(gameObject);
            return;
         }

@@ -93,7 +93,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
     public override void OnDestroy() {
         base.OnDestroy();
-        controls.Dispose();
+        controls?.Dispose();
         if (MonoSingleton<DelusionInput>.Instance == null) {
             return;
         }
