@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Gets children Disable_Prop class components, passes activation on change of region
+// Gets children DisableProp class components, passes activation on change of region
 
 
 public class DisablePropControl : MonoBehaviour

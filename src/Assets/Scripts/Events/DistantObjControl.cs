@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// Gets children Distant_Object class components, passes activation on change of region
+// Gets children DistantObject class components, passes activation on change of region
 
 
 public class DistantObjControl : MonoBehaviour
