@@ -7,7 +7,7 @@ public class DisableSnowControl : MonoBehaviour
 
     void Start()
     {
-        GetDistantChildren();
+        GetSnowChildren();
     }
 
     private void OnDestroy()
@@ -48,7 +48,7 @@ public class DisableSnowControl : MonoBehaviour
         }
     }
 
-    void GetDistantChildren()
+    void GetSnowChildren()
     {
         snowChildren = GetComponentsInChildren<DisableSnow>();
     }
