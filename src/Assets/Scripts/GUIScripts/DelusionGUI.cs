@@ -143,8 +143,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
             MonoSingleton<DelusionMenu>.Instance.CancelConfirmScreen();
             return;
         }
-        MenuState a = this.menuState;
-        switch (a)
+        switch (this.menuState)
         {
             case MenuState.title:
                 break;
@@ -155,8 +154,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
                 MonoSingleton<DelusionCinematics>.Instance.TrySkipCinematic();
                 break;
             default:
-                GamePanelState b = this.gamePanelState;
-                if (b == GamePanelState.activePanel)
+                if (this.gamePanelState == GamePanelState.activePanel)
                 {
                     this.ToggleCharPanelCanvas(GamePanelState.inactive);
                     return;
@@ -470,7 +468,7 @@ public class DelusionGUI : MonoSingleton<DelusionGUI>
         // Default, activate PLAYER input, deactivate mouse
         else
         {
-            if ((bool)MonoSingleton<DelusionInput>.Instance)
+            if (MonoSingleton<DelusionInput>.Instance)
             {
                 MonoSingleton<DelusionInput>.Instance.SwitchActionMap(DelusionInput.ActionMapState.Player);
             }
