@@ -617,7 +617,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
     #region STATE_METHODS
     public void UpdateState(GameState state)
     {
-        GameState currentState = currentGameState;
+        GameState previousState = currentGameState;
         currentGameState = state;
 
         switch (currentGameState)
@@ -665,7 +665,7 @@ public class DelusionManager : MonoSingleton<DelusionManager>
 
         if (OnGameStateChanged != null)
         {
-            OnGameStateChanged.Invoke(currentGameState, currentState);
+            OnGameStateChanged.Invoke(currentGameState, previousState);
         }
     }
 
