@@ -235,21 +235,21 @@ public class DelusionRegions : MonoSingleton<DelusionRegions>
     {
         var currentRep = FactionReputations.Neutral;
 
-        var H = maxReputation / 4;
-        var mH = -H;
+        var quarter = maxReputation / 4;
+        var minusQuarter = -quarter;
 
-        var M = maxReputation / 2;
-        var mM = -M;
+        var half = maxReputation / 2;
+        var minusHalf = -half;
 
-        var L = maxReputation - H;
-        var mL = -L;
+        var threeQuarters = maxReputation - quarter;
+        var minusThreeQuarters = -threeQuarters;
 
-        if (amount >= L) currentRep = FactionReputations.Loved;
-        else if (amount >= M) currentRep = FactionReputations.Friendly;     // reputation amount >= (10+) out of 20  // etc.
-        else if (amount >= H) currentRep = FactionReputations.Accepted;
-        else if (amount > mH) currentRep = FactionReputations.Neutral;
-        else if (amount > mM) currentRep = FactionReputations.Disliked;
-        else if (amount > mL) currentRep = FactionReputations.Enemy;
+        if (amount >= threeQuarters) currentRep = FactionReputations.Loved;
+        else if (amount >= half) currentRep = FactionReputations.Friendly;     // reputation amount >= (10+) out of 20  // etc.
+        else if (amount >= quarter) currentRep = FactionReputations.Accepted;
+        else if (amount > minusQuarter) currentRep = FactionReputations.Neutral;
+        else if (amount > minusHalf) currentRep = FactionReputations.Disliked;
+        else if (amount > minusThreeQuarters) currentRep = FactionReputations.Enemy;
         else currentRep = FactionReputations.Hated;
 
         return currentRep;
