@@ -33,7 +33,7 @@ public class RespawnTimer
     }
 
     //Change respawn defaults
-    public void ChangeRewpawnTimer(float newFloat)
+    public void ChangeRespawnTimer(float newFloat)
     {
         respawnTimer = newFloat;
         isChangedFromDefault = true;
