@@ -202,12 +202,12 @@ public class DelusionTextFiles : MonoSingleton<DelusionTextFiles>
     }
 
     //Ignore the first one as we want to skip the keys. We also subtract 1 so we don't read the last empty line.
-    private void PullDataFromLanguageRow(string[] data, int rowNumber)
+    private void PullDataFromLanguageRow(string[] data, int languageColumn)
     {
         for (int i = 1; i < data.Length - 1; i++)
         {
             string[] splitData = data[i].Split('|');
-            menuTextData.Add(splitData[0], splitData[rowNumber].Trim());
+            menuTextData.Add(splitData[0], splitData[languageColumn].Trim());
         }
     }
 
