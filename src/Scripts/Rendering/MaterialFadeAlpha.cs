@@ -39,19 +39,19 @@ public class MaterialFadeAlpha : MonoBehaviour
         float t = 0;
         while (t < 1.0f)
         {
-            foreach (MeshRenderer chillin in children)
+            foreach (MeshRenderer child in children)
             {
-                float startValue = chillin.material.color.a;
+                float startValue = child.material.color.a;
                 Color newColor = new Color(1, 1, 1, Mathf.Lerp(startValue, aValue, t));
-                chillin.material.color = newColor;
+                child.material.color = newColor;
             }
             
             yield return null;
             t += Time.deltaTime / aTime;
         }
-        foreach (MeshRenderer chillin in children)
+        foreach (MeshRenderer child in children)
         {
-            chillin.material.color = new Color(1, 1, 1, aValue);
+            child.material.color = new Color(1, 1, 1, aValue);
         }
     }
 }
