@@ -83,7 +83,7 @@ public class PlantPickup : UsableBase, ISaveable
         }
         else
         {
-            PlantAlredyPicked();
+            PlantAlreadyPicked();
         }
     }
 
@@ -94,7 +94,7 @@ public class PlantPickup : UsableBase, ISaveable
         PickPlant();
     }
 
-    void PlantAlredyPicked()
+    void PlantAlreadyPicked()
     {
         Debug.Log("item respawn time left: " + respawn.respawnTimer);
         if (isCreature)

@@ -25,17 +25,17 @@ public class SlotEquipment : SlotBase
 
     public override void OnUse()
     {
-        CalulateCategories();
+        CalculateCategories();
         MonoSingleton<DelusionInventory>.Instance.StartEquipmentSelection(equipSlot, rootCategory, subCategory);        
     }
 
     public override void OnAlternate()
     {
-        CalulateCategories();
+        CalculateCategories();
         MonoSingleton<DelusionEquipment>.Instance.UnequipItem(equipSlot);
     }
 
-    void CalulateCategories()
+    void CalculateCategories()
     {
         switch (equipSlot)
         {

@@ -32,7 +32,7 @@ public class CraftingUpgrades {
 
         switch (craftType) {
             case CraftType.Weave:
-                CaluclateWeave();
+                CalculateWeave();
                 break;
             case CraftType.CraftArmour:
                 CalculateCraftArmour();
@@ -53,7 +53,7 @@ public class CraftingUpgrades {
         }
     }
 
-    private void CaluclateWeave() {
+    private void CalculateWeave() {
         switch (thisRarity) {
             case ItemRarity.Poor:
 

@@ -915,7 +915,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         activeSellCategories = sellCategories;
         actualShopList = itemList;
         duplicateShopList.Clear();
-        CaluclateBarterPrices(itemList);
+        CalculateBarterPrices(itemList);
         duplicateShopList.AddRange(itemList);
         BuyDisplay();
     }
@@ -1104,7 +1104,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
                         continue;
                     }
                 }
-                CaluclateBarterPrices(categoryItemList);
+                CalculateBarterPrices(categoryItemList);
             }
         }
 
@@ -1727,7 +1727,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     /// <summary>
     /// Method called when the items are populated for display.
     /// </summary>
-    private void CaluclateBarterPrices(List<ItemInstance> itemList)
+    private void CalculateBarterPrices(List<ItemInstance> itemList)
     {
         ResetBarterPrices(itemList);
         SortBarterPrices(expensiveGoods, itemList, ItemInstance.BarterValue.Expensive);
