@@ -282,16 +282,16 @@ public abstract class SlotBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
     string CalculateValue()
     {
-        int buyValue = MonoSingleton<DelusionStats>.Instance.CalculateSellPrice(itemInst.ReturnItemBuyValue(), _itemInst.barterValue);
-        int sellValue = MonoSingleton<DelusionStats>.Instance.CalculateBuyPrice(itemInst.ReturnItemBuyValue(), _itemInst.barterValue);
+        int sellPrice = MonoSingleton<DelusionStats>.Instance.CalculateSellPrice(itemInst.ReturnItemBuyValue(), _itemInst.barterValue);
+        int buyPrice = MonoSingleton<DelusionStats>.Instance.CalculateBuyPrice(itemInst.ReturnItemBuyValue(), _itemInst.barterValue);
 
         if (MonoSingleton<DelusionInventory>.Instance.activeSelectionMode == DelusionInventory.SelectionMode.Sell)
         {
-            return buyValue.ToString();
+            return sellPrice.ToString();
         }
         else
         {
-            return sellValue.ToString();
+            return buyPrice.ToString();
         }
     }
 
