@@ -80,8 +80,8 @@ public class ItemChest : UsableBase, ISaveable {
 
     private void StartUnlock() {
 
-        bool hasFacts = MonoSingleton<DelusionDiceRoll>.Instance.StartLockpickRoll(lockStats.skillDifficulty);
-        if (hasFacts) {
+        bool rollStarted = MonoSingleton<DelusionDiceRoll>.Instance.StartLockpickRoll(lockStats.skillDifficulty);
+        if (rollStarted) {
             StopAllCoroutines();
             MonoSingleton<DelusionManager>.Instance.PlayerForcedLook(lookTarget);
             MonoSingleton<DelusionDiceRoll>.Instance.OnDiceRollComplete.AddListener(OnRollComplete);
