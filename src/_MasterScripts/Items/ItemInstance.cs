@@ -357,30 +357,30 @@ public class ItemInstance : IComparable<ItemInstance> {
     }
 
     private int MultiplyModByRarity(int modifierAmt) {
-        float i = 0f;
+        float rarityBonus = 0f;
 
         switch (rarity) {
             case ItemRarity.Poor:
                 return modifierAmt;
             case ItemRarity.Common:
-                i = rarityMultiplier * 1;
+                rarityBonus = rarityMultiplier * 1;
                 break;
             case ItemRarity.Fine:
-                i = rarityMultiplier * 2;
+                rarityBonus = rarityMultiplier * 2;
                 break;
             case ItemRarity.Shroomweave:
-                i = rarityMultiplier * 3;
+                rarityBonus = rarityMultiplier * 3;
 
                 break;
             case ItemRarity.Clockwork:
-                i = rarityMultiplier * 3;
+                rarityBonus = rarityMultiplier * 3;
                 break;
             case ItemRarity.Void:
-                i = rarityMultiplier * 3;
+                rarityBonus = rarityMultiplier * 3;
                 break;
         }
 
-        modifierAmt += Mathf.FloorToInt(modifierAmt * i);
+        modifierAmt += Mathf.FloorToInt(modifierAmt * rarityBonus);
 
         return modifierAmt;
     }
