@@ -21,7 +21,7 @@ public class DelusionAlchemy : MonoSingleton<DelusionAlchemy>
     private ItemInstance itemEnd;
 
     [Header("Alchemy Combos")]
-    private AlchemyCombo dummyCombo;
+    private AlchemyCombo ingredientCombo;
 
     private AlchemyCombo endItemCombo;
 
@@ -102,8 +102,8 @@ public class DelusionAlchemy : MonoSingleton<DelusionAlchemy>
         if (itemA != null && itemB != null)
         {
             ingredientsReady = true;
-            dummyCombo = new AlchemyCombo(itemA.item.itemID, itemA.rarity, itemB.item.itemID, itemB.rarity);
-            endItemCombo = CheckAlchemyComboMatch(dummyCombo, MonoSingleton<DelusionItemDatabase>.Instance.database.alchemyMasterComboList);
+            ingredientCombo = new AlchemyCombo(itemA.item.itemID, itemA.rarity, itemB.item.itemID, itemB.rarity);
+            endItemCombo = CheckAlchemyComboMatch(ingredientCombo, MonoSingleton<DelusionItemDatabase>.Instance.database.alchemyMasterComboList);
             if (endItemCombo != null)
             {
                 itemEnd = MonoSingleton<DelusionInventory>.Instance.CreateItem(endItemCombo.itemID_End, endItemCombo.itemRarity_End, 1);
@@ -112,7 +112,7 @@ public class DelusionAlchemy : MonoSingleton<DelusionAlchemy>
             {
                 itemEnd = CalculateFailItem();
             }
-            if (CheckAlchemyComboMatch(dummyCombo, MonoSingleton<DelusionStats>.Instance.characterStats.alchemyIngredientComboList) != null)
+            if (CheckAlchemyComboMatch(ingredientCombo, MonoSingleton<DelusionStats>.Instance.characterStats.alchemyIngredientComboList) != null)
             {
                 slotItemEnd.itemInst = itemEnd;
                 return;
@@ -130,9 +130,9 @@ public class DelusionAlchemy : MonoSingleton<DelusionAlchemy>
             MonoSingleton<DelusionInventory>.Instance.RemoveItem(itemA, 1, false);
             MonoSingleton<DelusionInventory>.Instance.RemoveItem(itemB, 1, false);
             MonoSingleton<DelusionInventory>.Instance.StoreItem(itemEnd, ItemPopupMode.PopupIfNew, 1);
-            if (CheckAlchemyComboMatch(dummyCombo, MonoSingleton<DelusionStats>.Instance.characterStats.alchemyIngredientComboList) == null)
+            if (CheckAlchemyComboMatch(ingredientCombo, MonoSingleton<DelusionStats>.Instance.characterStats.alchemyIngredientComboList) == null)
             {
-                MonoSingleton<DelusionStats>.Instance.characterStats.alchemyIngredientComboList.Add(dummyCombo);
+                MonoSingleton<DelusionStats>.Instance.characterStats.alchemyIngredientComboList.Add(ingredientCombo);
             }
             MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.potionDrink);
             RefreshAlchemy();
@@ -170,49 +170,49 @@ public class DelusionAlchemy : MonoSingleton<DelusionAlchemy>
 
     private bool CrossReferenceCombo(string comboID, ItemRarity comboRarity, string listID, ItemRarity listRarity, bool acceptsAnyRarity)
     {
-        bool checkOut = false;
+        bool matches = false;
         if (comboID == listID && (comboRarity == listRarity || acceptsAnyRarity))
         {
-            checkOut = true;
+            matches = true;
         }
-        return checkOut;
+        return matches;
     }
 
-    public AlchemyCombo CheckAlchemyComboMatch(AlchemyCombo combotoCheck, List<AlchemyCombo> listToCheck)
+    public AlchemyCombo CheckAlchemyComboMatch(AlchemyCombo comboToCheck, List<AlchemyCombo> listToCheck)
     {
-        bool checkAA = false;
-        bool checkBB = false;
-        bool used_A = false;
-        bool used_B = false;
+        bool foundA = false;
+        bool foundB = false;
+        bool slotAUsed = false;
+        bool slotBUsed = false;
         AlchemyCombo matchedCombo = null;
         for (int i = 0; i < listToCheck.Count; i++)
         {
-            if (CrossReferenceCombo(combotoCheck.itemID_A, combotoCheck.itemRarity_A, listToCheck[i].itemID_A, listToCheck[i].itemRarity_A, listToCheck[i].itemA_AcceptsAnyRarity))
+            if (CrossReferenceCombo(comboToCheck.itemID_A, comboToCheck.itemRarity_A, listToCheck[i].itemID_A, listToCheck[i].itemRarity_A, listToCheck[i].itemA_AcceptsAnyRarity))
             {
-                checkAA = true;
-                used_A = true;
+                foundA = true;
+                slotAUsed = true;
             }
-            else if (CrossReferenceCombo(combotoCheck.itemID_A, combotoCheck.itemRarity_A, listToCheck[i].itemID_B, listToCheck[i].itemRarity_B, listToCheck[i].itemB_AcceptsAnyRarity))
+            else if (CrossReferenceCombo(comboToCheck.itemID_A, comboToCheck.itemRarity_A, listToCheck[i].itemID_B, listToCheck[i].itemRarity_B, listToCheck[i].itemB_AcceptsAnyRarity))
             {
-                checkAA = true;
-                used_B = true;
+                foundA = true;
+                slotBUsed = true;
             }
 
-            if (!used_A && CrossReferenceCombo(combotoCheck.itemID_B, combotoCheck.itemRarity_B, listToCheck[i].itemID_A, listToCheck[i].itemRarity_A, listToCheck[i].itemA_AcceptsAnyRarity))
+            if (!slotAUsed && CrossReferenceCombo(comboToCheck.itemID_B, comboToCheck.itemRarity_B, listToCheck[i].itemID_A, listToCheck[i].itemRarity_A, listToCheck[i].itemA_AcceptsAnyRarity))
             {
-                checkBB = true;
+                foundB = true;
             }
-            else if (!used_B && CrossReferenceCombo(combotoCheck.itemID_B, combotoCheck.itemRarity_B, listToCheck[i].itemID_B, listToCheck[i].itemRarity_B, listToCheck[i].itemB_AcceptsAnyRarity))
+            else if (!slotBUsed && CrossReferenceCombo(comboToCheck.itemID_B, comboToCheck.itemRarity_B, listToCheck[i].itemID_B, listToCheck[i].itemRarity_B, listToCheck[i].itemB_AcceptsAnyRarity))
             {
-                checkBB = true;
+                foundB = true;
             }
-            if (checkAA && checkBB)
+            if (foundA && foundB)
             {
                 matchedCombo = listToCheck[i];
                 break;
             }
-            checkAA = false; checkBB = false;
-            used_A = false; used_B = false;
+            foundA = false; foundB = false;
+            slotAUsed = false; slotBUsed = false;
         }
         return matchedCombo;
     }
