@@ -532,14 +532,14 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment> {
 
         // 2 or more items equipped
         QuickSlot prevItemSlot = DelusionStats.Instance.characterStats.itemQuickSlot;
-        int finalPrevItemSlot = (int)prevItemSlot + 1;
+        int nextItemSlot = (int)prevItemSlot + 1;
 
-        if (finalPrevItemSlot > 3) {
-            finalPrevItemSlot = 0;
+        if (nextItemSlot > 3) {
+            nextItemSlot = 0;
         }
 
-        if (!SearchForNextItem(finalPrevItemSlot, finalPrevItemSlot)) {
-            SearchForNextItem(0, finalPrevItemSlot);
+        if (!SearchForNextItem(nextItemSlot, nextItemSlot)) {
+            SearchForNextItem(0, nextItemSlot);
         }
     }
 
@@ -582,14 +582,14 @@ public class DelusionEquipment : MonoSingleton<DelusionEquipment> {
 
         // 2 or more spells equipped
         QuickSlot prevSpellSlot = DelusionStats.Instance.characterStats.spellQuickSlot;
-        int finalPrevSpellSlot = (int)prevSpellSlot + 1;
+        int nextSpellSlot = (int)prevSpellSlot + 1;
 
-        if (finalPrevSpellSlot > 3) {
-            finalPrevSpellSlot = 0;
+        if (nextSpellSlot > 3) {
+            nextSpellSlot = 0;
         }
 
-        if (!SearchForNextSpell(finalPrevSpellSlot, finalPrevSpellSlot)) {
-            SearchForNextSpell(0, finalPrevSpellSlot);
+        if (!SearchForNextSpell(nextSpellSlot, nextSpellSlot)) {
+            SearchForNextSpell(0, nextSpellSlot);
         }
     }
 
