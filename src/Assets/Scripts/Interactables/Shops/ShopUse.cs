@@ -47,12 +47,12 @@ public class ShopUse : UsableBase, ISaveable
             {
                 if (restockItem.item.hasRarity)
                 {
-                    for (int in_shop = 0; in_shop < shopInventory.Count; in_shop++)
+                    for (int shopIndex = 0; shopIndex < shopInventory.Count; shopIndex++)
                     {
-                        if (shopInventory[in_shop].item.itemID == restockItem.item.itemID &&
-                            shopInventory[in_shop].rarity == restockItem.rarity)
+                        if (shopInventory[shopIndex].item.itemID == restockItem.item.itemID &&
+                            shopInventory[shopIndex].rarity == restockItem.rarity)
                         {
-                            itemInShop = shopInventory[in_shop];
+                            itemInShop = shopInventory[shopIndex];
                         }
                     }
                 }
@@ -63,12 +63,12 @@ public class ShopUse : UsableBase, ISaveable
             }
             else
             {
-                for (int in_shop = 0; in_shop < shopInventory.Count; in_shop++)
+                for (int shopIndex = 0; shopIndex < shopInventory.Count; shopIndex++)
                 {
-                    if (shopInventory[in_shop].item.itemID == restockItem.item.itemID &&
-                        shopInventory[in_shop].rarity == restockItem.rarity)
+                    if (shopInventory[shopIndex].item.itemID == restockItem.item.itemID &&
+                        shopInventory[shopIndex].rarity == restockItem.rarity)
                     {
-                        itemInShop = shopInventory[in_shop];
+                        itemInShop = shopInventory[shopIndex];
                     }
                 }
             }
