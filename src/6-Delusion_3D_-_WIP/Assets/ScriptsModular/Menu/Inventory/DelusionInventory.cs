@@ -27,7 +27,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     List<Task> currentlyShownQuestsList = new List<Task>();
     #endregion
 
-    #region box box
+    #region Confirm Panel Data
     [Header("Used by confirm panel")]
     [HideInInspector]
     public int currentPrice;
@@ -601,10 +601,10 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         StartCoroutine(DelayedItemRefresh(itemInstance));
     }
 
-    IEnumerator DelayedItemRefresh(ItemInstance itemInt)
+    IEnumerator DelayedItemRefresh(ItemInstance itemInst)
     {
         yield return 0;
-        infoContextual.ShowTooltip(itemInt);
+        infoContextual.ShowTooltip(itemInst);
     }
     #endregion
 
@@ -1181,17 +1181,17 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             currentTopRow = 1;
         }
 
-        int rows = (inventoryRows * inventoryColumns);
+        int shownCount = (inventoryRows * inventoryColumns);
 
         int idStart = (currentTopRow - 1) * inventoryColumns;
 
         int remainingItemsAvailable = (itemList.Count - idStart);
 
-        if (remainingItemsAvailable < rows)
+        if (remainingItemsAvailable < shownCount)
         {
-            rows = remainingItemsAvailable;
+            shownCount = remainingItemsAvailable;
         }
-        currentlyShownItemsList = itemList.GetRange(idStart, rows);
+        currentlyShownItemsList = itemList.GetRange(idStart, shownCount);
         FillInventoryDisplay(currentlyShownItemsList);
     }
 
@@ -1504,17 +1504,17 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             currentTopRow = 1;
         }
 
-        int rows = (inventoryRows * inventoryColumns);
+        int shownCount = (inventoryRows * inventoryColumns);
 
         int idStart = (currentTopRow - 1) * inventoryColumns;
 
         int remainingQuestsAvailable = (questList.Count - idStart);
 
-        if (remainingQuestsAvailable < rows)
+        if (remainingQuestsAvailable < shownCount)
         {
-            rows = remainingQuestsAvailable;
+            shownCount = remainingQuestsAvailable;
         }
-        currentlyShownQuestsList = questList.GetRange(idStart, rows);
+        currentlyShownQuestsList = questList.GetRange(idStart, shownCount);
         FillQuestDisplay(currentlyShownQuestsList);
     }
 
