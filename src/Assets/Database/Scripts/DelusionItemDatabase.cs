@@ -302,17 +302,17 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
 
                 //Assign the Stat Values and format in the loop
                 string[] searchStats = splitMaster[4].Split(',');
-                for (int indexer = 0; indexer < searchStats.Length; indexer++)
+                for (int rarityIndex = 0; rarityIndex < searchStats.Length; rarityIndex++)
                 {
-                    searchStats[indexer].Trim();
-                    int.TryParse(searchStats[indexer], out newItem.statValues[indexer]);
+                    searchStats[rarityIndex].Trim();
+                    int.TryParse(searchStats[rarityIndex], out newItem.statValues[rarityIndex]);
                 }
 
-                for (int helper = 1; helper < newItem.statValues.Length; helper++)
+                for (int rarityIndex = 1; rarityIndex < newItem.statValues.Length; rarityIndex++)
                 {
-                    if (newItem.statValues[helper] == 0)
+                    if (newItem.statValues[rarityIndex] == 0)
                     {
-                        newItem.statValues[helper] = newItem.statValues[0];
+                        newItem.statValues[rarityIndex] = newItem.statValues[0];
                     }
                 }
 
@@ -323,25 +323,25 @@ public class DelusionItemDatabase : MonoSingleton<DelusionItemDatabase>
                 if (!string.IsNullOrEmpty(splitMaster[6]))
                 {
                     string[] searchBuy = splitMaster[6].Split(',');
-                    for (int indexer = 0; indexer < searchBuy.Length; indexer++)
+                    for (int rarityIndex = 0; rarityIndex < searchBuy.Length; rarityIndex++)
                     {
-                        searchBuy[indexer].Trim();
-                        int.TryParse(searchBuy[indexer], out newItem.buyValues[indexer]);
+                        searchBuy[rarityIndex].Trim();
+                        int.TryParse(searchBuy[rarityIndex], out newItem.buyValues[rarityIndex]);
                     }
 
-                    for (int helper = 1; helper < newItem.buyValues.Length; helper++)
+                    for (int rarityIndex = 1; rarityIndex < newItem.buyValues.Length; rarityIndex++)
                     {
-                        if (newItem.buyValues[helper] == 0)
+                        if (newItem.buyValues[rarityIndex] == 0)
                         {
-                            newItem.buyValues[helper] = newItem.buyValues[0];
+                            newItem.buyValues[rarityIndex] = newItem.buyValues[0];
                         }
                     }
                 }
                 else
                 {
-                    for (int helper = 0; helper < newItem.buyValues.Length; helper++)
+                    for (int rarityIndex = 0; rarityIndex < newItem.buyValues.Length; rarityIndex++)
                     {
-                        newItem.buyValues[helper] = 5;
+                        newItem.buyValues[rarityIndex] = 5;
                     }
                 }
 
