@@ -350,7 +350,7 @@ public class ItemInstance : IComparable<ItemInstance> {
                     StatModifier statModifier = new StatModifier(armourValue, StatModifier.StatModType.Equipment, this);
 
                     MonoSingleton<DelusionStats>.Instance.characterStats.armour.AddModifier(statModifier);
-                    Debug.Log(ReturnItemName() + " is adding armour value: " + armourValue); ;
+                    Debug.Log(ReturnItemName() + " is adding armour value: " + armourValue);
                 }
             }
         }

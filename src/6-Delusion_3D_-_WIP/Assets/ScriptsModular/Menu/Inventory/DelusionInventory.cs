@@ -1378,7 +1378,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     {
         float numberFloat = 0;
 
-        numberFloat = (float)listCount / (float)inventoryColumns;
+        numberFloat = (float)listCount / inventoryColumns;
         numberOfRows = Mathf.CeilToInt(numberFloat);
 
         return numberOfRows;
