@@ -1653,11 +1653,11 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
                     int discountInt = ((int)discountRemoved);
                     discountInt = Mathf.Clamp(discountInt, 1, 999);
                     Debug.Log("discountInt = " + discountInt);
-                    int finalInt = Mathf.Clamp(basePrice - discountInt, 1, 999);
+                    int discountedPrice = Mathf.Clamp(basePrice - discountInt, 1, 999);
                     string discountNote = discountInt.ToString() + " " + MonoSingleton<DelusionTextFiles>.Instance.GetText("NOTE_BARGAIN");
                     Sprite coinSprite = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite("IconCoins");
                     MonoSingleton<DelusionNote>.Instance.StartNewNote(coinSprite, discountNote, true);
-                    return finalInt;
+                    return discountedPrice;
                 }
                 else
                 {
