@@ -350,37 +350,37 @@ public class ItemInstance : IComparable<ItemInstance> {
                     StatModifier statModifier = new StatModifier(armourValue, StatModifier.StatModType.Equipment, this);
 
                     MonoSingleton<DelusionStats>.Instance.characterStats.armour.AddModifier(statModifier);
-                    Debug.Log(ReturnItemName() + " is adding armour value: " + armourValue); ;
+                    Debug.Log(ReturnItemName() + " is adding armour value: " + armourValue);
                 }
             }
         }
     }
 
     private int MultiplyModByRarity(int modifierAmt) {
-        float i = 0f;
+        float rarityBonus = 0f;
 
         switch (rarity) {
             case ItemRarity.Poor:
                 return modifierAmt;
             case ItemRarity.Common:
-                i = rarityMultiplier * 1;
+                rarityBonus = rarityMultiplier * 1;
                 break;
             case ItemRarity.Fine:
-                i = rarityMultiplier * 2;
+                rarityBonus = rarityMultiplier * 2;
                 break;
             case ItemRarity.Shroomweave:
-                i = rarityMultiplier * 3;
+                rarityBonus = rarityMultiplier * 3;
 
                 break;
             case ItemRarity.Clockwork:
-                i = rarityMultiplier * 3;
+                rarityBonus = rarityMultiplier * 3;
                 break;
             case ItemRarity.Void:
-                i = rarityMultiplier * 3;
+                rarityBonus = rarityMultiplier * 3;
                 break;
         }
 
-        modifierAmt += Mathf.FloorToInt(modifierAmt * i);
+        modifierAmt += Mathf.FloorToInt(modifierAmt * rarityBonus);
 
         return modifierAmt;
     }

@@ -27,7 +27,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     List<Task> currentlyShownQuestsList = new List<Task>();
     #endregion
 
-    #region box box
+    #region Confirm Panel Data
     [Header("Used by confirm panel")]
     [HideInInspector]
     public int currentPrice;
@@ -601,10 +601,10 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         StartCoroutine(DelayedItemRefresh(itemInstance));
     }
 
-    IEnumerator DelayedItemRefresh(ItemInstance itemInt)
+    IEnumerator DelayedItemRefresh(ItemInstance itemInst)
     {
         yield return 0;
-        infoContextual.ShowTooltip(itemInt);
+        infoContextual.ShowTooltip(itemInst);
     }
     #endregion
 
@@ -915,7 +915,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
         activeSellCategories = sellCategories;
         actualShopList = itemList;
         duplicateShopList.Clear();
-        CaluclateBarterPrices(itemList);
+        CalculateBarterPrices(itemList);
         duplicateShopList.AddRange(itemList);
         BuyDisplay();
     }
@@ -1104,7 +1104,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
                         continue;
                     }
                 }
-                CaluclateBarterPrices(categoryItemList);
+                CalculateBarterPrices(categoryItemList);
             }
         }
 
@@ -1181,17 +1181,17 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             currentTopRow = 1;
         }
 
-        int rows = (inventoryRows * inventoryColumns);
+        int shownCount = (inventoryRows * inventoryColumns);
 
         int idStart = (currentTopRow - 1) * inventoryColumns;
 
         int remainingItemsAvailable = (itemList.Count - idStart);
 
-        if (remainingItemsAvailable < rows)
+        if (remainingItemsAvailable < shownCount)
         {
-            rows = remainingItemsAvailable;
+            shownCount = remainingItemsAvailable;
         }
-        currentlyShownItemsList = itemList.GetRange(idStart, rows);
+        currentlyShownItemsList = itemList.GetRange(idStart, shownCount);
         FillInventoryDisplay(currentlyShownItemsList);
     }
 
@@ -1378,7 +1378,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     {
         float numberFloat = 0;
 
-        numberFloat = (float)listCount / (float)inventoryColumns;
+        numberFloat = (float)listCount / inventoryColumns;
         numberOfRows = Mathf.CeilToInt(numberFloat);
 
         return numberOfRows;
@@ -1504,17 +1504,17 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             currentTopRow = 1;
         }
 
-        int rows = (inventoryRows * inventoryColumns);
+        int shownCount = (inventoryRows * inventoryColumns);
 
         int idStart = (currentTopRow - 1) * inventoryColumns;
 
         int remainingQuestsAvailable = (questList.Count - idStart);
 
-        if (remainingQuestsAvailable < rows)
+        if (remainingQuestsAvailable < shownCount)
         {
-            rows = remainingQuestsAvailable;
+            shownCount = remainingQuestsAvailable;
         }
-        currentlyShownQuestsList = questList.GetRange(idStart, rows);
+        currentlyShownQuestsList = questList.GetRange(idStart, shownCount);
         FillQuestDisplay(currentlyShownQuestsList);
     }
 
@@ -1653,11 +1653,11 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
                     int discountInt = ((int)discountRemoved);
                     discountInt = Mathf.Clamp(discountInt, 1, 999);
                     Debug.Log("discountInt = " + discountInt);
-                    int finalInt = Mathf.Clamp(basePrice - discountInt, 1, 999);
+                    int discountedPrice = Mathf.Clamp(basePrice - discountInt, 1, 999);
                     string discountNote = discountInt.ToString() + " " + MonoSingleton<DelusionTextFiles>.Instance.GetText("NOTE_BARGAIN");
                     Sprite coinSprite = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite("IconCoins");
                     MonoSingleton<DelusionNote>.Instance.StartNewNote(coinSprite, discountNote, true);
-                    return finalInt;
+                    return discountedPrice;
                 }
                 else
                 {
@@ -1727,7 +1727,7 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
     /// <summary>
     /// Method called when the items are populated for display.
     /// </summary>
-    private void CaluclateBarterPrices(List<ItemInstance> itemList)
+    private void CalculateBarterPrices(List<ItemInstance> itemList)
     {
         ResetBarterPrices(itemList);
         SortBarterPrices(expensiveGoods, itemList, ItemInstance.BarterValue.Expensive);
