@@ -168,12 +168,12 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
     private void AddChartItem(bool isLandmark)
     {
         // IF LANDMARK IT'S MAP LANDMARK ELSE MAP CHART
-        string aisid = "mapChart";
-        if (isLandmark) aisid = "mapLandmark";
+        string itemID = "mapChart";
+        if (isLandmark) itemID = "mapLandmark";
 
         // ADD A CHART TO PLAYER INVENTORY
         ItemInstance chart = MonoSingleton<DelusionInventory>
-            .Instance.CreateItem(aisid, ItemRarity.Poor, 1);
+            .Instance.CreateItem(itemID, ItemRarity.Poor, 1);
         MonoSingleton<DelusionInventory>.Instance.StoreItem(chart, ItemPopupMode.PopupIfNew, 1);
     }
 
@@ -571,8 +571,7 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
         // FORWARD BUTTON
         if (doublePages)
         {
-            int asa = currentPagesTotal - 1;
-            if (currentBookPage >= asa) btn_Right.interactable = false;
+            if (currentBookPage >= currentPagesTotal - 1) btn_Right.interactable = false;
             else btn_Right.interactable = true;
         }
         else
@@ -1074,7 +1073,6 @@ public class DelusionBooks : MonoSingleton<DelusionBooks>
 
         Sprite sprite = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(spriteRef);
 
-        // BHASE A
         button.UpdateImage(sprite);
         button.UpdateText(storyTitle, storyText, statTitle, statText);
     }
