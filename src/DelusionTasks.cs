@@ -81,15 +81,15 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
     {
         usesQuestNoteScreen = hasPopup;
 
-        Task r = MonoSingleton<DelusionTextFiles>.Instance.ReturnTask(newTaskID);
-        if (r == null)
+        Task rootTask = MonoSingleton<DelusionTextFiles>.Instance.ReturnTask(newTaskID);
+        if (rootTask == null)
         {
             return false;
         }
 
-        TaskStage newStage = GetStage(r, newStageID);
+        TaskStage newStage = GetStage(rootTask, newStageID);
 
-        if (newStage == null || r == null)
+        if (newStage == null || rootTask == null)
         {
             return false;
         }
@@ -101,7 +101,7 @@ public class DelusionTasks : MonoSingleton<DelusionTasks>
         {
             if (newStage.canStartTask)
             {               
-                return StartTask(r, newStageID);               
+                return StartTask(rootTask, newStageID);               
             }
             else
             {
