@@ -35,16 +35,16 @@ public class DialoguePanelController : MonoBehaviour
         MonoSingleton<DelusionDialogueNEW>.Instance.DialogueController.OnDialogueChanged += DialogueController_OnDialogueChanged;
         MonoSingleton<DelusionDialogueNEW>.Instance.DialogueController.OnDialogueTextUpdate += DialogueController_OnDialogueTextUpdate;
 
-        DialogueChoice1_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnChoice1Click()));
-        DialogueChoice2_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnChoice2Click()));
-        DialogueChoice3_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnChoice3Click()));
+        DialogueChoice1_Btn.onClick.AddListener(() => OnChoice1Click());
+        DialogueChoice2_Btn.onClick.AddListener(() => OnChoice2Click());
+        DialogueChoice3_Btn.onClick.AddListener(() => OnChoice3Click());
 
-        SpeechBack_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnDlgBackClick()));
-        SpeechExit_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnDlgExitClick()));
-        SpeechTrade_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnDlgTradeClick()));
+        SpeechBack_Btn.onClick.AddListener(() => OnDlgBackClick());
+        SpeechExit_Btn.onClick.AddListener(() => OnDlgExitClick());
+        SpeechTrade_Btn.onClick.AddListener(() => OnDlgTradeClick());
 
-        DialogueChoiceUp_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnChoiceUpClick()));
-        DialogueChoiceDn_Btn.onClick.AddListener((UnityEngine.Events.UnityAction)(() => OnChoiceDnClick()));
+        DialogueChoiceUp_Btn.onClick.AddListener(() => OnChoiceUpClick());
+        DialogueChoiceDn_Btn.onClick.AddListener(() => OnChoiceDnClick());
     }
     private void DialogueController_OnDialogueStarted()
     {
