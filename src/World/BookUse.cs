@@ -35,10 +35,10 @@ public class BookUse : UsableBase
     {
         base.PlayerUse();
 
-        LanguageCheck();
+        TryOpenBook();
     }
 
-    private void LanguageCheck()
+    private void TryOpenBook()
     {
         if(MonoSingleton<DelusionBooks>.Instance.StartBook(bookID, bookState))
         {
