@@ -36,13 +36,6 @@ namespace UnityEngine
         /// for before this frame.</summary>
         public static void Frame() => Engine.Frame(FrameTime);
 
-        /// <summary>Runs frames for that many seconds of unscaled time.</summary>
-        public static void RunSeconds(float seconds)
-        {
-            int n = Math.Max(1, (int)Math.Ceiling(seconds / FrameTime - 1e-4));
-            for (int i = 0; i < n; i++) Frame();
-        }
-
         /// <summary>Until EndSceneBuild, new and activated behaviours are not yet awoken; EndSceneBuild then calls every
         /// Awake, then every OnEnable (Start follows in the next frame).</summary>
         public static void BeginSceneBuild() => Engine.suspended++;
