@@ -1,5 +1,5 @@
 // Stand-in for Unity's Input System package (UnityEngine.InputSystem; can't be had here): the devices and controls
-// the game reads (Keyboard.current, Mouse.current, Gamepad.current, which is null until the host adds one), the
+// the game reads (Keyboard.current, Mouse.current, Gamepad.current, which stays null: no gamepad here), the
 // interaction types, ReadOnlyArray, and the namespaces the game only imports. Values come from InputStandIn.
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;

@@ -1,5 +1,5 @@
 // HOST-SIDE API of the Input System stand-in (not Unity's API; Unity's Input System can't be had here): how the
-// example program and the tests press actions, keys, the mouse button and the gamepad. Input given between frames
+// example program and the tests press actions, keys and the mouse button. Input given between frames
 // belongs to the next frame (as Unity processes queued input at the start of a frame): its callbacks run at once,
 // and `triggered` / `wasPressedThisFrame` hold during that callback and through the next frame.
 using System;
@@ -60,15 +60,6 @@ namespace UnityEngine.InputSystem
         /// actions bound to &lt;Mouse&gt;/leftButton pressed or released.</summary>
         public static void PressMouse() => MouseButton(true);
         public static void ReleaseMouse() => MouseButton(false);
-
-        /// <summary>Adds a gamepad (Gamepad.current) if there is none, and holds its left stick and d-pad there.</summary>
-        public static Gamepad SetGamepad(Vector2 leftStick, Vector2 dpad = default)
-        {
-            Gamepad.current ??= new Gamepad();
-            Gamepad.current.leftStick.value = leftStick;
-            Gamepad.current.dpad.value = dpad;
-            return Gamepad.current;
-        }
 
         /// <summary>Between tests: forgets the assets, removes the gamepad, gives a fresh keyboard and mouse.</summary>
         public static void Reset()
