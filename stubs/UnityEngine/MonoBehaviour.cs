@@ -60,7 +60,6 @@ namespace UnityEngine
     {
         internal bool done;
         internal Action<AsyncOperation> completedHandlers;
-        public bool isDone => done;
         public event Action<AsyncOperation> completed
         {
             add { if (done) value(this); else completedHandlers += value; }
