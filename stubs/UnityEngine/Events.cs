@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Events (Unity can't be had here): UnityEvent, UnityEvent<T0>, UnityEvent<T0,T1> with
-// runtime listeners (AddListener/RemoveListener/RemoveAllListeners/Invoke); no persistent (inspector) listeners.
+// runtime listeners (AddListener/RemoveAllListeners/Invoke); no persistent (inspector) listeners.
 using System;
 using System.Collections.Generic;
 
@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() => listeners.Clear();
         internal void Add(Delegate d) { if (d != null) listeners.Add(d); }
-        internal void Remove(Delegate d) => listeners.Remove(d);
         internal void Call(Action<Delegate> call)
         {
             foreach (var d in listeners.ToArray()) call(d);
@@ -26,7 +25,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() => Call(d => ((UnityAction)d)());
     }
 
@@ -34,7 +32,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => Call(d => ((UnityAction<T0>)d)(arg0));
     }
 
@@ -42,7 +39,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) => Call(d => ((UnityAction<T0, T1>)d)(arg0, arg1));
     }
 }
