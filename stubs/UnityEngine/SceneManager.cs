@@ -18,10 +18,6 @@ namespace UnityEngine.SceneManagement
         public string name => info?.name;
         public int buildIndex => info?.buildIndex ?? -1;
         public bool isLoaded => info != null && info.loaded;
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
-        public override bool Equals(object o) => o is Scene s && s.handle == handle;
-        public override int GetHashCode() => handle;
     }
 
     public static class SceneManager
