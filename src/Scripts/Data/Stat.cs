@@ -72,7 +72,7 @@ public class Stat
 
     private int GetCoreStat(bool useBuffs)
     {
-        int healthCheck = 1;
+        int coreStatValue = 1;
         if (MonoSingleton<DelusionStats>.Instance.characterStats == null)
         {
             Debug.LogError("Character Stats Scriptable Object is NULL");
@@ -82,20 +82,20 @@ public class Stat
         switch (parentCoreStat)
         {
             case ParentCoreStat.Strength:
-                healthCheck = MonoSingleton<DelusionStats>.Instance.characterStats.might.GetValue(useBuffs);
+                coreStatValue = MonoSingleton<DelusionStats>.Instance.characterStats.might.GetValue(useBuffs);
                 break;
             case ParentCoreStat.Guile:
-                healthCheck = MonoSingleton<DelusionStats>.Instance.characterStats.guile.GetValue(useBuffs);
+                coreStatValue = MonoSingleton<DelusionStats>.Instance.characterStats.guile.GetValue(useBuffs);
                 break;
             case ParentCoreStat.Wisdom:
-                healthCheck = MonoSingleton<DelusionStats>.Instance.characterStats.wisdom.GetValue(useBuffs);
+                coreStatValue = MonoSingleton<DelusionStats>.Instance.characterStats.wisdom.GetValue(useBuffs);
                 break;
             case ParentCoreStat.Persona:
-                healthCheck = MonoSingleton<DelusionStats>.Instance.characterStats.persona.GetValue(useBuffs);
+                coreStatValue = MonoSingleton<DelusionStats>.Instance.characterStats.persona.GetValue(useBuffs);
                 break;
         }
 
-        return healthCheck;
+        return coreStatValue;
     }
 
     public void AddModifier(StatModifier modifier)
