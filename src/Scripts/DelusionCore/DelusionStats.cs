@@ -1106,7 +1106,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
             Debug.LogError("Trying to level up but Delusions are " + characterStats.delusions);
             return;
         }
-        bool stackIncreased = false;
+        bool statIncreased = false;
 
         switch (statToIncrease)
         {
@@ -1114,36 +1114,36 @@ public class DelusionStats : MonoSingleton<DelusionStats>
                 if(characterStats.might.GetValue(false) < 10)
                 {
                     characterStats.might.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             case CoreStats.Guile:
                 if(characterStats.guile.GetValue(false) < 10)
                 {
                     characterStats.guile.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             case CoreStats.Wisdom:
                 if (characterStats.wisdom.GetValue(false) < 10)
                 {
                     characterStats.wisdom.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             case CoreStats.Persona:
                 if (characterStats.persona.GetValue(false) < 10)
                 {
                     characterStats.persona.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             default:
-                stackIncreased = false;
+                statIncreased = false;
                 break;
         }
 
-        if (stackIncreased)
+        if (statIncreased)
         {
             MonoSingleton<DelusionNote>.Instance.ConsoleLine("Stat levelled up: " + statToIncrease.ToString());
             characterStats.delusions -= 1;
