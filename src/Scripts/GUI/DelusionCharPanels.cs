@@ -106,7 +106,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
 
     private void ScrollPanelLeft() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory: { ActivateQuest(); break; }
             case ActiveCharacterPanel.equipment: { ActivateInventory(); break; }
@@ -118,7 +118,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
         }
     }
     private void ScrollPanelRight() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory: { ActivateEquipment(); break; }
             case ActiveCharacterPanel.equipment: { ActivateCharacter(); break; }
@@ -468,7 +468,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
 
     private void ScrollPageLeft() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
         int num = 0;
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory:
@@ -503,7 +503,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
 
     private void ScrollPageRight() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
         int num = 0;
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory:
