@@ -135,7 +135,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     public string[] SetStory()
     {
-        Sprite s = null;
+        Sprite storySprite = null;
         string[] values = new string[2];
 
         if(MonoSingleton<DelusionManager>.Instance.CurrentGameState != DelusionManager.GameState.CHARPANELS)
@@ -150,7 +150,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
                 {
                     DelusionBooks.CharStoryStage charStage = DelusionBooks.CharStoryStage.Youth;
                     charBS = MonoSingleton<DelusionStats>.Instance.characterStats.charStoryYouth;
-                    s = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(MonoSingleton<DelusionBooks>.Instance.GetStatImage(charStage, charBS));
+                    storySprite = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(MonoSingleton<DelusionBooks>.Instance.GetStatImage(charStage, charBS));
                     values[0] = MonoSingleton<DelusionBooks>.Instance.GetCoreStatStory(charBS, true);
                     values[1] = MonoSingleton<DelusionBooks>.Instance.GetCoreStatStory(charBS, false);
                     break;
@@ -159,7 +159,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
                 {
                     DelusionBooks.CharStoryStage charStage = DelusionBooks.CharStoryStage.Career;
                     charBS = MonoSingleton<DelusionStats>.Instance.characterStats.charStoryCareer;
-                    s = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(MonoSingleton<DelusionBooks>.Instance.GetStatImage(charStage, charBS));
+                    storySprite = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(MonoSingleton<DelusionBooks>.Instance.GetStatImage(charStage, charBS));
                     values[0] = MonoSingleton<DelusionBooks>.Instance.GetActiveSkillStory(charBS, true);
                     values[1] = MonoSingleton<DelusionBooks>.Instance.GetActiveSkillStory(charBS, false);
                     break;
@@ -168,14 +168,14 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
                 {
                     DelusionBooks.CharStoryStage charStage = DelusionBooks.CharStoryStage.Downfall;
                     charBS = MonoSingleton<DelusionStats>.Instance.characterStats.charStoryDownfall;
-                    s = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(MonoSingleton<DelusionBooks>.Instance.GetStatImage(charStage, charBS));
+                    storySprite = MonoSingleton<DelusionItemDatabase>.Instance.ReturnSprite(MonoSingleton<DelusionBooks>.Instance.GetStatImage(charStage, charBS));
                     values[0] = MonoSingleton<DelusionBooks>.Instance.GetPassiveSkillStory(charBS, true);
                     values[1] = MonoSingleton<DelusionBooks>.Instance.GetPassiveSkillStory(charBS, false);
                     break;
                 }
         }
 
-        SetStoryValues(values[0], values[1], s);
+        SetStoryValues(values[0], values[1], storySprite);
         return values;
     }
 
@@ -269,7 +269,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
     private void SetWeaponDamage(int slot)
     {
-        ItemInstance i = MonoSingleton<DelusionEquipment>.Instance.ReturnWeaponFromSlot(slot);
+        ItemInstance weapon = MonoSingleton<DelusionEquipment>.Instance.ReturnWeaponFromSlot(slot);
 
         if (slot == 1)
         {
@@ -281,7 +281,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         }
         contextString = GetText("WEAPON_DAMAGE");
 
-        if (i == null)
+        if (weapon == null)
         {
             // unarmed
             if (image != null)
@@ -296,7 +296,7 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         }
         else
         {
-            if (string.IsNullOrEmpty(i.item.itemID) || i.item.itemID == "Null_Item")
+            if (string.IsNullOrEmpty(weapon.item.itemID) || weapon.item.itemID == "Null_Item")
             {
                 if (image != null)
                 {
@@ -312,11 +312,11 @@ public class CharStatSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
 
             if (image != null)
             {
-                image.sprite = i.ReturnItemSprite();
+                image.sprite = weapon.ReturnItemSprite();
                 image.color = normalColour;
             }
 
-            int dam = MonoSingleton<DelusionStats>.Instance.CalculateFullWeaponDamage(i.ReturnStatValue());
+            int dam = MonoSingleton<DelusionStats>.Instance.CalculateFullWeaponDamage(weapon.ReturnStatValue());
             SetAmountText(dam);
         }
     }
