@@ -469,30 +469,30 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
 
     private void ScrollPageLeft() {
         if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
-        int num = 0;
+        int tabIndex = 0;
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory:
-                num = ((int)inventorySubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)inventorySubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             case ActiveCharacterPanel.character: 
-                num = ((int)characterSubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)characterSubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             case ActiveCharacterPanel.equipment:
-                num = ((int)equipmentSubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)equipmentSubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             case ActiveCharacterPanel.quest:
-                num = ((int)questSubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)questSubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             default:
@@ -504,30 +504,30 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
 
     private void ScrollPageRight() {
         if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
-        int num = 0;
+        int tabIndex = 0;
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory:
-                num = ((int)inventorySubCat) + 1;
-                if (num < 5) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)inventorySubCat) + 1;
+                if (tabIndex < 5) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.character:
-                num = ((int)characterSubCat) + 1;
-                if (num < 3) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)characterSubCat) + 1;
+                if (tabIndex < 3) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.equipment:
-                num = ((int)equipmentSubCat) + 1;
-                if (num < 2) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)equipmentSubCat) + 1;
+                if (tabIndex < 2) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.quest:
-                num = ((int)questSubCat) + 1;
-                if (num < 3) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)questSubCat) + 1;
+                if (tabIndex < 3) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.shop:
