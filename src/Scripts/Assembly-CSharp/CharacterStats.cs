@@ -151,7 +151,7 @@ public class CharacterStats : ScriptableObject
         lore = new Stat(0, Stat.ParentCoreStat.Wisdom, 5);
 
         // Player status
-        currentHealth = maxHealth.GetValue(); ;
+        currentHealth = maxHealth.GetValue();
         currentMana = maxMana.GetValue();
         currentStamina = maxStamina.GetValue();
         staminaThreshold = maxStamina.GetValue();
