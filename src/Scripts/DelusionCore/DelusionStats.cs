@@ -299,7 +299,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     void UpdateHealthGUI()
     {
         int maxValue = characterStats.maxHealth.GetValue();
-        float valueDivided = (float)characterStats.currentHealth / maxValue;
+        float valueDivided = characterStats.currentHealth / maxValue;
         float barSize = maxValue * statBarSize;
         healthBar.GetComponent<RectTransform>().sizeDelta = new Vector2(barSize, defaultHeight);
         healthBar.GetComponent<Slider>().value = valueDivided;
@@ -309,7 +309,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     void UpdateManaGUI()
     {
         int maxValue = characterStats.maxMana.GetValue();
-        float valueDivided = (float)characterStats.currentMana / maxValue;
+        float valueDivided = characterStats.currentMana / maxValue;
         float barSize = maxValue * statBarSize;
         manaBar.GetComponent<RectTransform>().sizeDelta = new Vector2(barSize, defaultHeight);
         manaBar.GetComponent<Slider>().value = valueDivided;
@@ -938,7 +938,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         priceToBuy = MultiplyByBarter(priceToBuy, barterValue);
 
         float characterBarter = (float)characterStats.barter.GetValue() / 100; //max of 10 (percent)
-        float reductionAmt = (float)buyValue * characterBarter;
+        float reductionAmt = buyValue * characterBarter;
 
         priceToBuy = priceToBuy - reductionAmt;
         priceToBuy = Mathf.Clamp(priceToBuy, 1, 999);
@@ -1048,7 +1048,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
             totalGlimmersNeeded = totalGlimmersNeeded + 1;
         }
 
-        glimmersAsPercentage = (float)characterStats.glimmers / (float)totalGlimmersNeeded;
+        glimmersAsPercentage = (float)characterStats.glimmers / totalGlimmersNeeded;
 
         int actualGlimmersNeeded = totalGlimmersNeeded - characterStats.glimmers;
 
