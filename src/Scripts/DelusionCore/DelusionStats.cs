@@ -568,8 +568,8 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         IncreaseDeathCount();
 
         double maxHealthDouble = characterStats.maxHealth.GetValue() * 0.4;
-        int maxHealthHalf = (int)maxHealthDouble;
-        characterStats.currentHealth = maxHealthHalf;
+        int healthAfterDeath = (int)maxHealthDouble;
+        characterStats.currentHealth = healthAfterDeath;
         characterStats.currentHealth = Mathf.Clamp(characterStats.currentHealth, 1f, characterStats.maxHealth.GetValue());
         UpdateCharacterGUI();
     }
