@@ -299,7 +299,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     void UpdateHealthGUI()
     {
         int maxValue = characterStats.maxHealth.GetValue();
-        float valueDivided = (float)characterStats.currentHealth / maxValue;
+        float valueDivided = characterStats.currentHealth / maxValue;
         float barSize = maxValue * statBarSize;
         healthBar.GetComponent<RectTransform>().sizeDelta = new Vector2(barSize, defaultHeight);
         healthBar.GetComponent<Slider>().value = valueDivided;
@@ -309,7 +309,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
     void UpdateManaGUI()
     {
         int maxValue = characterStats.maxMana.GetValue();
-        float valueDivided = (float)characterStats.currentMana / maxValue;
+        float valueDivided = characterStats.currentMana / maxValue;
         float barSize = maxValue * statBarSize;
         manaBar.GetComponent<RectTransform>().sizeDelta = new Vector2(barSize, defaultHeight);
         manaBar.GetComponent<Slider>().value = valueDivided;
@@ -568,8 +568,8 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         IncreaseDeathCount();
 
         double maxHealthDouble = characterStats.maxHealth.GetValue() * 0.4;
-        int maxHealthHalf = (int)maxHealthDouble;
-        characterStats.currentHealth = maxHealthHalf;
+        int healthAfterDeath = (int)maxHealthDouble;
+        characterStats.currentHealth = healthAfterDeath;
         characterStats.currentHealth = Mathf.Clamp(characterStats.currentHealth, 1f, characterStats.maxHealth.GetValue());
         UpdateCharacterGUI();
     }
@@ -938,7 +938,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         priceToBuy = MultiplyByBarter(priceToBuy, barterValue);
 
         float characterBarter = (float)characterStats.barter.GetValue() / 100; //max of 10 (percent)
-        float reductionAmt = (float)buyValue * characterBarter;
+        float reductionAmt = buyValue * characterBarter;
 
         priceToBuy = priceToBuy - reductionAmt;
         priceToBuy = Mathf.Clamp(priceToBuy, 1, 999);
@@ -1048,7 +1048,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
             totalGlimmersNeeded = totalGlimmersNeeded + 1;
         }
 
-        glimmersAsPercentage = (float)characterStats.glimmers / (float)totalGlimmersNeeded;
+        glimmersAsPercentage = (float)characterStats.glimmers / totalGlimmersNeeded;
 
         int actualGlimmersNeeded = totalGlimmersNeeded - characterStats.glimmers;
 
@@ -1106,7 +1106,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
             Debug.LogError("Trying to level up but Delusions are " + characterStats.delusions);
             return;
         }
-        bool stackIncreased = false;
+        bool statIncreased = false;
 
         switch (statToIncrease)
         {
@@ -1114,36 +1114,36 @@ public class DelusionStats : MonoSingleton<DelusionStats>
                 if(characterStats.might.GetValue(false) < 10)
                 {
                     characterStats.might.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             case CoreStats.Guile:
                 if(characterStats.guile.GetValue(false) < 10)
                 {
                     characterStats.guile.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             case CoreStats.Wisdom:
                 if (characterStats.wisdom.GetValue(false) < 10)
                 {
                     characterStats.wisdom.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             case CoreStats.Persona:
                 if (characterStats.persona.GetValue(false) < 10)
                 {
                     characterStats.persona.IncreaseCoreStat();
-                    stackIncreased = true;
+                    statIncreased = true;
                 }
                 break;
             default:
-                stackIncreased = false;
+                statIncreased = false;
                 break;
         }
 
-        if (stackIncreased)
+        if (statIncreased)
         {
             MonoSingleton<DelusionNote>.Instance.ConsoleLine("Stat levelled up: " + statToIncrease.ToString());
             characterStats.delusions -= 1;

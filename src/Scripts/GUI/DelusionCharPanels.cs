@@ -106,7 +106,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
 
     private void ScrollPanelLeft() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory: { ActivateQuest(); break; }
             case ActiveCharacterPanel.equipment: { ActivateInventory(); break; }
@@ -118,7 +118,7 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
         }
     }
     private void ScrollPanelRight() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory: { ActivateEquipment(); break; }
             case ActiveCharacterPanel.equipment: { ActivateCharacter(); break; }
@@ -468,31 +468,31 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
 
     private void ScrollPageLeft() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
-        int num = 0;
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
+        int tabIndex = 0;
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory:
-                num = ((int)inventorySubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)inventorySubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             case ActiveCharacterPanel.character: 
-                num = ((int)characterSubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)characterSubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             case ActiveCharacterPanel.equipment:
-                num = ((int)equipmentSubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)equipmentSubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             case ActiveCharacterPanel.quest:
-                num = ((int)questSubCat) - 1;
-                if(num >= 0) {
-                    ChangeSubCategory((SubCatType)num, true); 
+                tabIndex = ((int)questSubCat) - 1;
+                if(tabIndex >= 0) {
+                    ChangeSubCategory((SubCatType)tabIndex, true); 
                 }
                 break;
             default:
@@ -503,31 +503,31 @@ public class DelusionCharPanels : MonoSingleton<DelusionCharPanels> {
     }
 
     private void ScrollPageRight() {
-        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == 0) { return; }
-        int num = 0;
+        if (MonoSingleton<DelusionGUI>.Instance.gamePanelState == DelusionGUI.GamePanelState.inactive) { return; }
+        int tabIndex = 0;
         switch (activeCharPanel) {
             case ActiveCharacterPanel.inventory:
-                num = ((int)inventorySubCat) + 1;
-                if (num < 5) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)inventorySubCat) + 1;
+                if (tabIndex < 5) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.character:
-                num = ((int)characterSubCat) + 1;
-                if (num < 3) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)characterSubCat) + 1;
+                if (tabIndex < 3) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.equipment:
-                num = ((int)equipmentSubCat) + 1;
-                if (num < 2) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)equipmentSubCat) + 1;
+                if (tabIndex < 2) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.quest:
-                num = ((int)questSubCat) + 1;
-                if (num < 3) {
-                    ChangeSubCategory((SubCatType)num, true);
+                tabIndex = ((int)questSubCat) + 1;
+                if (tabIndex < 3) {
+                    ChangeSubCategory((SubCatType)tabIndex, true);
                 }
                 break;
             case ActiveCharacterPanel.shop:
