@@ -41,7 +41,7 @@ public class PlayerLook : MonoBehaviour
         }
         else if (isResettingLook)
         {
-            RestLookCalc();
+            ResetLookCalc();
         }
         else if (isSnappingLook)
         {
@@ -107,11 +107,11 @@ public class PlayerLook : MonoBehaviour
 
     public void ResetLook()
     {
-        RestLookCalc();
+        ResetLookCalc();
         isResettingLook = true;
     }
 
-    private void RestLookCalc()
+    private void ResetLookCalc()
     {
         xRotation = 0;
         playerBody.transform.rotation = Quaternion.identity;

@@ -173,7 +173,7 @@ public class EnemyStats : MonoBehaviour
         poisonPerSec = bigNumber / timer;
     }
 
-    void CaluclateBurnPerSec()
+    void CalculateBurnPerSec()
     {
         burnPerSec = maxHealth / 20;
     }
@@ -351,7 +351,7 @@ public class EnemyStats : MonoBehaviour
         if (isBurned <= 0)
         {
             Debug.Log("ENEMY DEBUFF: BURN:" + timer);
-            CaluclateBurnPerSec();
+            CalculateBurnPerSec();
             isBurned = timer;
         }
     }

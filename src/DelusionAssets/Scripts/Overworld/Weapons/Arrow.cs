@@ -67,7 +67,7 @@ public class Arrow : MonoBehaviour
         EnablePhysics(true);
 
 
-        CaluclateArrowType(rarity);
+        CalculateArrowType(rarity);
         DestroyAllTrails();
         Instantiate(trailPrefab, trailParent.transform);
         gameObject.transform.parent = null; //isn't child of bow
@@ -89,7 +89,7 @@ public class Arrow : MonoBehaviour
         arrowSFX.Play();
     }
 
-    private void CaluclateArrowType(ItemRarity rarity)
+    private void CalculateArrowType(ItemRarity rarity)
     {
         rustyArrow.SetActive(false);
         steelArrow.SetActive(false);
