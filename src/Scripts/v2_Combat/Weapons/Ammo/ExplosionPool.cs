@@ -5,14 +5,14 @@ public class ExplosionPool : MonoBehaviour
     public Explosion[] explosionPool;
     public Transform defaultPosition;
 
-    private int currentMissile = 0;
+    private int currentExplosion = 0;
 
     void Start()
     {
-        SetAllMissilesActive(false);
+        SetAllExplosionsActive(false);
     }
 
-    public void SetAllMissilesActive(bool isActive)
+    public void SetAllExplosionsActive(bool isActive)
     {
         foreach (Explosion obj in explosionPool)
         {
@@ -22,15 +22,15 @@ public class ExplosionPool : MonoBehaviour
 
     public void SelectNextExplosion(int explosionDamage, float slowMultiplier)
     {
-        Debug.Log("Missile pool length: " + explosionPool.Length + " currentMissile: " + currentMissile);
+        Debug.Log("Missile pool length: " + explosionPool.Length + " currentExplosion: " + currentExplosion);
         
-        TriggerExplosion(explosionPool[currentMissile], explosionDamage, slowMultiplier);
+        TriggerExplosion(explosionPool[currentExplosion], explosionDamage, slowMultiplier);
 
-        currentMissile++;
+        currentExplosion++;
 
-        if(currentMissile > explosionPool.Length - 1)
+        if(currentExplosion > explosionPool.Length - 1)
         {
-            currentMissile = 0;
+            currentExplosion = 0;
         }
     }
 
