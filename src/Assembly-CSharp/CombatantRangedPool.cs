@@ -65,11 +65,11 @@ public class CombatantRangedPool : MonoBehaviour
         // aim angle adjustment stuff
         Vector3 TargetPosition = target.transform.position;
         float AngleBump = 0;
-        float distan = Vector3.Distance(transform.position, target.transform.position); // get range to target
+        float distance = Vector3.Distance(transform.position, target.transform.position); // get range to target
 
-        if (distan > closeRange) // the further than close range, the higher the bump
+        if (distance > closeRange) // the further than close range, the higher the bump
         {
-            float back = distan / 10;
+            float back = distance / 10;
             float forward = closeRange / 10;
             AngleBump = Mathf.Clamp((back - forward) * aimUpMultiplier, 0, maximumAngle);
         }

@@ -83,9 +83,9 @@ public class DelusionPlayerSpell : MonoSingleton<DelusionPlayerSpell>
 		}
 
 		Mathf.Clamp(castCharge, 0, 100);
-		float arrowFill = castCharge / 100;
-		arrowFill = Mathf.Clamp(arrowFill, 0, 1);
-		castBar.fillAmount = arrowFill;
+		float castFill = castCharge / 100;
+		castFill = Mathf.Clamp(castFill, 0, 1);
+		castBar.fillAmount = castFill;
 	}
 
 	#region Begin

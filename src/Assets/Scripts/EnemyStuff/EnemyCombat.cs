@@ -267,9 +267,9 @@ public class EnemyCombat : MonoBehaviour
 
     void CastMissile()
     {
-        int chipPoison = (int)(myStats.enemyDamage * 2 );
+        int missileDamage = (int)(myStats.enemyDamage * 2 );
         
-        rangedPool.ShootMissile(controller.targetEnemyObj, chipPoison, myStats.enemyDamage, 0 , 0);
+        rangedPool.ShootMissile(controller.targetEnemyObj, missileDamage, myStats.enemyDamage, 0 , 0);
     }
 
     void CastBuff()

@@ -61,16 +61,16 @@ public class EnemyCombatEncounter : MonoBehaviour
         if (string.IsNullOrEmpty(factMustBeTrue))
             return true;
 
-        bool workingfact;
-        if (MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factMustBeTrue, out workingfact))
+        bool factIsTrue;
+        if (MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factMustBeTrue, out factIsTrue))
         {
-            return workingfact;
+            return factIsTrue;
         }
 
-        int workingfact2;
-        if (MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factMustBeTrue, out workingfact2))
+        int factValue;
+        if (MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factMustBeTrue, out factValue))
         {
-            if (workingfact2 >= intEqualOrHigher)
+            if (factValue >= intEqualOrHigher)
             {
                 return true;
             }

@@ -423,11 +423,11 @@ public class PlayerMove : MonoBehaviour
 
     private int GetLayerMask()
     {
-        int layerMask = gameObject.layer;
+        int playerLayer = gameObject.layer;
         int finalMask = 0;
         for (int i = 0; i < 32; i++)
         {
-            if (!Physics.GetIgnoreLayerCollision(layerMask, i))
+            if (!Physics.GetIgnoreLayerCollision(playerLayer, i))
             {
                 finalMask |= 1 << i;
             }

@@ -550,9 +550,9 @@ public class EnemyDetector : MonoBehaviour
 
     public void AlertOtherEnemies()
     {
-        foreach (GameObject var in friendlyCombatants)
+        foreach (GameObject friend in friendlyCombatants)
         {
-            CombatantTrigger triggerer = var.GetComponent<CombatantTrigger>();
+            CombatantTrigger triggerer = friend.GetComponent<CombatantTrigger>();
             if(triggerer != null)
             {
                 triggerer.enemycontroller.ChangeHostileType(EnemyController.HostileType.Aggressive);
@@ -607,7 +607,7 @@ public class EnemyDetector : MonoBehaviour
         }
         combatants.TrimExcess();
         float lowestHealthPercent = 1f;
-        GameObject closest = null;
+        GameObject lowestHealthFriend = null;
 
         for (int i = 0; i < combatants.Count; i++)
         {
@@ -618,13 +618,13 @@ public class EnemyDetector : MonoBehaviour
 
                 if (healthPercent < 0.8 && healthPercent < lowestHealthPercent)
                 {
-                    closest = combatants[i];
+                    lowestHealthFriend = combatants[i];
                     lowestHealthPercent = healthPercent;
                 }
             }
         }
 
-        return closest;
+        return lowestHealthFriend;
     }
 
     GameObject CalculateNearestTarget(List<GameObject> combatants)

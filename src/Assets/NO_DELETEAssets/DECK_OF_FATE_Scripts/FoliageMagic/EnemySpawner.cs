@@ -188,17 +188,17 @@ public class EnemySpawner : MonoBehaviour, ISaveable
         string typeString = enemyController.myCombatantType.ToString();
         string factionString = enemyController.myFaction.ToString();
 
-        int temp = 0;
-        MonoSingleton<DelusionSave>.Instance.Facts.GetFact(typeString + "Killed", out temp);
-        int temp2 = 0;
-        MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factionString + "Killed", out temp2);
+        int typeKills = 0;
+        MonoSingleton<DelusionSave>.Instance.Facts.GetFact(typeString + "Killed", out typeKills);
+        int factionKills = 0;
+        MonoSingleton<DelusionSave>.Instance.Facts.GetFact(factionString + "Killed", out factionKills);
 
-        temp = temp + 1;
-        temp2 = temp2 + 1;
+        typeKills = typeKills + 1;
+        factionKills = factionKills + 1;
 
-        MonoSingleton<DelusionSave>.Instance.Facts.SetFact(typeString + "Killed", temp);
+        MonoSingleton<DelusionSave>.Instance.Facts.SetFact(typeString + "Killed", typeKills);
 
-        MonoSingleton<DelusionSave>.Instance.Facts.SetFact(factionString + "Killed", temp2);
+        MonoSingleton<DelusionSave>.Instance.Facts.SetFact(factionString + "Killed", factionKills);
 
         if (string.IsNullOrEmpty(optionalEnemyID) == false)
         {

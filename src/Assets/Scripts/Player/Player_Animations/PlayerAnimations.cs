@@ -519,8 +519,8 @@ public class PlayerAnimations : MonoBehaviour
         {
             return null;
         }
-        int clipIndex = 0;
-        AnimatorClipInfo[] clips = parentAnimator.GetCurrentAnimatorClipInfo(clipIndex);
+        int layerIndex = 0;
+        AnimatorClipInfo[] clips = parentAnimator.GetCurrentAnimatorClipInfo(layerIndex);
         return clips[0].clip.name;
     }
 

@@ -169,8 +169,8 @@ public class EnemyStats : MonoBehaviour
 
     void CalculatePoisonPerSec(int timer)
     {
-        int bigNumber = maxHealth / 5;
-        poisonPerSec = bigNumber / timer;
+        int totalPoisonDamage = maxHealth / 5;
+        poisonPerSec = totalPoisonDamage / timer;
     }
 
     void CalculateBurnPerSec()

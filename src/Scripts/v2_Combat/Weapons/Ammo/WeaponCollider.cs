@@ -55,15 +55,15 @@ public class WeaponCollider : WeaponColliderBase
             { poisonTimer = 0; }
         }
 
-        int dmgDelt = hit.ApplyDamage(damage, poisonTimer, burnTimer, slowMultiplier, true, true, null);
+        int damageDealt = hit.ApplyDamage(damage, poisonTimer, burnTimer, slowMultiplier, true, true, null);
 
-        if(dmgDelt > 0) { MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.weaponClash); }
+        if(damageDealt > 0) { MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.weaponClash); }
 
         if(weaponOwner == WeaponOwner.Player
             && MonoSingleton<DelusionBuffs>.Instance.CheckItemBuffs("vampiricAmulet")
-            && dmgDelt > 0)
+            && damageDealt > 0)
         {
-            int hpStolen = dmgDelt / 5;
+            int hpStolen = damageDealt / 5;
             hpStolen = Mathf.Clamp(hpStolen, 1, 50);
 
             MonoSingleton<DelusionStats>.Instance.ChangeHealth(hpStolen, false);
