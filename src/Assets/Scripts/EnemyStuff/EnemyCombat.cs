@@ -267,7 +267,7 @@ public class EnemyCombat : MonoBehaviour
 
     void CastMissile()
     {
-        int missileDamage = (int)(myStats.enemyDamage * 2 );
+        int missileDamage = myStats.enemyDamage * 2;
         
         rangedPool.ShootMissile(controller.targetEnemyObj, missileDamage, myStats.enemyDamage, 0 , 0);
     }
