@@ -452,7 +452,7 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
         playerAnims.TriggerUseAnimation(playerAnims.potionBottle, null);
         yield return new WaitForSeconds(1.9f);
         MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.potionDrink);
-        SeperateAlcoholEffects(itemInst);
+        SeparateAlcoholEffects(itemInst);
     }
 
     IEnumerator UseBeer(bool isQuickSlot, ItemInstance itemInst)
@@ -461,15 +461,15 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
         playerAnims.TriggerUseAnimation(playerAnims.potionBeer, null);
         yield return new WaitForSeconds(1.9f);
         MonoSingleton<DelusionAudio>.Instance.PlayAudio(MonoSingleton<DelusionAudio>.Instance.potionDrink);
-        SeperateAlcoholEffects(itemInst);
+        SeparateAlcoholEffects(itemInst);
     }
 
-    private void SeperateAlcoholEffects(ItemInstance itemInst)
+    private void SeparateAlcoholEffects(ItemInstance itemInst)
     {
-        float googlesScale = 1f;
+        float gogglesScale = 1f;
         float drunkScale = 1f;
 
-        if (MonoSingleton<DelusionBuffs>.Instance.CheckIfBuffPresent("Drunk")) { googlesScale = 2f; }   
+        if (MonoSingleton<DelusionBuffs>.Instance.CheckIfBuffPresent("Drunk")) { gogglesScale = 2f; }   
         
         if (itemInst.item.itemID == "beer") { drunkScale = 1.5f; }
         else
@@ -485,7 +485,7 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
             }
         }
 
-        float value = drunkScale * googlesScale;
+        float value = drunkScale * gogglesScale;
 
         MonoSingleton<DelusionBuffs>.Instance.buffData.ApplyDrunk((int)value, 45f);
     }
@@ -930,16 +930,16 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
         List<Transform> respawnLocations = spawnPointManager.GetDeathRespawnPos();
         Dictionary<float, Transform> calcDistanceGameObjects = new Dictionary<float, Transform>();
 
-        foreach (Transform gameObject in respawnLocations)
+        foreach (Transform respawnLocation in respawnLocations)
         {
-            var distance = Vector3.Distance(playerTransform.position, gameObject.position);
-            calcDistanceGameObjects.Add(distance, gameObject);
+            var distance = Vector3.Distance(playerTransform.position, respawnLocation.position);
+            calcDistanceGameObjects.Add(distance, respawnLocation);
         }
 
-        Transform itemsMinValue;
-        if (calcDistanceGameObjects.TryGetValue(calcDistanceGameObjects.Keys.Min(), out itemsMinValue))
+        Transform nearestRespawn;
+        if (calcDistanceGameObjects.TryGetValue(calcDistanceGameObjects.Keys.Min(), out nearestRespawn))
         {
-            return itemsMinValue;
+            return nearestRespawn;
         }
         else return spawnPointManager.GetDefaultDeathSpawn();
     }
@@ -956,14 +956,14 @@ public class DelusionPlayerActions : MonoSingleton<DelusionPlayerActions>
         }
     }
 
-    public void PlayerTransitTeleport(Transform postion)
+    public void PlayerTransitTeleport(Transform position)
     {
         if (player == null) { player = MonoSingleton<DelusionManager>.Instance.GetPlayer(); }
 
-        if (player != null && postion != null)
+        if (player != null && position != null)
         {
 
-            RepositionPlayerTeleport(postion);
+            RepositionPlayerTeleport(position);
             MonoSingleton<DelusionGUI>.Instance.FlashWhiteScreen();
         }
     }

@@ -158,8 +158,8 @@ public class PlayerLook : MonoBehaviour
         Quaternion lookRot = Quaternion.LookRotation(forcedTarget.position - transform.position);
         float step = forcedLookSpeed * Time.unscaledDeltaTime;
 
-        Quaternion test = Quaternion.Euler(0, lookRot.eulerAngles.y, 0);
-        playerBody.rotation = Quaternion.Lerp(playerBody.rotation, test, step);
+        Quaternion bodyRotation = Quaternion.Euler(0, lookRot.eulerAngles.y, 0);
+        playerBody.rotation = Quaternion.Lerp(playerBody.rotation, bodyRotation, step);
     }
 
     private void TiltCameraVertical()
@@ -169,9 +169,9 @@ public class PlayerLook : MonoBehaviour
 
         Quaternion forceLook = Quaternion.LookRotation(forcedTarget.position - transform.position);
         forceLook.y = 0; forceLook.z = 0;
-        Quaternion slerpTest = Quaternion.Slerp(transform.localRotation, forceLook, step);
+        Quaternion tiltRotation = Quaternion.Slerp(transform.localRotation, forceLook, step);
 
-        transform.localRotation = slerpTest;
+        transform.localRotation = tiltRotation;
 
         float newXRot = transform.eulerAngles.x;
         if (newXRot > 100)
