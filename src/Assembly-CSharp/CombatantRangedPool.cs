@@ -83,7 +83,7 @@ public class CombatantRangedPool : MonoBehaviour
         arrow.LooseArrow(rarity, damage);
     }
 
-    public void ShootMissile(GameObject newTarget, int missileDamage, int explosionDamage, int m_burnTimer, int m_poisonTimer)
+    public void ShootMissile(GameObject newTarget, int missileDamage, int explosionDamage, int burnTimer, int poisonTimer)
     {
         target = newTarget;
       
@@ -94,7 +94,7 @@ public class CombatantRangedPool : MonoBehaviour
         missile.gameObject.transform.rotation = Quaternion.LookRotation(target.transform.localScale);
 
         // launch missile
-        missile.ShootMissile(missileDamage, explosionDamage, m_burnTimer, m_poisonTimer, target);
+        missile.ShootMissile(missileDamage, explosionDamage, burnTimer, poisonTimer, target);
     }
 
 

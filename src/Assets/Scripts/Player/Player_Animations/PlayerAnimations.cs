@@ -341,16 +341,16 @@ public class PlayerAnimations : MonoBehaviour
         MonoSingleton<DelusionAudio>.Instance.SpellCasting(false);
     }
 
-    public void FireSpellMissile(ActiveSpellType activeSpell, int missileDamage, int explosionDamage, int m_burnTimer, int m_poisonTimer)
+    public void FireSpellMissile(ActiveSpellType activeSpell, int missileDamage, int explosionDamage, int burnTimer, int poisonTimer)
     {
         switch (activeSpell)
         {
             case ActiveSpellType.Fireball:
 
-                fireballPool.SelectNextMissile(missileDamage, explosionDamage, m_burnTimer, m_poisonTimer);
+                fireballPool.SelectNextMissile(missileDamage, explosionDamage, burnTimer, poisonTimer);
                 break;
             case ActiveSpellType.Lightning:
-                lightningPool.SelectNextMissile(missileDamage, explosionDamage, m_burnTimer, m_poisonTimer);
+                lightningPool.SelectNextMissile(missileDamage, explosionDamage, burnTimer, poisonTimer);
                 break;
         };
     }

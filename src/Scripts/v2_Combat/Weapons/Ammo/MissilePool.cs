@@ -20,11 +20,11 @@ public class MissilePool : MonoBehaviour
         }
     }
 
-    public void SelectNextMissile(int missileDamage, int explosionDamage, int m_burnTimer, int m_poisonTimer)
+    public void SelectNextMissile(int missileDamage, int explosionDamage, int burnTimer, int poisonTimer)
     {
         Debug.Log("Missile pool length: " + missilePool.Length + " currentMissile: " + currentMissile);
         
-        ShootMissile(missilePool[currentMissile], missileDamage, explosionDamage, m_burnTimer, m_poisonTimer);
+        ShootMissile(missilePool[currentMissile], missileDamage, explosionDamage, burnTimer, poisonTimer);
 
         currentMissile++;
 
@@ -34,7 +34,7 @@ public class MissilePool : MonoBehaviour
         }
     }
 
-    private void ShootMissile(MagicMissile missile, int missileDamage, int explosionDamage, int m_burnTimer, int m_poisonTimer)
+    private void ShootMissile(MagicMissile missile, int missileDamage, int explosionDamage, int burnTimer, int poisonTimer)
     {
         missile.gameObject.SetActive(true);
         missile.StartRespawn();
@@ -42,6 +42,6 @@ public class MissilePool : MonoBehaviour
         missile.gameObject.transform.position = defaultPosition.position;
         missile.gameObject.transform.rotation = defaultPosition.rotation;
 
-        missile.ShootMissile(missileDamage, explosionDamage, m_burnTimer, m_poisonTimer, null);
+        missile.ShootMissile(missileDamage, explosionDamage, burnTimer, poisonTimer, null);
     }
 }
