@@ -79,12 +79,12 @@ public class PlayerFootsteps : MonoBehaviour
 
         if (footstepTimer > modifiedFootDelay && !leftFootPlayed)
         {
-            leftfoot.PlayOneShot(returnFootstepClip());
+            leftfoot.PlayOneShot(ReturnFootstepClip());
             leftFootPlayed = true;
         }
         else if (footstepTimer > modifiedFootDelay * 2)
         {
-            rightfoot.PlayOneShot(returnFootstepClip());
+            rightfoot.PlayOneShot(ReturnFootstepClip());
             footstepTimer = 0;
             leftFootPlayed = false;
         }
@@ -99,7 +99,7 @@ public class PlayerFootsteps : MonoBehaviour
         }
     }
 
-    private AudioClip returnFootstepClip()
+    private AudioClip ReturnFootstepClip()
     {
         if (Physics.Raycast(transform.position, -Vector3.up, out groundHit))
         {
@@ -130,9 +130,9 @@ public class PlayerFootsteps : MonoBehaviour
         {
             if (footTex.textures != null)
             {
-                foreach (Texture2D s in footTex.textures)
+                foreach (Texture2D texture in footTex.textures)
                 {
-                    if (texFind == s)
+                    if (texFind == texture)
                     {
                         return footTex;
                     }
