@@ -169,11 +169,11 @@ public class EnemyStats : MonoBehaviour
 
     void CalculatePoisonPerSec(int timer)
     {
-        int bigNumber = maxHealth / 5;
-        poisonPerSec = bigNumber / timer;
+        int totalPoisonDamage = maxHealth / 5;
+        poisonPerSec = totalPoisonDamage / timer;
     }
 
-    void CaluclateBurnPerSec()
+    void CalculateBurnPerSec()
     {
         burnPerSec = maxHealth / 20;
     }
@@ -351,7 +351,7 @@ public class EnemyStats : MonoBehaviour
         if (isBurned <= 0)
         {
             Debug.Log("ENEMY DEBUFF: BURN:" + timer);
-            CaluclateBurnPerSec();
+            CalculateBurnPerSec();
             isBurned = timer;
         }
     }
