@@ -206,7 +206,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
         bool addedSuccessfully = false;
 
         // Check for exceptional cases - Special Abilities that are exceptional, revert back upon return to normal, don't stack, and turn off.
-        addedSuccessfully = CaluclateAbilities(buffToAdd.abilityBuff, true, buffToAdd.buffValue);
+        addedSuccessfully = CalculateAbilities(buffToAdd.abilityBuff, true, buffToAdd.buffValue);
 
         // Check to see if the buff is for special stats or skills....
         switch (buffToAdd.statType)
@@ -309,7 +309,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
         bool removedSuccessfully = false;
 
         // Check for exceptional cases - Special Abilities that are exceptional, revert back upon return to normal, don't stack, and turn off.
-        removedSuccessfully = CaluclateAbilities(singleBuff.abilityBuff, false, singleBuff.buffValue);
+        removedSuccessfully = CalculateAbilities(singleBuff.abilityBuff, false, singleBuff.buffValue);
 
         if (singleBuff.abilityBuff != Buff.AbilityBuff.None)
         {
@@ -380,7 +380,7 @@ public class DelusionBuffs : MonoSingleton<DelusionBuffs>
     }
 
     /////////////////////////////////////////////////////
-    public bool CaluclateAbilities(Buff.AbilityBuff buffAbility, bool isActive, int abilityValue)
+    public bool CalculateAbilities(Buff.AbilityBuff buffAbility, bool isActive, int abilityValue)
     {
         switch (buffAbility)
         {

@@ -125,7 +125,7 @@ public class ItemPickup : MonoBehaviour, ISaveable {
                 if (MonoSingleton<DelusionStats>.Instance.CheckIfPicksAreFull(true)) {
                     return;
                 }
-                MonoSingleton<DelusionStats>.Instance.IncreaseLockpics(amount, true);
+                MonoSingleton<DelusionStats>.Instance.IncreaseLockpicks(amount, true);
                 break;
             default:
                 Debug.LogError("Instant Use Item " + itemInstance.ReturnItemName() + " ERROR - wrong use type");

@@ -325,7 +325,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         lockpicksAmt.text = characterStats.picks.ToString() + "/" + characterStats.maxPicks.ToString();
         coinsAmt.text = characterStats.coin.ToString();
         delusionAmt.text = characterStats.delusions.ToString();
-        glimmersNeeded.text = CaluclateGlimmersNeeded().ToString();
+        glimmersNeeded.text = CalculateGlimmersNeeded().ToString();
         glimmersBar.value = glimmersAsPercentage;
     }
 
@@ -431,7 +431,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         return reducedDamageInt;
     }
 
-    public void CalulateRegen()
+    public void CalculateRegen()
     {
         if(characterStats == null)
         {
@@ -752,7 +752,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         return false;
     }
 
-    public void IncreaseLockpics(int amount, bool hasPopup)
+    public void IncreaseLockpicks(int amount, bool hasPopup)
     {
         characterStats.picks += amount;
         characterStats.picks = Mathf.Clamp(characterStats.picks, 0, characterStats.maxPicks);
@@ -980,7 +980,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
 
     public void IncreaseGlimmers(int newGlimmers, bool popupStacks = false, bool hasAudio = true)
     {
-        int glimmersNeeded = CaluclateGlimmersNeeded();
+        int glimmersNeeded = CalculateGlimmersNeeded();
         
         if(glimmersNeeded < 1)
         {
@@ -1032,7 +1032,7 @@ public class DelusionStats : MonoSingleton<DelusionStats>
         }
     }
 
-    public int CaluclateGlimmersNeeded()
+    public int CalculateGlimmersNeeded()
     {
         totalGlimmersNeeded = baseGlimmersNeeded;
 

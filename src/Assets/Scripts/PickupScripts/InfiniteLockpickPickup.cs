@@ -19,7 +19,7 @@ public class InfiniteLockpickPickup : MonoBehaviour
     {
         if (MonoSingleton<DelusionStats>.Instance.characterStats.picks < 1) // should only activate if picks are low, otherwise this wouldn't be necessary
         {
-            MonoSingleton<DelusionStats>.Instance.IncreaseLockpics(1, true);
+            MonoSingleton<DelusionStats>.Instance.IncreaseLockpicks(1, true);
             MonoSingleton<DelusionAudio>.Instance.PlayAudio(itemPickupSound);
         }
     }

@@ -145,7 +145,7 @@ public class PlayerMove : MonoBehaviour
         if (!controller.enabled) { return; }
         MoveCalculation();
         if (!MonoSingleton<DelusionManager>.Instance.noGravityCheat) { GravityCalculation(); }
-        MonoSingleton<DelusionStats>.Instance.CalulateRegen();
+        MonoSingleton<DelusionStats>.Instance.CalculateRegen();
         CheckIsMoving();
         GroundedCheck();
     }

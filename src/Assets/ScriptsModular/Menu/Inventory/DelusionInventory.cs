@@ -242,11 +242,11 @@ public class DelusionInventory : MonoSingleton<DelusionInventory>
             }
             if(itemAmountOverride > 0)
             {
-                MonoSingleton<DelusionStats>.Instance.IncreaseLockpics(itemAmountOverride, true);
+                MonoSingleton<DelusionStats>.Instance.IncreaseLockpicks(itemAmountOverride, true);
             }
             else
             {
-                MonoSingleton<DelusionStats>.Instance.IncreaseLockpics(1, true);
+                MonoSingleton<DelusionStats>.Instance.IncreaseLockpicks(1, true);
             }
             return true;
         }

@@ -84,14 +84,14 @@ public class EnemyStats : MonoBehaviour
     {
         StopAllCoroutines();
         StartCoroutine(FadeMaterialAlpha(1, 1));
-        InvokeRepeating("CaluclateBuffs", 1, 1);
+        InvokeRepeating("CalculateBuffs", 1, 1);
         
     }
 
 
     void OnDisable()
     {
-        CancelInvoke("CaluclateBuffs");
+        CancelInvoke("CalculateBuffs");
     }
 
     public void ResetStatsOnSpawn()
@@ -178,7 +178,7 @@ public class EnemyStats : MonoBehaviour
         burnPerSec = maxHealth / 20;
     }
 
-    void CaluclateBuffs()
+    void CalculateBuffs()
     {
         if (isPoisoned > 0)
         {
